@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BattleResultEvent : EventBase
+{
+	public const string eventName = "BattleResultEvent";
+	public int rewardID;
+
+	public BattleResultEvent()
+	{
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class DobbleProperty {
+
+	public DobbleProperty ()
+	{
+		
+	}
+
+	public virtual void LevelUp()
+	{
+
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using ActPath;
+using ActPath.Pathfinding;
+using DG.Tweening;
+
+public class DobbleSkillBuffParas
+{
+    public List<GameObject> symbolListA;
+    public List<GameObject> symbolListB;
+    public Vector3 dobbleChracterPosition;
+    public bool isAi;
+    public int chargeFactor;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using ActPath;
+using ActPath.Pathfinding;
+using DG.Tweening;
+
+public class DobbleSkillBuffParasAddCombo : DobbleSkillBuffParas
+{
+    public NormalCard card;
+    public List<Symbol> matchedList;
+}

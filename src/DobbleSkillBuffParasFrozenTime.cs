@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ActPath;
+using ActPath.Pathfinding;
+using DG.Tweening;
+
+public class DobbleSkillBuffParasFrozenTime : DobbleSkillBuffParas
+{
+    public NormalCard oppoCard;
+    public DobbleSkillFrozenTimeCardIceCtrl iceControl;
+    public DobbleSkillTimeSlowerBigIceCtrl iceBigControl;
+    public float size_factor;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ActPath;
+using ActPath.Pathfinding;
+using DG.Tweening;
+
+public class DobbleSkillBuffParasFuryProfessor : DobbleSkillBuffParas
+{
+    public UIFuryBar furyBar;
+}

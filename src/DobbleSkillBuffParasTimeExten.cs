@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DobbleSkillBuffParasTimeExten : DobbleSkillBuffParas
+{
+    public TimeCountDowner timeCounter;
+    public TimeCountDowner oppoTimeCounter;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DobbleSkillBuffParasTrickMaster : DobbleSkillBuffParas
+{
+    public TrickManagerPVP myTrick;
+    public TrickManagerPVP oppoTrick;
+}

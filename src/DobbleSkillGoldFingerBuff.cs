@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+public class DobbleSkillGoldFingerBuff : DobbleSkillBuff
+{
+    public DobbleSkillGoldFingerBuff() {}
+}

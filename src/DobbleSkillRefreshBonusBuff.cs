@@ -1,0 +1,18 @@
+using System;
+
+public class DobbleSkillRefreshBonusBuff : DobbleSkillBuff
+{
+    private float bonus;
+
+    public override void InitDobbleSkillBuff(DobbleInBattle dobbleInBattle, DobbleSkill dobbleSkill)
+    {
+        base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
+        this.bonus = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+    }
+
+    public override void CastBuff()
+    {
+        base.CastBuff();
+        UIManagerForBattle.Instance.uiGamePlayControl.uiRefreshCardBut.AddRefreshTimes((int)this.bonus);
+    }
+}

@@ -1,0 +1,6 @@
+public class DobbleSkillScoreMasterBuff : DobbleSkillBuff
+{
+    public DobbleSkillScoreMasterBuff() : base()
+    {
+    }
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class DobbleSkillStateActiveManyTimeUseOnce : DobbleSkillStateActive
+{
+    public DobbleSkillStateActiveManyTimeUseOnce()
+        : base()
+    {
+
+    }
+
+    protected override void StateCastingToCooling()
+    {
+        if (_isFirstCast)
+        {
+            CastSkill();
+        }
+        if (_dobbleSkill.CastDurationCounter >= 0 && !_isJustSilenced)
+        {
+            _dobbleSkill.CastDurationCounter -= UnityEngine.Time.deltaTime;
+        }
+        else
+        {
+            if (_canNextCast && _dobbleSkill.CastNumberCounter != 0)
+            {
+                _state = ESkillState.WAITING;
+                _dobbleSkill.CastDurationCounter = _dobbleSkill.SkillProperty.castDuration;
+                _isJustSilenced = false;
+            }
+            else if (_dobbleSkill.CastNumberCounter == 0)
+            {
+                _state = ESkillState.CHAOS;
+                _dobbleSkill.CastDurationCounter = _dobbleSkill.SkillProperty.castDuration;
+                _isJustSilenced = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,3 @@
+using Dobble.Net;
+
+public enum ERivalMatchType { Null, World, Bot, Friend }

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.Serialization;
+
+// pvp结算
+public class PVPResultEvent : EventBase
+{
+}
