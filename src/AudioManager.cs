@@ -122,7 +122,7 @@ public class AudioManager : MonoBehaviour
 		return ret;
 	}
 
-	public void PlayBGM(string sound, float volume, bool isLoop = true, bool crossFade = false)
+	public void PlayBGM(string sound, float volume = 1f, bool isLoop = true, bool crossFade = false)
 	{
 		StopAllCoroutines();
 
@@ -351,7 +351,7 @@ public class AudioManager : MonoBehaviour
 		yield break;
 	}
 
-	public AudioSource PlaySFX(string sound, float volume, bool isLoop = false)
+	public AudioSource PlaySFX(string sound, float volume = 1f, bool isLoop = false)
 	{
 		if (audioClips.ContainsKey(sound))
 		{

@@ -192,7 +192,7 @@ public class DobbleSkillFrozenTime : DobbleSkill
             QuitBulletTime();
 
             float come_back_time = 0;
-            GameConfig.TryGetValue<float>("come_back_seconds", out come_back_time);
+            GameConfig.TryGetValue<float>("come_back_seconds", ref come_back_time);
             // 统计comback时间因技能而减少的时间
             if (BattleManager.Instance.currentGameModeEntity.timeCountDowner.LeftTime <= come_back_time && BattleManager.Instance.enterForzenSkillTimeStamp > 0)
             {

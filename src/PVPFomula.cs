@@ -32,12 +32,12 @@ public static class PVPFomula
     public static int GetArenaDuelPointReward(int attackerDP, int defenderDP, UIDialogDuelResult.EResult resultType, bool isAttacker = true)
     {
         var toggle = true;
-        if (!GameConfig.TryGetValue("ToggleSpecialDuelPointForLoserInArenaOne", out toggle))
+        if (!GameConfig.TryGetValue("ToggleSpecialDuelPointForLoserInArenaOne", ref toggle))
             toggle = true;
         if (toggle && (resultType == UIDialogDuelResult.EResult.Lose && PVPDataManager.instance.GetArenaByDuelPoint(attackerDP) == 1 && isAttacker == true))
         {
             var loserReward = 0;
-            if (!GameConfig.TryGetValue("DuelPointLoseForLoserInArenaOne", out loserReward))
+            if (!GameConfig.TryGetValue("DuelPointLoseForLoserInArenaOne", ref loserReward))
                 loserReward = -PVP_REWARD_DUELPOINT_FACTOR / 80;
             return loserReward;
         }
@@ -51,7 +51,7 @@ public static class PVPFomula
             defenderDP = attackerDP - differenceCapping;
         else if(defenderDP-attackerDP > differenceCapping)
             attackerDP = defenderDP - differenceCapping;
-        if (!GameConfig.TryGetValue("duel_point_factor", out DPC))
+        if (!GameConfig.TryGetValue("duel_point_factor", ref DPC))
             DPC = PVP_REWARD_DUELPOINT_CONST;
         int dpReward = 0;
         if (attackerDP >= defenderDP && resultType == UIDialogDuelResult.EResult.Win)
@@ -86,24 +86,24 @@ public static class PVPFomula
             {
                 var level = PVPDataManager.instance.GetArenaByDuelPoint(attackerDP);
                 int[] capArray = new int[6] { 3, 4, 5, 5, 5, 5 };
-                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_1", out capArray[0]);
-                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_2", out capArray[1]);
-                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_3", out capArray[2]);
-                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_4", out capArray[3]);
-                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_5", out capArray[4]);
-                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_6", out capArray[5]);
+                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_1", ref capArray[0]);
+                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_2", ref capArray[1]);
+                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_3", ref capArray[2]);
+                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_4", ref capArray[3]);
+                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_5", ref capArray[4]);
+                GameConfig.TryGetValue("defender_trophy_loss_cap_arena_6", ref capArray[5]);
                 dpReward = -capArray[level - 1];
             }
             else if (resultType == UIDialogDuelResult.EResult.Win)
             {
                 var level = PVPDataManager.instance.GetArenaByDuelPoint(attackerDP);
                 int[] capArray = new int[6] { 5, 6, 7, 7, 7, 7 };
-                GameConfig.TryGetValue("defender_trophy_win_cap_arena_1", out capArray[0]);
-                GameConfig.TryGetValue("defender_trophy_win_cap_arena_2", out capArray[1]);
-                GameConfig.TryGetValue("defender_trophy_win_cap_arena_3", out capArray[2]);
-                GameConfig.TryGetValue("defender_trophy_win_cap_arena_4", out capArray[3]);
-                GameConfig.TryGetValue("defender_trophy_win_cap_arena_5", out capArray[4]);
-                GameConfig.TryGetValue("defender_trophy_win_cap_arena_6", out capArray[5]);
+                GameConfig.TryGetValue("defender_trophy_win_cap_arena_1", ref capArray[0]);
+                GameConfig.TryGetValue("defender_trophy_win_cap_arena_2", ref capArray[1]);
+                GameConfig.TryGetValue("defender_trophy_win_cap_arena_3", ref capArray[2]);
+                GameConfig.TryGetValue("defender_trophy_win_cap_arena_4", ref capArray[3]);
+                GameConfig.TryGetValue("defender_trophy_win_cap_arena_5", ref capArray[4]);
+                GameConfig.TryGetValue("defender_trophy_win_cap_arena_6", ref capArray[5]);
                 dpReward = capArray[level - 1];
             }
         } 

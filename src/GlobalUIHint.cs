@@ -1,0 +1,55 @@
+using UnityEngine;
+
+// Short hints shown over the screen for a while: a text, a picture or a combo badge.
+public class GlobalUIHint : MonoSingleton<GlobalUIHint>
+{
+    public enum EHintTextPos
+    {
+        CENTER,
+    }
+
+    public bool isInit;
+
+    // The hint on screen now (null when none) and the time it leaves.
+    public string curTextHint;
+    public Sprite curImageHint;
+    private float _hideTime;
+
+    private void Awake()
+    {
+        isInit = true;
+    }
+
+    private void Update()
+    {
+        if ((curTextHint != null || curImageHint != null) && Time.unscaledTime >= _hideTime)
+        {
+            HideCurTextHint();
+        }
+    }
+
+    public void ShowTextHint(string text, float show_time = 1f, int count = 1, EHintTextPos pos = EHintTextPos.CENTER, float fadeIn = 0.3f, float fadeOut = 0.5f, bool inBattle = false)
+    {
+        curTextHint = text;
+        curImageHint = null;
+        _hideTime = Time.unscaledTime + fadeIn + show_time + fadeOut;
+    }
+
+    public void ShowImageHint(Sprite sprite, Vector2 size, float duration, float fadeIn, float fadeOut, bool inBattle)
+    {
+        curTextHint = null;
+        curImageHint = sprite;
+        _hideTime = Time.unscaledTime + fadeIn + duration + fadeOut;
+    }
+
+    public void ShowComboHint(EComboHintType type, Sprite sprite, EHintTextPos pos, float fadeIn, float stay, float fadeOut, int comboLeft, bool inBattle)
+    {
+        ShowImageHint(sprite, Vector2.zero, stay, fadeIn, fadeOut, inBattle);
+    }
+
+    public void HideCurTextHint()
+    {
+        curTextHint = null;
+        curImageHint = null;
+    }
+}

@@ -1,0 +1,4 @@
+public interface IGetResourceFileResult
+{
+    bool finished { get; }
+}

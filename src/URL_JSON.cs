@@ -1,0 +1,4 @@
+// The same JSON parser under the name some callers use.
+public class URL_JSON : JSON
+{
+}
