@@ -11,6 +11,8 @@ using PlayFab;
 using Facebook.Unity;
 using Dobble.WelviNor;
 using Dobble.PlayFabWWWAPI;
+using LoginResult = Dobble.Net.LoginResult;
+using AccessToken = Facebook.Unity.AccessToken;
 
 public class LinkAccountManager : MonoSingleton<LinkAccountManager>
 {

@@ -7,6 +7,8 @@ using UnityEngine.SceneManagement;
 using PlayFab.ClientModels;
 
 using Hashtable = System.Collections.Hashtable;
+using LoginResult = Dobble.Net.LoginResult;
+using AccessToken = Facebook.Unity.AccessToken;
 using Dobble.Net;
 using Dobble.Net.PlayFabImpl.Game;
 
@@ -2103,7 +2105,7 @@ public class LoginManager : MonoSingleton<LoginManager>
                     }
                 }
                 AnalyticsLogger.instance.LogGetUseDrop("player", true, AnalyticsLogger.EContext.INVITED_PLAYER_LEVEL_3, AnalyticsLogger.EItemFrom.REWARD,
-                    AnalyticsLogger.EItemTo.INVENTORY, null, null, Dobble.ItemTypeUtilty.GetItemUni(itemInfo.Item2.id), false, itemInfo.Item2.id, Dobble.ItemTypeUtilty.GetItemType(itemInfo.Item2.id).ToString(), itemInfo.Item2.count, tx_id);
+                    AnalyticsLogger.EItemTo.INVENTORY, null, null, ItemTypeUtilty.GetItemUni(itemInfo.Item2.id), false, itemInfo.Item2.id, ItemTypeUtilty.GetItemType(itemInfo.Item2.id).ToString(), itemInfo.Item2.count, tx_id);
                 ++i;
             }
         }
@@ -2164,7 +2166,7 @@ public class LoginManager : MonoSingleton<LoginManager>
                 foreach (var it in rewardItems)
                 {
                     AnalyticsLogger.instance.LogGetUseDrop("player", true, AnalyticsLogger.EContext.INVITED_PLAYER_LEVEL_3, AnalyticsLogger.EItemFrom.REWARD,
-                        AnalyticsLogger.EItemTo.INVENTORY, null, null, Dobble.ItemTypeUtilty.GetItemUni(it.id), false, it.id, Dobble.ItemTypeUtilty.GetItemType(it.id).ToString(), it.count, tx_id);
+                        AnalyticsLogger.EItemTo.INVENTORY, null, null, ItemTypeUtilty.GetItemUni(it.id), false, it.id, ItemTypeUtilty.GetItemType(it.id).ToString(), it.count, tx_id);
                 }
 
             }

@@ -1130,7 +1130,7 @@ public class PVPManager : MonoSingleton<PVPManager>
     	LoadingManager.instance.ShowLoading();
 
 		EndPVPTutorialBattleParameter param = new EndPVPTutorialBattleParameter();
-		var async = NetworkManager.instance.SendMessage<IEndPVPTutorialBattleAPI, EndPVPTutorialBattleParameter, EndPVPTutorialBattleResult>(param, errorHandler: (e) => {
+		var async = NetworkManager.instance.SendMessage<IEndPVPTutorialBattleAPI, EndPVPTutorialBattleParameter, EndPVPTutorialBattleResult>(param, customErrorHandler: (e) => {
 			return false;
 		});
 		yield return StartCoroutine(async);

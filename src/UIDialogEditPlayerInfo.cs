@@ -218,7 +218,7 @@ public class UIDialogEditPlayerInfo : UIBase
         UploadSimplifiedPlayerInfoParameter param = new UploadSimplifiedPlayerInfoParameter();
         param.nickname = name;
         param.iconId = iconid;
-        var upResult = NetworkManager.instance.SendMessage<IUploadSimplifiedPlayerInfo, UploadSimplifiedPlayerInfoParameter, UploadSimplifiedPlayerInfoResult>(param, onError: null, onSuccess: null, queueRequest: true);
+        var upResult = NetworkManager.instance.SendMessage<IUploadSimplifiedPlayerInfo, UploadSimplifiedPlayerInfoParameter, UploadSimplifiedPlayerInfoResult>(param, null, null, true);
         yield return StartCoroutine(upResult);
 
         LoadingManager.instance.HideLoading();
@@ -270,8 +270,8 @@ public class UIDialogEditPlayerInfo : UIBase
                 && e.code != ErrorCode.InvalidPartnerResponse;
         });
         var upAsync = c.SendMessage<IUploadTitleDisplayName, UploadTitleDisplayNameParameter, UploadTitleDisplayNameResult>(
-            param, onError: null, onSuccess: null, queueRequest: true, ingoreErrorCount: 0, ignoreAllErrors: false,
-            customErrorhandle: a);
+            param, null, null, true, 0, false,
+            a);
         yield return StartCoroutine(upAsync);
         if (upAsync.hasError)
         {

@@ -30,25 +30,25 @@ namespace Dobble.Net
         // -------------------
         // Public Memebers
         // -------------------
-        public AsyncResult<ParameterType, ResultType, NetError> SendMessage<ApiType, ParameterType, ResultType>(ParameterType param, NetResultCallback<ResultType> resultCallback = null, NetworkErrorCallback<NetError> errorCallback = null, bool showErrorMessage = true, int reconnectNum = 0, bool checkOffline = false, CustomErrorHandler customHandler = null)
+        public AsyncResult<ParameterType, ResultType, NetError> SendMessage<ApiType, ParameterType, ResultType>(ParameterType param, NetResultCallback<ResultType> resultCallback = null, NetworkErrorCallback<NetError> errorCallback = null, bool showErrorMessage = true, int reconnectNum = 0, bool checkOffline = false, CustomErrorHandler customErrorHandler = null)
             where ApiType : INetGameAPI<ParameterType, ResultType, NetError>
             where ParameterType : NetParameter
             where ResultType : NetResult
         {
             AsyncResult<ParameterType, ResultType, NetError> result = new AsyncResult<ParameterType, ResultType, NetError>();
 
-            StartCoroutine(SendMessageInternal <ApiType, ParameterType, ResultType>(result,param, resultCallback, errorCallback, showErrorMessage, reconnectNum, checkOffline, customHandler));
+            StartCoroutine(SendMessageInternal <ApiType, ParameterType, ResultType>(result,param, resultCallback, errorCallback, showErrorMessage, reconnectNum, checkOffline, customErrorHandler));
 
             return result;
         }
-        public AsyncResult<ParameterType, ResultType, ErrorType> SendMessageWithAPI<ParameterType, ResultType, ErrorType>(Action<ParameterType, NetResultCallback<ResultType>, NetworkErrorCallback<ErrorType>> api, ParameterType param, NetResultCallback<ResultType> resultCallback = null, NetworkErrorCallback<ErrorType> errorCallback = null, bool showErrorMessage = true, int reconnectNum = 0, bool checkOffline = false, CustomErrorHandler customHandler = null)
+        public AsyncResult<ParameterType, ResultType, ErrorType> SendMessageWithAPI<ParameterType, ResultType, ErrorType>(Action<ParameterType, NetResultCallback<ResultType>, NetworkErrorCallback<ErrorType>> api, ParameterType param, NetResultCallback<ResultType> resultCallback = null, NetworkErrorCallback<ErrorType> errorCallback = null, bool showErrorMessage = true, int reconnectNum = 0, bool checkOffline = false, CustomErrorHandler customErrorHandler = null)
         where ParameterType : NetParameter
         where ResultType : NetResult
         where ErrorType : NetError
         {
             AsyncResult<ParameterType, ResultType, ErrorType> result = new AsyncResult<ParameterType, ResultType, ErrorType>();
 
-            StartCoroutine(SendMessageWithAPIInternal(result, api, param, resultCallback, errorCallback, showErrorMessage, reconnectNum, checkOffline, customHandler));
+            StartCoroutine(SendMessageWithAPIInternal(result, api, param, resultCallback, errorCallback, showErrorMessage, reconnectNum, checkOffline, customErrorHandler));
 
             return result;
             
@@ -152,6 +152,8 @@ namespace Dobble.Net
                     ResourceManager.instance.Reset();
                     LoginManager.instance.Logout();
                     Application.LoadLevelAsync("LoginScene");
+                    result.error = asyncResult.error;
+                    result.finished = true;
                     yield break;
                 }
                 if (checkOffline == true &&
@@ -187,7 +189,7 @@ namespace Dobble.Net
                     {
                         if (errorCallback != null)
                         {
-                            errorCallback(result.error);
+                            errorCallback(asyncResult.error);
                         }
                         result.result = asyncResult.result;
                         result.error = asyncResult.error;
@@ -259,7 +261,7 @@ namespace Dobble.Net
                        
                         if (errorCallback != null)
                         {
-                            errorCallback(result.error);
+                            errorCallback(asyncResult.error);
                         }
                         result.result = asyncResult.result;
                         result.error = asyncResult.error;
@@ -346,6 +348,8 @@ namespace Dobble.Net
                     ResourceManager.instance.Reset();
                     LoginManager.instance.Logout();
                     Application.LoadLevelAsync("LoginScene");
+                    result.error = asyncResult.error;
+                    result.finished = true;
                     yield break;
                 }
                 if (checkOffline == true)
@@ -382,7 +386,7 @@ namespace Dobble.Net
                 {
                     if (errorCallback != null)
                     {
-                        errorCallback(result.error);
+                        errorCallback(asyncResult.error);
                     }
                     result.error = asyncResult.error;
                     result.result = asyncResult.result;
@@ -457,7 +461,7 @@ namespace Dobble.Net
 
                     if (errorCallback != null)
                     {
-                        errorCallback(result.error);
+                        errorCallback(asyncResult.error);
                     }
                     result.error = asyncResult.error;
                     result.result = asyncResult.result;
@@ -549,7 +553,7 @@ namespace Dobble.Net
             param.os = SystemInfo.operatingSystem;
 
             var sync = MonoSingleton<NetworkManager>.instance.SendMessage
-                <WelviNor.ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, LoginResult>
+                <ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, LoginResult>
                 (param, null, null, true, 0, false, null);
 
             yield return StartCoroutine(sync);

@@ -1,7 +1,6 @@
 using PlayFab.ClientModels;
 using System.Collections;
 using System.Collections.Generic;
-using DobbleRuler;
 using LitJson;
 using System;
 

@@ -1,0 +1,9 @@
+using System;
+
+public class AdvertisementConfigInfo
+{
+    public string placementId;
+    public int maxShowCount;
+    public int minShowInterval;
+    public TimeSpan refreshTime;
+}

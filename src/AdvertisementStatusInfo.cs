@@ -1,0 +1,6 @@
+public class AdvertisementStatusInfo
+{
+    public string placementId;
+    public long lastShowTime;
+    public int currentShowCount;
+}

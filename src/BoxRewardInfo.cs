@@ -1,0 +1,5 @@
+public class BoxRewardInfo
+{
+    public string boxId;
+    public long lastPickTime;
+}

@@ -1,0 +1,5 @@
+public enum ChallengeType
+{
+    NomarlBattle,
+    Defend,
+}

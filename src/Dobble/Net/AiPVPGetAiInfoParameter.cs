@@ -1,0 +1,7 @@
+namespace Dobble.Net
+{
+    public class AiPVPGetAiInfoParameter : NetParameter
+    {
+        public string userId = string.Empty;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dobble.Net
+{
+    public interface ILoginAPI : INetGameAPI<LoginParameter, LoginResult, NetError>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dobble.Net
+{
+    public interface ILoginWithFacebookAPI : INetGameAPI<LoginWithFacebookParameter, LoginResult, NetError>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dobble.Net
+{
+    public interface IUploadNotificationIdAPI : INetGameAPI<NetParameter, NetResult, NetError>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dobble.Net
+{
+    public class NetParameter
+    {
+        public NetParameter()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dobble.Net
+{
+    public class NetResult
+    {
+        public NetResult()
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Dobble.Net
+{
+    public delegate void NetResultCallback<R>(R result);
+}

@@ -1,0 +1,8 @@
+namespace Dobble.Net
+{
+    public class ServerRedirectInfo
+    {
+        public string version;
+        public string serverId;
+    }
+}

@@ -1,0 +1,4 @@
+public class FacebookInvitationRewardInfo
+{
+    public bool gotReward;
+}

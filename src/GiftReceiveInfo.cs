@@ -1,0 +1,5 @@
+public class GiftReceiveInfo
+{
+    public int count;
+    public long lastTime;
+}

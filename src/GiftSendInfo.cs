@@ -1,0 +1,5 @@
+public class GiftSendInfo
+{
+    public int count;
+    public long lastTime;
+}

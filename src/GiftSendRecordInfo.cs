@@ -1,0 +1,6 @@
+public class GiftSendRecordInfo
+{
+    public string userId;
+    public int count;
+    public long lastTime;
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+public class GoldRushEventStatusInfo
+{
+    public string id;
+    public int currentRound;
+    public bool finished;
+    public List<GoldRushEventRoundStatusInfo> rounds = new List<GoldRushEventRoundStatusInfo>();
+}

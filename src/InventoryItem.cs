@@ -1,0 +1,6 @@
+public class InventoryItem
+{
+    public string uid;
+    public string id;
+    public int count;
+}

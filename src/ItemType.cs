@@ -1,0 +1,21 @@
+public enum ItemType
+{
+    Unknown,
+    Gold,
+    Gem,
+    Energy,
+    OnlineEnergy,
+    Experience,
+    DuelPoint,
+    PVPStar,
+    Dobble,
+    DobbleCard,
+    Power,
+    PowerCard,
+    Box,
+    UnlimitEnergy,
+    Symbol,
+    Token,
+    Same,
+    LorvelinCard,
+}

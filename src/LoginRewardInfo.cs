@@ -1,0 +1,5 @@
+public class LoginRewardInfo
+{
+    public int dayIndex;
+    public long nextGetRewardTimestamp;
+}

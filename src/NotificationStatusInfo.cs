@@ -1,0 +1,7 @@
+public class NotificationStatusInfo
+{
+    public long lastTime;
+    public int month;
+    public int day;
+    public int receivedCount;
+}

@@ -1,0 +1,7 @@
+public enum PVPBattleType
+{
+    NormalBattle,
+    FriendBattle,
+    RepeatBattle,
+    ExpireReward,
+}

@@ -1,0 +1,5 @@
+public class RateStatusInfo
+{
+    public int ratePVPWinCounter;
+    public bool hasRatedGame;
+}

@@ -1,0 +1,4 @@
+public class SymbolInfo
+{
+    public string id;
+}

@@ -1,0 +1,6 @@
+public class UserLadderInfo
+{
+    public string userId;
+    public int rank;
+    public int duelPoint;
+}
