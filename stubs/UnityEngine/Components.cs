@@ -194,6 +194,13 @@ namespace UnityEngine
         }
     }
 
+    public class CanvasRenderer : Component
+    {
+        float m_alpha = 1f;
+        public void SetAlpha(float alpha) { m_alpha = alpha; }
+        public float GetAlpha() { return m_alpha; }
+    }
+
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;

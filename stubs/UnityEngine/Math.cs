@@ -201,6 +201,12 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
         static float Norm(float a) { a = a % 360f; if (a < 0f) a += 360f; return Math.Abs(a - 360f) < 1E-4f ? 0f : a; }
+        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            Vector3 axis = Vector3.Cross(from, to);
+            if (axis.sqrMagnitude < 1E-12f) axis = Vector3.Dot(from, to) >= 0f ? Vector3.forward : (Mathf.Abs(from.x) < 0.9f ? Vector3.Cross(from, Vector3.right) : Vector3.Cross(from, Vector3.up));
+            return AngleAxis(Vector3.Angle(from, to), axis);
+        }
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
@@ -282,6 +288,7 @@ namespace UnityEngine
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+        public void Set(float nx, float ny, float nwidth, float nheight) { x = nx; y = ny; width = nwidth; height = nheight; }
         public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
         public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
         public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
