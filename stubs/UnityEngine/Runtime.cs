@@ -157,11 +157,11 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static MethodInfo FindMethod(Type type, string name, int argc)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + argc;
+            var key = (type, name, argc);
             MethodInfo found;
             if (s_methods.TryGetValue(key, out found)) return found;
             for (Type t = type; found == null && t != null && t != typeof(object); t = t.BaseType)
@@ -291,10 +291,20 @@ namespace UnityEngine
             Scheduler.CancelInvoke(mb, null);
         }
 
+        // Destroys everything; objects that OnDestroy code creates meanwhile are destroyed too.
         internal static void Clear()
         {
-            foreach (GameObject g in SceneObjects()) if (g.m_transform.m_parent == null) DestroyNow(g);
-            foreach (GameObject g in s_objects.ToArray()) if (g.m_transform.m_parent == null) DestroyNow(g);
+            for (int round = 0; round < 4; round++)
+            {
+                GameObject[] roots = s_objects.Where(g => !g.m_destroyed && g.m_transform.m_parent == null).ToArray();
+                if (roots.Length == 0) break;
+                foreach (GameObject g in roots) DestroyNow(g);
+            }
+            foreach (GameObject g in s_objects)
+            {
+                g.m_destroyed = true;
+                foreach (Component c in g.m_components) c.m_destroyed = true;
+            }
             s_objects.Clear();
             s_behaviours.Clear();
             s_pendingDestroy.Clear();
