@@ -2,12 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using BrivaVia.Framework;
-using MatchMasterConfig;
 using UnityEngine.UI;
 using com.adjust.sdk;
-using Stats;
-using ValneRio.Adjust.DMP;
 
 public class CardControllerClassicAiPVP : CardControllerClassic {
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ActPath;
-using ActPath.Pathfinding;
 using DG.Tweening;
 
 public class DobbleSkillBuffParasEater : DobbleSkillBuffParas

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ActPath;
-using ActPath.Pathfinding;
 using DG.Tweening;
 
 public class DobbleSkillBuffParasFrozenTime : DobbleSkillBuffParas

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using ActPath;
 
 public class DobbleSkillTrickMasterBuff : DobbleSkillBuff
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Dobble.Net;
-using Dobble.UI;
 using Facebook.Unity;
 using System;
 

@@ -9,7 +9,6 @@ using Dobble.WelviNor;
 using Dobble.Net;
 using System.Text;
 using System.Linq;
-using Dobble.Security.Encryption;
 
 public class FriendManager : MonoSingleton<FriendManager> {
 	public event Callback<List<string>> onFinishDeleteFriends;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 
 using UnityEngine;
-using Mail;
 using Dobble.Net;
 using Dobble.Net.Connection;
 using PlayFab;

@@ -1,7 +1,6 @@
 using Dobble;
 using System.Collections;
 using System.Collections.Generic;
-using Dobble.AI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PlayFab.ClientModels;
@@ -18,7 +17,6 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Text;
 using System;
 using Dobble.WelviNor;
-using Anticheat;
 using LitJson;
 
 public class LoginManager : MonoSingleton<LoginManager>

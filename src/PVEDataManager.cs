@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections.Generic;
-using fts;
 
 /// Xml data loader.
 public class PVEDataManager

@@ -4,18 +4,7 @@ using System.Linq;
 using UnityEngine;
 using System;
 using System.Text;
-using Dobble.Player.Duel;
 using Dobble.Net;
-using Dobble.Ai;
-using Dobble.PVP;
-using Dobble.Player;
-using Dobble.Gameplay.Battle;
-using Dobble.Core;
-using Dobble.Localization;
-using Dobble.EventHappen;
-using Dobble.Core.Notification;
-using Dobble.Store;
-using Dobble.Dobbles.Model;
 
 public class TournamentController : MonoSingleton<TournamentController> {
     // Setting

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using Happy;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using PlayFab.ClientModels;
 using System.Collections;
 using System.Collections.Generic;
-using TutoTypes;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

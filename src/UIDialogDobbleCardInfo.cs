@@ -4,10 +4,8 @@ using UI = UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using LResources;
 using Dobble.Net;
 using Dobble;
-using LSenderExtension;
 
 
 public class UIDialogDobbleCardInfo : UIBase 

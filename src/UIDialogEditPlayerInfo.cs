@@ -5,8 +5,6 @@ using UnityEngine.EventSystems;
 using Dobble.Net;
 using Dobble;
 using System.Collections.Generic;
-using Dobble.Layout;
-using Dobble.Util;
 using System.Text.RegularExpressions;
 
 public class UIDialogEditPlayerInfo : UIBase

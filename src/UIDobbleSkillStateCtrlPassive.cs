@@ -1,5 +1,4 @@
 using UnityEngine;
-using CyrorenUtils;
 
 public class UIDobbleSkillStateCtrlPassive : UIDobbleSkillStateCtrl
 {

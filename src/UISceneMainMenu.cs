@@ -7,7 +7,6 @@ using AsmodeeDigital.CrossPromo.Plugin.View;
 using AsmodeeDigital.CrossPromo.Plugin.Tracker;
 using Dobble;
 using Dobble.Net;
-using Tutorial;
 
 public class UISceneMainMenu : UIBase
 {

@@ -1,6 +1,5 @@
 using System;
 using Dobble.Net.PlayFabImpl;
-using TinyFramework.TimeFramework;
 using UnityEngine;
 using UnityEngine.UI;
 

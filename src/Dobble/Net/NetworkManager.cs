@@ -4,7 +4,6 @@ namespace Dobble.Net
     using UnityEngine;
     using WelviNor;
     using PlayFabWWWAPI;
-    using Dobble.GameService.Battle;
     using System;
     using UnityEngine.Advertisements;
     using PlayFab;
