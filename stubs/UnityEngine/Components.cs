@@ -223,7 +223,7 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying
         {
-            get { return m_playing && (loop || clip == null || Time.unscaledTime < m_start + clip.length); }
+            get { return m_playing && clip != null && (loop || Time.unscaledTime < m_start + clip.length); }
         }
         public void Play() { m_playing = true; m_start = Time.unscaledTime; }
         public void Stop() { m_playing = false; }
