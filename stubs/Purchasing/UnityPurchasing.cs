@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine.Purchasing
@@ -188,6 +189,7 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
+        private static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         private static bool s_payNext;
         private static int s_orderCount;
 
@@ -234,15 +236,15 @@ namespace UnityEngine.Purchasing
                     { "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
                     { "purchaseState", 0 },
                     { "purchaseToken", "test-token-" + s_orderCount }
-                });
-                string payload = JsonSerializer.Serialize(new Dictionary<string, string> { { "json", json }, { "signature", "test-signature" } });
+                }, s_Json);
+                string payload = JsonSerializer.Serialize(new Dictionary<string, string> { { "json", json }, { "signature", "test-signature" } }, s_Json);
                 product.transactionID = orderId;
                 product.receipt = JsonSerializer.Serialize(new Dictionary<string, string>
                 {
                     { "Store", GooglePlay.Name },
                     { "TransactionID", orderId },
                     { "Payload", payload }
-                });
+                }, s_Json);
                 m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
 
