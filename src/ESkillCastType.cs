@@ -1,0 +1,9 @@
+public enum ESkillCastType
+{
+    NORMAL,
+    ENERGY_CHARGE,
+    CAST_TIME_USE,
+    CAST_ONE_TIME_USE,
+    ONE_TIME_USE_ONCE,
+    MANY_TIME_USE_ONCE
+}

@@ -1,0 +1,10 @@
+public enum ESkillState
+{
+    CHAOS,
+    COOLING,
+    WAITING,
+    BLOCKING,
+    CASTING,
+    SILENCE,
+    UNLOCAL
+}
