@@ -7,6 +7,7 @@ using PlayFab.ClientModels;
 using Facebook.Unity;
 using Dobble.WelviNor;
 using Dobble.Net;
+using RemoveFriendResult = Dobble.Net.RemoveFriendResult;
 using System.Text;
 using System.Linq;
 
@@ -63,7 +64,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 		Debugger.Log("[Message] Add friend ");
 
 		var addFriendRequest = new AddFriendRequest { FriendPlayFabId = playfabID };
-		AddFriendResult addFriendResult = null;
+		PlayFab.ClientModels.AddFriendResult addFriendResult = null;
 		PlayFabError error = null;
 
 		PlayFabClientAPI.AddFriend
@@ -94,7 +95,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 	{
 		Debugger.Log("[Message] delete friend ");
 		var removeFriendRequest = new RemoveFriendRequest { FriendPlayFabId = playfabID };
-		RemoveFriendResult removeFirendResult = null;
+		PlayFab.ClientModels.RemoveFriendResult removeFirendResult = null;
 		PlayFabError error = null;
 		
 		PlayFabClientAPI.RemoveFriend

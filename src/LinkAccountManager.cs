@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 
 using UnityEngine;
 using Dobble.Net;
-using Dobble.Net.Connection;
 using PlayFab;
 using Facebook.Unity;
 using Dobble.WelviNor;

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using LitJson;
+using PlayFab;
+using PlayFab.ClientModels;
+
+namespace Dobble.Net.PlayFabImpl.Game
+{
+    public class RefreshDailySoloInfoAPI : PlayFabAPI<RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>, IRefreshDailySoloInfoAPI
+    {
+        protected override void Run(RefreshDailySoloInfoParameter param, AsyncResult<RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult, NetError> async)
+        {
+            CloudScript(async, "refreshDailySoloInfo", ParameterHelper.ToParamData(param), (data, result) => result.day = (string)data["day"]);
+        }
+    }
+}
