@@ -368,7 +368,7 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
 
             if (value.isEquiped)
             {
-                value.isActivated = false;
+                value.isEquiped = false;
             }
         }
 
@@ -964,7 +964,7 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
 
             DobbleSkillProperty dskill = MonoSingleton<DobbleDataManager>.instance.GetSkillProperty(dcharacter.powerUpID, dcharacter.level);
             int count = dobbleCardInventory == null ? 0 : dobbleCardInventory.count;
-            if (dcharacter.level < separatorMaxNum && count >= dskill.levelUpCard)
+            if (dcharacter.level < _maxLevel && count >= dskill.levelUpCard)
             {
                 num += 1;
             }
@@ -998,7 +998,7 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
                 }
             }
             int count = powerCardInventory == null ? 0 : powerCardInventory.count;
-            if (dskill.level < separatorMaxNum && count >= dskill.levelUpCard)
+            if (dskill.level < _maxLevel && count >= dskill.levelUpCard)
             {
                 num += 1;
             }
