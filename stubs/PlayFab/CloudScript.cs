@@ -145,7 +145,7 @@ namespace PlayFab.Internal
         static JsonObject GrantAll(PlayerRecord p, IEnumerable<KeyValuePair<string, int>> items)
         {
             var special = new JsonObject();
-            var inventory = new JsonArray();
+            var stacks = new List<ServerItem>();
             foreach (var item in items)
             {
                 ServerItem stack = PlayFabServer.Grant(p, item.Key, item.Value);
@@ -153,12 +153,12 @@ namespace PlayFab.Internal
                 {
                     special[item.Key] = Total(p, item.Key);
                 }
-                else
+                else if (!stacks.Contains(stack))
                 {
-                    inventory.Add(StackJson(stack));
+                    stacks.Add(stack);
                 }
             }
-            return new JsonObject { ["SpecialItems"] = special, ["Inventory"] = inventory };
+            return new JsonObject { ["SpecialItems"] = special, ["Inventory"] = new JsonArray(stacks.Select(s => (JsonNode)StackJson(s)).ToArray()) };
         }
 
         static int Total(PlayerRecord p, string id)
