@@ -1600,6 +1600,7 @@ public class LoginManager : MonoSingleton<LoginManager>
 
         GamePlayDataManager.instance.LoadDobbleCardTemplateInfoXML();
         GamePlayDataManager.instance.LoadPowerCardTemplateInfoXML();
+        DobbleDataManager.instance.Load();
         StartCoroutine(RunInitializeOneSignal());
         task.Success();
     }
