@@ -4,7 +4,6 @@ using System.Collections;
 using System.Text;
 using System.Collections.Generic;
 using Dobble.Net;
-using Dobble.Net.RPC;
 
 
 public class AddFriendTest : MonoBehaviour
