@@ -73,7 +73,8 @@ namespace UnityEngine
             return t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component) || t == typeof(Object) || t == typeof(object);
         }
 
-        // Unset serialized GameObject/Component fields get a child object named after the field, as a prefab's blank art would.
+        // Unset serialized GameObject/Component fields get a child object named after the field, as a prefab's blank art would;
+        // unset serialized lists and arrays are empty, as Unity deserializes them.
         static void FillPlaceholders(Component c)
         {
             GameObject go = c.m_gameObject;
@@ -88,6 +89,11 @@ namespace UnityEngine
                     if (f.IsDefined(typeof(HideInInspector), true)) continue;
                     Type ft = f.FieldType;
                     if (ft.IsAbstract || ft.ContainsGenericParameters || !ReferenceEquals(f.GetValue(c), null)) continue;
+                    if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && IsSerialized(f))
+                    {
+                        f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        continue;
+                    }
                     if (IsBlankArt(ft, t))
                     {
                         Object blank = (Object)Activator.CreateInstance(ft, true);
