@@ -57,7 +57,7 @@ public class DobbleSkillActiveHelperBuff : DobbleSkillBuff
         }
         cardController.SetEliminationVFXByActiveHelperPower(_buffParas,true);
 
-        if(BattleManager.Instance.currentGameModeEntity.currentGameMode == BattleData.EGameMode.COMMON_PVE)
+        if(BattleManager.Instance.currentGameModeEntity.currentGameMode == EGameMode.PVE)
         {
             _buffParas.symbolListA = BattleManager.Instance.cardController.symbolListA;
             _buffParas.symbolListB = BattleManager.Instance.cardController.symbolListB;
