@@ -1,0 +1,74 @@
+// What the battle scene holds for the dobbles, their skills and the tricks, wired to their prefabs as the scene file would be.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class DobbleParts
+{
+    public static void Build(BattleManager battleManager)
+    {
+        DobbleInBattle dobbleInBattle = new GameObject("DobbleInBattle").AddComponent<DobbleInBattle>();
+        dobbleInBattle.dobbleDataManager = DobbleDataManager.instance;
+        dobbleInBattle.blackHole = dobbleInBattle.blackHole1 = Prefab("Prefabs/RecoverBlackHole");
+        dobbleInBattle.ringVFX = Prefab("Prefabs/LinkRing");
+        dobbleInBattle.lineVFX = Prefab("Prefabs/LinkLine");
+        Set(battleManager, "dobbleInBattle", dobbleInBattle);
+
+        UIDobbleInBattle ui = dobbleInBattle.uidobbleInBattle;
+        Set(ui, "dobbleInBattle", dobbleInBattle);
+        Set(ui, "dobbleSkillPrefab", Prefab("Prefabs/DobbleSkill"));
+        Set(ui, "aiDobbleSkill", Prefab("Prefabs/AiDobbleSkill"));
+        Set(ui, "furyBarPrefab", Prefab("Prefabs/FuryProfessorBar"));
+        ((Component)Get(ui, "gambleText")).gameObject.AddComponent<CanvasGroup>();
+        ((Component)Get(ui, "gambleBlackMask")).gameObject.AddComponent<CanvasGroup>();
+
+        TrickManager trickManager = battleManager.trickManager;
+        WireTricks(trickManager);
+        Set(trickManager, "_uiDobbleInBattle", ui);
+        Set(trickManager, "_uiDobbleCharacterInBattle", ui.uiDobbleCharacter);
+
+        Prefab("Prefabs/TrickCollector").GetComponent<UITrickSymbolCollector>().trickItemPrefab = Prefab("Prefabs/TrickItem");
+        foreach (TrickManagerPVP pvp in Prefab("TrickManagerPVP").GetComponents<TrickManagerPVP>())
+        {
+            WireTricks(pvp);
+            Set(pvp, "trickCollectorPrefab", Prefab("Prefabs/TrickCollector"));
+        }
+    }
+
+    static void WireTricks(TrickManager trickManager)
+    {
+        trickManager.inkTopPrefab = trickManager.inkBottomPrefab = Prefab("Prefabs/TrickInk");
+        trickManager.bigGhost = Prefab("Prefabs/TrickBigGhost");
+        trickManager.darkRing = Prefab("Prefabs/DarkRing");
+        trickManager.SwitchButton.AddComponent<Image>();
+        trickManager.SwitchButton.AddComponent<Button>();
+    }
+
+    static GameObject Prefab(string path)
+    {
+        return Resources.Load<GameObject>(path);
+    }
+
+    static FieldInfo Field(object target, string name)
+    {
+        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return f;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, name);
+    }
+
+    static object Get(object target, string name)
+    {
+        return Field(target, name).GetValue(target);
+    }
+
+    static void Set(object target, string name, object value)
+    {
+        Field(target, name).SetValue(target, value);
+    }
+}
