@@ -79,7 +79,6 @@ namespace UnityEngine
         {
             GameObject go = c.m_gameObject;
             int depth = go.m_placeholderDepth;
-            if (depth >= PlaceholderDepth) return;
             for (Type t = c.GetType(); !IsEngineBase(t); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(Fields))
@@ -102,7 +101,7 @@ namespace UnityEngine
                         continue;
                     }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
-                    if (IsMonoSingleton(ft)) continue;
+                    if (depth >= PlaceholderDepth || IsMonoSingleton(ft)) continue;
                     GameObject child = new GameObject(f.Name);
                     child.m_placeholderDepth = depth + 1;
                     child.m_transform.SetParent(go.m_transform, false);
