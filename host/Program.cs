@@ -1,0 +1,29 @@
+// The start: plays the engine's part. Loads LoginScene, then reads standard input, a tap a line (see Taps), and ends at the end of input.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static int Main()
+    {
+        Engine.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene("LoginScene");
+        Engine.Frame();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            try
+            {
+                Taps.Run(line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + (e.InnerException ?? e).Message);
+            }
+        }
+        Console.WriteLine("= " + Taps.Where());
+        return 0;
+    }
+}

@@ -1,0 +1,27 @@
+// What each scene holds: its builder creates the scene's root objects and components, as the scene file would.
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register()
+    {
+        Engine.RegisterScene("LoginScene", BuildLoginScene);
+        Engine.RegisterScene("MainScenes", BuildMainScenes);
+    }
+
+    static void BuildLoginScene()
+    {
+        new GameObject("UIManager").AddComponent<UIManager>();
+        LoadingManager loading = LoadingManager.instance;
+        LoginManager login = LoginManager.instance;
+        new GameObject("UISceneLogin").AddComponent<UISceneLogin>();
+    }
+
+    static void BuildMainScenes()
+    {
+        new GameObject("UIManager").AddComponent<UIManager>();
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        new GameObject("BattleManager").AddComponent<BattleManager>();
+        new GameObject("GameManager").AddComponent<GameManager>();
+    }
+}

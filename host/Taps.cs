@@ -1,0 +1,177 @@
+// The host's input, shared with the tests. A line is one of:
+//   Type.Member [args]  on the active component of that type: a handler method is called with the args, as a button's
+//                       wiring would call it; a Button (or Toggle) field is clicked so its listeners run. The tap waits
+//                       (running frames, up to 30 game seconds) for the component and button to be there and clickable.
+//   wait N              runs N seconds of frames
+//   show Type           prints the texts of the active component's Text fields
+// Blank lines and lines starting with # are skipped.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Taps
+{
+    const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    public static float maxWait = 30f;
+
+    public static void Run(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#"))
+        {
+            return;
+        }
+        Console.WriteLine("> " + line);
+        string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words[0] == "wait")
+        {
+            Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+            return;
+        }
+        if (words[0] == "show")
+        {
+            Console.WriteLine(Show(Find(FindType(words[1]))));
+            return;
+        }
+        int dot = words[0].LastIndexOf('.');
+        if (dot <= 0)
+        {
+            throw new InvalidOperationException("a tap is Type.Member [args]: " + line);
+        }
+        Type type = FindType(words[0].Substring(0, dot));
+        string member = words[0].Substring(dot + 1);
+        string[] args = words.Skip(1).ToArray();
+
+        Component target = null;
+        Selectable button = null;
+        FieldInfo field = FindField(type, member);
+        Engine.RunUntil(() =>
+        {
+            target = Find(type);
+            button = target != null && field != null ? field.GetValue(target) as Selectable : null;
+            return target != null && (field == null || (button != null && button.isActiveAndEnabled && button.IsInteractable()));
+        }, maxWait);
+        if (target == null)
+        {
+            throw new InvalidOperationException("no active " + type.Name);
+        }
+        if (field != null)
+        {
+            if (button == null || !button.isActiveAndEnabled || !button.IsInteractable())
+            {
+                throw new InvalidOperationException(type.Name + "." + member + " is not shown or not clickable");
+            }
+            Click(button);
+        }
+        else
+        {
+            Call(target, member, args);
+        }
+        Engine.Frame();
+    }
+
+    // The active component of a type, the newest when there are several.
+    public static Component Find(Type type)
+    {
+        return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().LastOrDefault(c => !(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled);
+    }
+
+    public static string Where()
+    {
+        string form = UIManager.HasCreatedInstance ? UIManager.instance.TopFormID : string.Empty;
+        return "scene " + Engine.activeScene + (string.IsNullOrEmpty(form) ? string.Empty : ", top form " + form);
+    }
+
+    public static Type FindType(string name)
+    {
+        foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            foreach (Type t in assembly.GetTypes())
+            {
+                if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t))
+                {
+                    return t;
+                }
+            }
+        }
+        throw new InvalidOperationException("no component type " + name);
+    }
+
+    static FieldInfo FindField(Type type, string name)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
+            if (f != null && typeof(Selectable).IsAssignableFrom(f.FieldType))
+            {
+                return f;
+            }
+        }
+        return null;
+    }
+
+    static void Click(Selectable button)
+    {
+        Toggle toggle = button as Toggle;
+        if (toggle != null)
+        {
+            toggle.isOn = !toggle.isOn;
+        }
+        else
+        {
+            ((Button)button).onClick.Invoke();
+        }
+    }
+
+    static void Call(Component target, string name, string[] args)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            foreach (MethodInfo m in t.GetMethods(Members | BindingFlags.DeclaredOnly))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (m.Name != name || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional))
+                {
+                    continue;
+                }
+                object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                m.Invoke(target, values);
+                return;
+            }
+        }
+        throw new InvalidOperationException(target.GetType().Name + " has no handler " + name + " taking " + args.Length + " args");
+    }
+
+    static object Convert(string value, Type type)
+    {
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, value);
+        }
+        return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    static string Show(Component target)
+    {
+        if (target == null)
+        {
+            return "nothing active";
+        }
+        StringBuilder sb = new StringBuilder(target.GetType().Name);
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
+            {
+                Text text = f.GetValue(target) as Text;
+                if (text != null)
+                {
+                    sb.Append("\n  ").Append(f.Name).Append(": ").Append(text.text);
+                }
+            }
+        }
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,4 @@
+public class AdvertisementCheckStatus
+{
+    public AdvertisementDeniedReason deniedReason;
+}

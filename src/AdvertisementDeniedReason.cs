@@ -1,0 +1,6 @@
+// Why an ad placement can't show an ad now.
+public enum AdvertisementDeniedReason
+{
+    NA,
+    NOT_READY,
+}

@@ -1,0 +1,25 @@
+// The events that change the analytics header counters (HeaderProperties.UpdateEvent).
+public enum ETrackEvent
+{
+    ArenaChange,
+    ArenaScoreChange,
+    TrophyChange,
+    UpdateArenaRank,
+    UpdateDailySolo,
+    UpdateDailySoloRank,
+    Attack,
+    AttackWon,
+    AttackLose,
+    AttackTrophiesWon,
+    AttackTrophiesLose,
+    Defense,
+    DefenseWon,
+    DefenseLose,
+    DefenseTrophiesWon,
+    DefenseTrophiesLose,
+    Revenge,
+    AddGoldSpent,
+    AddGemSpent,
+    AddEnergySpent,
+    WinWithThreeStar,
+}

@@ -1,0 +1,20 @@
+using System;
+
+// Push notifications. No push service runs on this device: Initialize registers nothing, the app is never
+// opened from a notification and the device has no push id.
+public class NotificationManager : MonoSingleton<NotificationManager>
+{
+    public void Initialize()
+    {
+    }
+
+    public void GetBootNotificationInfo(Action<BootNotificationInfo> onResult)
+    {
+        onResult(null);
+    }
+
+    public void GetRemoteNotificationId(Action<string> onResult)
+    {
+        onResult(null);
+    }
+}

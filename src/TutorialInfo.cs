@@ -1,0 +1,5 @@
+// A tutorial of the tutorial data.
+public class TutorialInfo
+{
+    public int tutorialId;
+}

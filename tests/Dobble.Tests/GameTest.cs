@@ -1,0 +1,96 @@
+// The shared test harness: a fresh data folder per test, the host's scene builders and taps, helpers to reach the main menu.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine is global: no two tests run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+[CollectionDefinition("Game", DisableParallelization = true)]
+public class GameCollection
+{
+}
+
+[Collection("Game")]
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataFolder;
+
+    protected GameTest()
+    {
+        dataFolder = Path.Combine(Path.GetTempPath(), "dobble-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataFolder);
+        Engine.Reset(dataFolder);
+        Scenes.Register();
+    }
+
+    public virtual void Dispose()
+    {
+        Engine.Reset(dataFolder);
+        try
+        {
+            Directory.Delete(dataFolder, true);
+        }
+        catch (IOException)
+        {
+        }
+    }
+
+    protected void Run(float seconds)
+    {
+        Engine.Run(seconds);
+    }
+
+    protected bool RunUntil(Func<bool> done, float maxSeconds = 60f)
+    {
+        return Engine.RunUntil(done, maxSeconds);
+    }
+
+    // A tap as the host reads it: "Type.Member [args]", "wait N".
+    protected void Tap(string line)
+    {
+        Taps.Run(line);
+    }
+
+    // The active component of a type, or null.
+    protected T Find<T>() where T : Component
+    {
+        return (T)Taps.Find(typeof(T));
+    }
+
+    protected bool IsOpen(string formId)
+    {
+        return UIManager.HasCreatedInstance && UIManager.instance.IsOpen(formId);
+    }
+
+    // Starts the program: LoginScene, as the host does.
+    protected void StartGame()
+    {
+        SceneManager.LoadScene("LoginScene");
+        Engine.Frame();
+    }
+
+    protected void WaitForMainMenu()
+    {
+        Assert.True(RunUntil(() => Engine.activeScene == "MainScenes" && Find<UISceneMainMenu>() != null), "the main menu did not open; " + Taps.Where());
+    }
+
+    // A new player on a new device: LoginScene, the guest button, its warning's OK, then the main menu.
+    protected void StartNewGuest()
+    {
+        StartGame();
+        Tap("UISceneLogin._btnGuest");
+        Tap("MessageBox._btnOption1");
+        WaitForMainMenu();
+    }
+
+    // The program started again on the same device (same data folder): a returning player logs in by itself.
+    protected void Restart()
+    {
+        Engine.Reset(dataFolder);
+        StartGame();
+        WaitForMainMenu();
+    }
+}
