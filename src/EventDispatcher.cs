@@ -41,7 +41,7 @@ public class EventDispatcher
         _listeners.Clear();
     }
 
-    public void DispatchEvent(string eventName, object eventValue)
+    public void DispatchEvent(string eventName, object eventValue = null)
     {
         Action<EventBase> listeners;
         if (_listeners.TryGetValue(eventName, out listeners) && listeners != null)

@@ -30,6 +30,11 @@ public class GlobalUIHint : MonoSingleton<GlobalUIHint>
 
     public void ShowTextHint(string text, float show_time = 1f, int count = 1, EHintTextPos pos = EHintTextPos.CENTER, float fadeIn = 0.3f, float fadeOut = 0.5f, bool inBattle = false)
     {
+        ShowTextHint(text, Color.white, show_time, count, pos, fadeIn, fadeOut, inBattle, false, 0);
+    }
+
+    public void ShowTextHint(string text, Color color, float show_time, int count, EHintTextPos pos, float fadeIn, float fadeOut, bool inBattle, bool bold, int fontSize)
+    {
         curTextHint = text;
         curImageHint = null;
         _hideTime = Time.unscaledTime + fadeIn + show_time + fadeOut;

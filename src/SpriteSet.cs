@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A named set of sprites; set[name] is the sprite of that name, or null.
+// A set of sprites: set[name] is the sprite of that name, set[i] the i-th; null when the set has none.
 public class SpriteSet : ScriptableObject
 {
     [SerializeField] private List<Sprite> _sprites = new List<Sprite>();
@@ -11,6 +11,14 @@ public class SpriteSet : ScriptableObject
         get
         {
             return _sprites.Find(s => s != null && s.name == name);
+        }
+    }
+
+    public Sprite this[int index]
+    {
+        get
+        {
+            return index >= 0 && index < _sprites.Count ? _sprites[index] : null;
         }
     }
 }

@@ -60,8 +60,8 @@ public class UIControlPVPPlayerInfo : MonoBehaviour
 		_txtduelPoint.text = info.duelPoint.ToString ();
 		_txtWinPVP.text = info.pvpwinning.ToString ();
 		_imgAvatar.sprite = ResourceManager.instance.GetAsset<Sprite>(info.icon,
-				isGlobalAsset: true,
-				mustExist:     true) ?? UserPortraitManager.instance.defaultPortrait;
+				persistent: true,
+				warningIfError:     true) ?? UserPortraitManager.instance.defaultPortrait;
 		SetDobblePowerImg (info.dobbles, info.powers);
 	}
 
