@@ -1,0 +1,5 @@
+// Tutorials named in code by their id.
+public enum ETutorialId
+{
+    NORMAL_ELEVEN = 11,
+}

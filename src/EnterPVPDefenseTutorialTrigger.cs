@@ -1,0 +1,4 @@
+// Tutorial trigger: the arena's defense record page opens.
+public class EnterPVPDefenseTutorialTrigger
+{
+}

@@ -1,0 +1,4 @@
+// Tutorial trigger: a level's story ends or is skipped (data: the mission id).
+public class PVELevelTutorialTrigger
+{
+}

@@ -1,0 +1,4 @@
+// Tutorial trigger: the player levels up (data: the new level).
+public class PlayerReachLevelTutorialTrigger
+{
+}

@@ -1,0 +1,4 @@
+// Tutorial trigger: the footer is shown (data: whether an equipped power can level up).
+public class PowerLevelUpTutorialTrigger
+{
+}
