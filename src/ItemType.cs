@@ -17,5 +17,4 @@ public enum ItemType
     Symbol,
     Token,
     Same,
-    LorvelinCard,
 }

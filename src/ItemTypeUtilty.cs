@@ -3,8 +3,8 @@
 // "Power_1", "Bx_Shop_Bronze", "Unlimited_Energy..." and "Symbol...".
 public static class ItemTypeUtilty
 {
-    static readonly string[] s_prefixes = { "DobbleCard", "PowerCard", "Dobble", "Power", "Bx", "Unlimited_Energy", "Symbol", "Token", "LorvelinCard" };
-    static readonly ItemType[] s_prefixTypes = { ItemType.DobbleCard, ItemType.PowerCard, ItemType.Dobble, ItemType.Power, ItemType.Box, ItemType.UnlimitEnergy, ItemType.Symbol, ItemType.Token, ItemType.LorvelinCard };
+    static readonly string[] s_prefixes = { "DobbleCard", "PowerCard", "Dobble", "Power", "Bx", "Unlimited_Energy", "Symbol", "Token" };
+    static readonly ItemType[] s_prefixTypes = { ItemType.DobbleCard, ItemType.PowerCard, ItemType.Dobble, ItemType.Power, ItemType.Box, ItemType.UnlimitEnergy, ItemType.Symbol, ItemType.Token };
 
     public static ItemType GetType(string id)
     {

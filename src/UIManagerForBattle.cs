@@ -11,9 +11,9 @@ public class UIManagerForBattle : MonoBehaviour {
 	[SerializeField]
 	public UIGameResultMenu uiGameResultMenu;
 	[SerializeField]
-	public UILorvelinInBattle uiLorvelinInbattle;
+	public UIDobbleInBattle uiDobbleInbattle;
 	[SerializeField]
-	public UIControlTimeBonus uiControlTimeBonus;
+	public UIControlTimeBonusNew uiControlTimeBonus;
 	[SerializeField]
 	public UIControlTimeBonusNew uiControlTimeBonusNew;
 	[SerializeField]
@@ -88,7 +88,7 @@ public class UIManagerForBattle : MonoBehaviour {
 		if( BattleManager.Instance.battleType == EBattleType.PVP_DUEL ){
 			this.uiGamePlayControl.menuButton.gameObject.SetActive(!MonoSingleton<TutorialManager>.instance.IsInTutorial);
 			SwitchToPanel( ELayoutType.Duel );
-		}else if( BattleManager.Instance.gameMode == BattleGameMode.Story && BattleManager.Instance.battleType == EBattleType.PVE_MISSION ){
+		}else if( BattleManager.Instance.battleType == EBattleType.PVE_MISSION ){
 			this.uiGamePlayControl.menuButton.gameObject.SetActive(!MonoSingleton<TutorialManager>.instance.IsInTutorial);
 
 			SwitchToPanel( ELayoutType.Story );
@@ -128,7 +128,7 @@ public class UIManagerForBattle : MonoBehaviour {
 
 		bool isFirstTimeWin = result.isWin && pveProgressInfo.starRecord == 0;
 		Dictionary<string,int> rewards = new Dictionary<string,int>();
-		EventDispatcher.Instance.RegistEventListener( "LorvelinUnlocked", this.OnLorvelinUnlocked );
+		EventDispatcher.Instance.RegistEventListener( "DobbleUnlocked", this.OnLorvelinUnlocked );
 		EventDispatcher.Instance.RegistEventListener( "PowerUnlocked", this.OnPowerUnlocked );
 
 		if( result.isWin == true ) {
@@ -167,11 +167,11 @@ public class UIManagerForBattle : MonoBehaviour {
 			yield return StartCoroutine( this.StartBattleResultLocal(result,battledata,rewards) );
 	
 			this.NeedsWaitingForServer = false;
-			if( MonoSingleton<Lorvelin.Net.NetworkManager>.instance.offline == false ) {
+			if( MonoSingleton<Dobble.Net.NetworkManager>.instance.offline == false ) {
 				this.NeedsWaitingForServer = true;
 				StartCoroutine( this.StartBattleResultServer(result,battledata,rewards) );
 			}else{
-				EventDispatcher.Instance.RemoveEventListener( "LorvelinUnlocked", this.OnLorvelinUnlocked );
+				EventDispatcher.Instance.RemoveEventListener( "DobbleUnlocked", this.OnLorvelinUnlocked );
 				EventDispatcher.Instance.RemoveEventListener( "PowerUnlocked", this.OnPowerUnlocked );
 			}
 		}
@@ -205,15 +205,15 @@ public class UIManagerForBattle : MonoBehaviour {
 		Debug.Log("-----------------------------------");
 
 		List<string> dailyMissionNotifyMsg = new List<string>();
-		List<string> lorvelinIDs = MonoSingleton<LorvelinInBattle>.instance.GetLorvelinInBattleID();
+		List<string> lorvelinIDs = MonoSingleton<DobbleInBattle>.instance.GetDobbleInBattleID();
 		
 		if( lorvelinIDs != null && lorvelinIDs.Count > 0) {
 			for( int i = 0 ; i < lorvelinIDs.Count ; ++i ) {
-				MonoSingleton<DailyMissonController>.instance.UpdateUsedLorvelinMission(lorvelinIDs[i],dailyMissionNotifyMsg);
+				MonoSingleton<DailyMissonController>.instance.UpdateUsedDobbleMission(lorvelinIDs[i],dailyMissionNotifyMsg);
 			}
-			List<int> skills = MonoSingleton<LorvelinInBattle>.instance.GetLorvelinInBattleSkillID();
+			List<int> skills = MonoSingleton<DobbleInBattle>.instance.GetDobbleInBattleSkillID();
 			for( int i = 0 ; i < skills.Count - 1; ++i ) {
-				string powerID = MonoSingleton<LorvelinDataManager>.instance.GetStringSkillID(skills[i+1]);
+				string powerID = MonoSingleton<DobbleDataManager>.instance.GetStringSkillID(skills[i+1]);
 			}
 		}
 		MonoSingleton<DailyMissonController>.instance.UpdateTrackInfoMission( BattleManager.Instance.trackCollectionInfo, dailyMissionNotifyMsg );
@@ -311,8 +311,8 @@ public class UIManagerForBattle : MonoBehaviour {
 				if( type == ItemType.Symbol ) {
 					localSymbols.Add( itemId, itemAmount );
 				}
-				if( type == ItemType.LorvelinCard ) {
-					List<LorvelinCharacterSet> activatedLorvelinList = MonoSingleton<LorvelinDataManager>.instance.GetActivatedCharacter();
+				if( type == ItemType.DobbleCard ) {
+					List<DobbleCharacterSet> activatedLorvelinList = MonoSingleton<DobbleDataManager>.instance.GetActivatedCharacter();
 					foreach( var lorvelinSet in activatedLorvelinList ) {
 						if( lorvelinSet.id == itemId.Replace("Card",string.Empty) ) {
 							needRemovedKey = pair.Key;
@@ -381,22 +381,22 @@ public class UIManagerForBattle : MonoBehaviour {
 		Debugger.Log("start to syncdata----------------");
 		MonoSingleton<LoadingManager>.instance.UpdateProgress(LocalizationManager.Get("LOC_LOADING"));
 
-		Lorvelin.Net.ISyncDataAPI sdApi = Lorvelin.Net.NetAPI.GetAPI<Lorvelin.Net.ISyncDataAPI>();
-		Lorvelin.Net.SyncDataParameter sdParam = new Lorvelin.Net.SyncDataParameter();
+		Dobble.Net.ISyncDataAPI sdApi = Dobble.Net.NetAPI.GetAPI<Dobble.Net.ISyncDataAPI>();
+		Dobble.Net.SyncDataParameter sdParam = new Dobble.Net.SyncDataParameter();
 		sdParam.progresses = UserProfile.current.gameInfo.pveProgressInfos;
 		sdParam.experience = UserProfile.current.gameInfo.experience;
 		sdParam.level = UserProfile.current.gameInfo.level;
 		sdParam.gold = UserProfile.current.gameInfo.gold;
 		sdParam.energy = UserProfile.current.gameInfo.energy;
-		sdParam.dobbles = UserProfile.current.gameInfo.lorvelinInfos;
+		sdParam.dobbles = UserProfile.current.gameInfo.dobbleInfos;
 		sdParam.powers = UserProfile.current.gameInfo.powerInfos;
 		sdParam.symbols = UserProfile.current.gameInfo.symbolInfos;
-		Lorvelin.Net.AsyncResult<Lorvelin.Net.SyncDataParameter,
-								Lorvelin.Net.SyncDataResult,
-								Lorvelin.Net.NetError> sdResult = 
-				MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.ISyncDataAPI,
-								Lorvelin.Net.SyncDataParameter,
-								Lorvelin.Net.SyncDataResult>(sdParam);
+		Dobble.Net.AsyncResult<Dobble.Net.SyncDataParameter,
+								Dobble.Net.SyncDataResult,
+								Dobble.Net.NetError> sdResult = 
+				MonoSingleton<Dobble.Net.NetworkManager>.instance.SendMessage<Dobble.Net.ISyncDataAPI,
+								Dobble.Net.SyncDataParameter,
+								Dobble.Net.SyncDataResult>(sdParam);
 		yield return StartCoroutine(sdResult);
 		if( sdResult.hasError) {
 			Debug.Log(string.Format(
@@ -415,19 +415,19 @@ public class UIManagerForBattle : MonoBehaviour {
 		}
 		
 		MonoSingleton<LoadingManager>.instance.UpdateProgress(LocalizationManager.Get("LOC_NOT_GETREWARDMAIL"));
-		Lorvelin.Net.IGetPVEMissionRewardsAPI gemApi =
-				Lorvelin.Net.NetAPI.GetAPI<Lorvelin.Net.IGetPVEMissionRewardsAPI>();
-		Lorvelin.Net.GetPVEMissionRewardsParameter gemParam =
-			new Lorvelin.Net.GetPVEMissionRewardsParameter();
+		Dobble.Net.IGetPVEMissionRewardsAPI gemApi =
+				Dobble.Net.NetAPI.GetAPI<Dobble.Net.IGetPVEMissionRewardsAPI>();
+		Dobble.Net.GetPVEMissionRewardsParameter gemParam =
+			new Dobble.Net.GetPVEMissionRewardsParameter();
 		gemParam.chapterId = battledata.chapter.ToString();
 		gemParam.levelId = battledata.level.ToString();
 		gemParam.missionId = battledata.missionId.ToString();
-		Lorvelin.Net.AsyncResult<Lorvelin.Net.GetPVEMissionRewardsParameter,
-								Lorvelin.Net.GetPVEMissionRewardsResult,
-								Lorvelin.Net.NetError> gemResult = 
-				MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.IGetPVEMissionRewardsAPI,
-								Lorvelin.Net.GetPVEMissionRewardsParameter,
-								Lorvelin.Net.GetPVEMissionRewardsResult>(gemParam);
+		Dobble.Net.AsyncResult<Dobble.Net.GetPVEMissionRewardsParameter,
+								Dobble.Net.GetPVEMissionRewardsResult,
+								Dobble.Net.NetError> gemResult = 
+				MonoSingleton<Dobble.Net.NetworkManager>.instance.SendMessage<Dobble.Net.IGetPVEMissionRewardsAPI,
+								Dobble.Net.GetPVEMissionRewardsParameter,
+								Dobble.Net.GetPVEMissionRewardsResult>(gemParam);
 		yield return StartCoroutine(gemResult);
 		if( gemResult.hasError) {
 			Debug.Log(string.Format(
@@ -457,15 +457,15 @@ public class UIManagerForBattle : MonoBehaviour {
 		}
 		
 		MonoSingleton<LoadingManager>.instance.UpdateProgress(LocalizationManager.Get("LOC_NOT_GETREWARD"));
-		Lorvelin.Net.IGetMailAttachmentsAPI gmaApi =
-			Lorvelin.Net.NetAPI.GetAPI<Lorvelin.Net.IGetMailAttachmentsAPI>();
-		Lorvelin.Net.GetMailAttachmentsParameter gmaParam = 
-			new Lorvelin.Net.GetMailAttachmentsParameter();
+		Dobble.Net.IGetMailAttachmentsAPI gmaApi =
+			Dobble.Net.NetAPI.GetAPI<Dobble.Net.IGetMailAttachmentsAPI>();
+		Dobble.Net.GetMailAttachmentsParameter gmaParam = 
+			new Dobble.Net.GetMailAttachmentsParameter();
 		gmaParam.mailIds = new List<string>();
 		gmaParam.mailIds.Add(gemResult.result.mail.uniqueKey);
-		var gmaResult = MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.IGetMailAttachmentsAPI,
-								Lorvelin.Net.GetMailAttachmentsParameter,
-								Lorvelin.Net.GetMailAttachmentsResult>(gmaParam);
+		var gmaResult = MonoSingleton<Dobble.Net.NetworkManager>.instance.SendMessage<Dobble.Net.IGetMailAttachmentsAPI,
+								Dobble.Net.GetMailAttachmentsParameter,
+								Dobble.Net.GetMailAttachmentsResult>(gmaParam);
 		Dictionary<string, int> rewards = new Dictionary<string, int>();
 		yield return StartCoroutine(gmaResult);
 		if( gmaResult.hasError) {
@@ -514,7 +514,7 @@ public class UIManagerForBattle : MonoBehaviour {
 		}
 		yield return null;
 		this.NeedsWaitingForServer = false;
-		EventDispatcher.Instance.RemoveEventListener( "LorvelinUnlocked", this.OnLorvelinUnlocked );
+		EventDispatcher.Instance.RemoveEventListener( "DobbleUnlocked", this.OnLorvelinUnlocked );
 		EventDispatcher.Instance.RemoveEventListener( "PowerUnlocked", this.OnPowerUnlocked );
 	}
 }

@@ -233,7 +233,7 @@ public class UIStoryDisplay : MonoBehaviour
 
             if (storyController.IntroStoryState == StoryController.EStoryState.over)
             {
-                if (storyController.OutroStoryState == StoryController.EStoryState.unknown || storyController.OutroStoryState == StoryController.EStoryState.over)
+                if (storyController.OutroStoryState == StoryController.EStoryState.no_story || storyController.OutroStoryState == StoryController.EStoryState.over)
                 {
                     Destroy(this.gameObject);
                 }
@@ -242,7 +242,7 @@ public class UIStoryDisplay : MonoBehaviour
                     gameObject.SetActive(false);
                 }
             }
-            else if (storyController.IntroStoryState == StoryController.EStoryState.unknown)
+            else if (storyController.IntroStoryState == StoryController.EStoryState.no_story)
             {
                 if (storyController.OutroStoryState == StoryController.EStoryState.over)
                 {
