@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dobble.Net;
 using LitJson;
 using UnityEngine;
 
@@ -9,6 +10,12 @@ public static class TutorialProgressRecorder
     private const string KEY = "TutorialProgress";
     private const string IN_PROGRESS_TUTORIAL = "inProgressTutorialId";
     private const string IN_PROGRESS_STEP = "inProgressStepId";
+
+    // Steps of the game named in code by the tutorial that teaches them.
+    public enum Step
+    {
+        energy_introduction = 11,
+    }
 
     public static int inProgressTutorialId = -1;
     public static int inProgressStepId = -1;
@@ -37,6 +44,11 @@ public static class TutorialProgressRecorder
         return Progress().TryGetValue(tutorialId.ToString(), out value) && true.Equals(value);
     }
 
+    public static bool IsTutorialCompleted(System.Enum tutorial)
+    {
+        return IsTutorialCompleted(System.Convert.ToInt32(tutorial));
+    }
+
     public static bool AllTutorialsCompleted()
     {
         foreach (int tutorialId in TutorialConfig.sTutorialDict.Keys)
@@ -61,6 +73,23 @@ public static class TutorialProgressRecorder
         inProgressTutorialId = tutorialId;
         inProgressStepId = stepId;
         Save(Progress());
+    }
+
+    // Sends the progress to the server's copy.
+    public static void SyncProgress()
+    {
+        SyncDataParameter param = new SyncDataParameter();
+        param.tutorialProgress = Progress();
+        NetworkManager.instance.StartCoroutine(NetworkManager.instance.SendMessage<ISyncDataAPI, SyncDataParameter, SyncDataResult>(param));
+    }
+
+    public static void SkipAllTutorial()
+    {
+        foreach (int tutorialId in TutorialConfig.sTutorialDict.Keys)
+        {
+            UpdateProgress(tutorialId, true);
+        }
+        SyncProgress();
     }
 
     public static void ClearProgress()
