@@ -159,6 +159,7 @@ namespace PlayFab.Internal
                 {
                     p.VirtualCurrency[vc.Key] = (int)vc.Value;
                 }
+                p.Game = (JsonObject)Data["InitialGame"].DeepClone();
                 fill(p);
                 State.Players[p.PlayFabId] = p;
                 created = true;
