@@ -24,6 +24,8 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataFolder);
         Engine.Reset(dataFolder);
         Scenes.Register();
+        // A new process starts with no player logged in.
+        UserProfile.current = null;
     }
 
     public virtual void Dispose()
