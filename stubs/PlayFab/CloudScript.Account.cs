@@ -42,7 +42,7 @@ namespace PlayFab.Internal
                 c.me.VirtualCurrency.Clear();
                 c.me.Inventory.Clear();
                 c.me.Statistics.Clear();
-                c.me.Game = new JsonObject();
+                c.me.Game = (JsonObject)Copy(PlayFabServer.Data["InitialGame"]);
                 foreach (string key in c.me.UserData.Keys.Where(k => k != "NickName" && k != "IconId" && k != "IconUrl" && k != "PushNotificationId").ToList())
                 {
                     c.me.UserData.Remove(key);
