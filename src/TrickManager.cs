@@ -175,7 +175,7 @@ public class TrickManager : MonoBehaviour
         {
             if (runingTime <= Time.deltaTime)
             {
-                if (MonoSingleton<GlobleStateController>.instance.currentState == GlobleState.Battle)
+                if (MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
                     StopTrick();
             }
                 
@@ -201,7 +201,7 @@ public class TrickManager : MonoBehaviour
             {
                 if (currentTrick is TrickColorFilter)
                 {
-                    if (MonoSingleton<GlobleStateController>.instance.currentState == GlobleState.Battle)
+                    if (MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
                         CastTrick();
                 }
                 else

@@ -161,7 +161,7 @@ public class TrickManagerPVP : TrickManager
         {
             if (runingTime <= Time.deltaTime)
             {
-                if (GlobleStateController.instance.currentState == GlobleStateController.EGlobleState.EBATTLE_RUNNING)
+                if (GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
                     StopTrick();
             }
             if (currentTrick != null)

@@ -68,7 +68,7 @@ public class TrickManagerPVPOpponent : TrickManagerPVP
         {
             if (runingTime <= Time.deltaTime)
             {
-                if (GlobleStateController.instance.currentState == GlobleStateController.EGlobleState.EBATTLE_RUNNING)
+                if (GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
                     StopTrick();
             }
             if (currentTrick != null)
