@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
-// The dobble taken into battle and its equipped powers (power id -> slot).
+// The dobble taken into battle and its equipped skills (powerup id -> slot, -1 for the dobble's own).
 public class PowerEquipedInfo
 {
     public string dobble = string.Empty;
-    public Dictionary<string, int> powers = new Dictionary<string, int>();
+    public Dictionary<int, int> powers = new Dictionary<int, int>();
     public bool isFirstDobble = true;
 }
