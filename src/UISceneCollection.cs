@@ -12,6 +12,7 @@ public class UISceneCollection : UIBase
     {
         Attacker,
         Defense,
+        Profile,
     }
 
     public enum EPanel
@@ -154,7 +155,7 @@ public class UISceneCollection : UIBase
         else
         {
             _panelPower.GeneratePowerCards(EDobbleSettingType.Attacker);
-            _panelDobble.InitAvailableLevelUpCount();
+            _panelPower.InitAvailableLevelUpCount();
         }
 
         _footer.InitLevelUpAvailableCount();
