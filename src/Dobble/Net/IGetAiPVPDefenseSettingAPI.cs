@@ -1,0 +1,10 @@
+namespace Dobble.Net
+{
+    public class GetAiPVPDefenseSettingParameter : NetParameter
+    {
+    }
+
+    public interface IGetAiPVPDefenseSettingAPI : INetGameAPI<GetAiPVPDefenseSettingParameter, AiPVPDefenseSettingResult, NetError>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dobble.Net
+{
+    public class PVPActiveMatchResult : NetResult
+    {
+        public string opponentId;
+        public int? skipCount;
+        public int? gold;
+    }
+
+    public interface IPVPActiveMatchAPI : INetGameAPI<PVPActiveMatchParameter, PVPActiveMatchResult, NetError>
+    {
+    }
+}

@@ -1,0 +1,5 @@
+public enum EAiAction
+{
+    eliminate_symbol,
+    dobble_skill,
+}

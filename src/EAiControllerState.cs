@@ -1,0 +1,7 @@
+public enum EAiControllerState
+{
+    initial,
+    runing,
+    pausing,
+    free,
+}

@@ -1,0 +1,4 @@
+// The arena page: its layouts and dialogs.
+public class UISceneTournament : UIBase
+{
+}
