@@ -491,6 +491,7 @@ public class UISceneMainMenu : UIBase
     void OnClickStory()
     {
         Debugger.Log("OnClickStory");
+        MonoSingleton<UIManager>.instance.Open("UISceneStory", null);
     }
 
     void OnClickDuel()

@@ -1,0 +1,65 @@
+// What the adventure screens' prefabs hold besides their root components, as the prefab files would: the chapter
+// page's chapter items, the level page's scroll view, the footer's power slots and its flying energy.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class PveParts
+{
+    public static void Build()
+    {
+        UIControlChapterPage chapterPage = Resources.Load<GameObject>("UISceneStory").GetComponent<UIControlChapterPage>();
+        List<GameObject> chapterItems = (List<GameObject>)Get(chapterPage, "_chapterItemList");
+        while (chapterItems.Count < 2)
+        {
+            GameObject item = new GameObject("Chapter " + (chapterItems.Count + 1));
+            item.transform.SetParent(chapterPage.transform, false);
+            item.AddComponent<UIControlChapterItem>();
+            chapterItems.Add(item);
+        }
+
+        // The level items' scroll tracker is three parents up: item, content, scroll view, page.
+        UIControlLevelPage levelPage = Resources.Load<GameObject>("UISceneLevelPage").GetComponent<UIControlLevelPage>();
+        ((RectTransform)Get(levelPage, "_levelItemContainer")).SetParent(((ScrollRect)Get(levelPage, "_levelItemScrollRect")).transform, false);
+
+        UIFlyingEnergy flyingEnergy = Resources.Load<GameObject>("Prefabs/UIFlyingEnergy").GetComponent<UIFlyingEnergy>();
+        Text spendNum = (Text)Get(flyingEnergy, "_spendNum");
+        if (spendNum.GetComponent<CanvasGroup>() == null)
+        {
+            spendNum.gameObject.AddComponent<CanvasGroup>();
+        }
+
+        UIControlFooter footer = Resources.Load<GameObject>("Prefabs/UIFixedFooter").GetComponent<UIControlFooter>();
+        Set(footer, "_flyingEnergy", flyingEnergy.gameObject);
+        while (footer._choosePowerItem.Count < 2)
+        {
+            GameObject slot = new GameObject("Power " + (footer._choosePowerItem.Count + 1));
+            slot.transform.SetParent(footer.transform, false);
+            footer._choosePowerItem.Add(slot.AddComponent<UIControlSelectedPowerEquip>());
+        }
+    }
+
+    static FieldInfo Field(object target, string name)
+    {
+        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return f;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, name);
+    }
+
+    static object Get(object target, string name)
+    {
+        return Field(target, name).GetValue(target);
+    }
+
+    static void Set(object target, string name, object value)
+    {
+        Field(target, name).SetValue(target, value);
+    }
+}
