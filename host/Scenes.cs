@@ -22,6 +22,9 @@ public static class Scenes
         new GameObject("UIManager").AddComponent<UIManager>();
         new GameObject("AudioManager").AddComponent<AudioManager>();
         new GameObject("BattleManager").AddComponent<BattleManager>();
-        new GameObject("GameManager").AddComponent<GameManager>();
+        GameObject battleSession = new GameObject("BattleSession");
+        battleSession.SetActive(false);
+        new GameObject("GameManager").AddComponent<GameManager>().battleSession = battleSession;
+        PveParts.Build();
     }
 }

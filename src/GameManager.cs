@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 // MainScenes' start: loads the configs, sets up the screens and opens the main menu; shows the sale prompts at login.
 public class GameManager : MonoSingleton<GameManager>
 {
     // The store activity whose sale prompt is showing, -1 when none is.
     public int promptIndex = -1;
+    // The battle's objects, shown while a battle runs.
+    public GameObject battleSession;
 
     void Awake()
     {
@@ -21,6 +24,12 @@ public class GameManager : MonoSingleton<GameManager>
     void Start()
     {
         MonoSingleton<UIManager>.instance.Open("UISceneMainMenu", null);
+    }
+
+    // Forgets the session's state before going back to the login.
+    public void Reset()
+    {
+        promptIndex = -1;
     }
 
     // Shows the next sale prompt of the player's store activities shown at login; the prompt's close shows the one after.

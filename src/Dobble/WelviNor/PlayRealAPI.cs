@@ -6,7 +6,7 @@ using WelviNor.Service;
 namespace Dobble.WelviNor
 {
     // The WelviNor (PlayReal) account service's calls, answered by the service.
-    public static class PlayRealAPI
+    public class PlayRealAPI
     {
         // The game's own access to the service.
         public static void ConnectN(ConnectParameter param, NetResultCallback<ConnectResult> onResult, NetworkErrorCallback<NetError> onError)
@@ -64,6 +64,19 @@ namespace Dobble.WelviNor
             }
             found.partnerUserIds[param.partnerId] = param.partnerUserId;
             onResult(new LinkPartnerUserIdResult());
+        }
+
+        public static void UnlinkPartnerUserIdN(UnlinkPartnerUserIdParameter param, NetResultCallback<UnlinkPartnerUserIdResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            WelviNorUser found = WelviNorService.ByToken(param.accessToken);
+            string linked;
+            if (found == null || !found.partnerUserIds.TryGetValue(param.partnerId, out linked) || linked != param.partnerUserId)
+            {
+                onError(NotFound());
+                return;
+            }
+            found.partnerUserIds.Remove(param.partnerId);
+            onResult(new UnlinkPartnerUserIdResult());
         }
 
         private static NetError NotFound()
