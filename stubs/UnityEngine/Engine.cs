@@ -63,6 +63,7 @@ namespace UnityEngine
                 }
                 if (!any) break;
             }
+            RunPhase("FixedUpdate");
             RunPhase("Update");
             Scheduler.Resume(false);
             Scheduler.RunInvokes();
