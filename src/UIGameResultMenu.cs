@@ -243,7 +243,7 @@ public class UIGameResultMenu : UIBase
 
 		UserProfileManager.instance.Save ();
 
-		dialog.UpdateExtraRewards ();
+		dialog.UpdateExtraRewards (2f);
 
 		// log analytics
 		string tx_id_box = "pve_battle_end_ad_" + UserProfile.current.account.id + "_" + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + DateTime.Now.Millisecond;
@@ -269,7 +269,7 @@ public class UIGameResultMenu : UIBase
 			if(extraRewards.Count > 0)
 			{
 				UIDialogPVEWinNew dialog = dialogObj.GetComponent<UIDialogPVEWinNew>();
-				dialog.UpdateExtraRewards();
+				dialog.UpdateExtraRewards(2f);
 			}
 		}
 	}
