@@ -1530,7 +1530,7 @@ public class IAPManager : MonoSingleton<IAPManager>, IStoreListener
         }
 
         Debug.Log(string.Format("<color=yelow>FinishIAPPurchase success</color>"));
-        MonoSingleton<ShopDataManager>.instance.RetrieveShopActivity();
+        StartCoroutine(MonoSingleton<ShopDataManager>.instance.RetrieveShopActivity());
     }
     IEnumerator SyncdataAfterUnlock()
     {

@@ -69,6 +69,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
                 }
 
                 LoadingManager.instance.HideLoading();
+                if (shopItem.costType == ShopItem.ECostType.GOLD)
                 UserProfile.current.gameInfo.gold -= (int)shopItem.costNum;
                 EventDispatcher.Instance.RegistEventListener("DobbleUnlocked", OnDobbleUnlocked);
                 EventDispatcher.Instance.RegistEventListener("PowerUnlocked", OnPowerUnlocked);
@@ -110,8 +111,9 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
                 watch.Reset();
                 watch.Start();
 
-                if (shopItem.costType == ShopItem.ECostType.GEM && UserProfile.current.gameInfo.gem < shopItem.costNum && onPurchaseShopItemFinish != null)
+                if (shopItem.costType == ShopItem.ECostType.GEM && UserProfile.current.gameInfo.gem < shopItem.costNum)
                 {
+                        if (onPurchaseShopItemFinish != null)
                         onPurchaseShopItemFinish(false, LocalizationManager.Get("LOC_NOTENOUGHGEM"), shopItem, null);
                         yield break;
                 }
@@ -189,6 +191,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
                                         scItem.type = ItemType.Gold;
                                         scItem.count = goldnum;
                                         items.Add(scItem);
+                                        goldnum = 0;
                                 }
                                
                         }
@@ -228,8 +231,9 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
         }
         private IEnumerator PurchaseNormalItemProcess(ShopItem shopItem)
         {
-                if (shopItem.costType == ShopItem.ECostType.GEM && UserProfile.current.gameInfo.gem < shopItem.costNum && onPurchaseShopItemFinish != null)
+                if (shopItem.costType == ShopItem.ECostType.GEM && UserProfile.current.gameInfo.gem < shopItem.costNum)
                 {
+                        if (onPurchaseShopItemFinish != null)
                         onPurchaseShopItemFinish(false, LocalizationManager.Get("LOC_NOTENOUGHGEM"), shopItem, null);
                         yield break;
                 }
@@ -408,7 +412,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
         private IEnumerator PurchasePackerProcess(ShopItem shopItem, ShopPackData packData)
         {
                 PurchaseItemParameter ipParam = new PurchaseItemParameter();
-                if (shopItem.costType == ShopItem.ECostType.Gold)
+                if (shopItem.costType == ShopItem.ECostType.GOLD)
                 {
                         ipParam.currency = ItemType.Gold;
                 }

@@ -314,6 +314,7 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
 		PackActivityList.Clear();
 		BoxActivityList.Clear();
 
+		GemActivityList.Clear();
 		GemAddActivityList.Clear();
 		GemReduceActivityList.Clear();
 

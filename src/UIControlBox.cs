@@ -11,10 +11,11 @@ public class UIControlBox : MonoBehaviour
 		Copper,
 		Silver,
 		Gold,
-		Free,
+		BattleBox_Common,
 		BattleSmall,
 		BattleBig,
-		BattleGient
+		BattleGient,
+		Free
 	}
 
 	[SerializeField]

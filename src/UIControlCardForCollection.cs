@@ -443,12 +443,12 @@ public class UIControlCardForCollection : MonoBehaviour, IPointerClickHandler
         }
     }
 
-    public void ShowSelectFlag(bool isShow)
+    public void ShowSelectFlag(bool isShow = true)
     {
         _uiSelectFlag.alpha = isShow ? 1 : 0;
     }
 
-    public void ShowSelectMark(bool isShow)
+    public void ShowSelectMark(bool isShow = true)
     {
         _goSelectMark.SetActive(isShow);
     }

@@ -48,6 +48,6 @@ public class UIControlEnergyItem : MonoBehaviour
     private void OnClick()
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
-        MonoSingleton<IAPManager>.instance.BuyProductID(itemData.id, isSaled: false, string.Empty, isOutSideShop);
+        MonoSingleton<IAPManager>.instance.BuyProductID(itemData.id, isActivity: false, string.Empty, isOutSideShop);
     }
 }
