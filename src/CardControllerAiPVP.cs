@@ -114,7 +114,7 @@ public class CardControllerAiPVP : CardController
         isFurying = false;
         isBeginTiming = false;
         totalTime = 0;
-        BattleConfigs.TryGetValue<float>("HintTime", out thinkingTime);
+        BattleConfigs.TryGetValue("HintTime", out thinkingTime);
         needDestroyHintVFXSymbolList.Clear();
         isGoldenFinger = false;
         shouldElimateSameColor = false;

@@ -1,0 +1,6 @@
+public enum EBattleType
+{
+    PVE_MISSION,
+    PVP_DUEL,
+    EVENT_DAILY_SOLO,
+}

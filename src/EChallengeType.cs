@@ -1,0 +1,6 @@
+public enum EChallengeType
+{
+    CLASSIC,
+    SPEED,
+    COMBO_MASTER,
+}

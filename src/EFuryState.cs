@@ -1,0 +1,8 @@
+public enum EFuryState
+{
+    FURY_INITING,
+    FURY_CHARGING,
+    FURY_FURYING,
+    FURY_PAUSING,
+    FURY_DESTROYED,
+}

@@ -1,0 +1,4 @@
+// The combo ending of a PVE mission.
+public class MultiPointEnding_PVEMission : MultiPointEnding
+{
+}
