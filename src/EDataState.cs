@@ -1,0 +1,5 @@
+public enum EDataState
+{
+    LOADING,
+    READY_TO_SHOW,
+}
