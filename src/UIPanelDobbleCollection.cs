@@ -245,6 +245,14 @@ public class UIPanelDobbleCollection : MonoBehaviour
         return true;
     }
 
+    // The card at index: its rect for the tutorial's mask (position in the mask's units, 100 a world unit) and a place for its arrow.
+    public void GetCardPos(int index, out Rect rect, out Vector3 handPosition)
+    {
+        RectTransform card = _listUIControlCardForCollection[index].GetComponent<RectTransform>();
+        rect = new Rect(card.position.x * 100, card.position.y * 100, card.rect.width, card.rect.height);
+        handPosition = card.position;
+    }
+
     /// <summary>
     /// Set the content line position.
     /// </summary>
