@@ -279,7 +279,7 @@ public class AIController : MonoBehaviour
         float config_time_alpha = 0f;
         if(battleData.chapter < 0)
         {
-            BattleConfigs.TryGetValue<float>("Ttutorial", out config_time_alpha);
+            BattleConfigs.TryGetValue("Ttutorial", out config_time_alpha);
         }
         
         
@@ -591,7 +591,7 @@ public class AIController : MonoBehaviour
 
     void ExcuteEliminateSymbol()
     {
-        if((BattleManager.Instance.cardStateController as CardStateControllerAiPVP_2).ai_currentState != EControllerState.BE_IDLE)
+        if((BattleManager.Instance.cardStateController as CardStateControllerAiPVP_2).ai_currentState != AiCardStates.IDLE)
         {
             return;
         }

@@ -21,4 +21,10 @@ public class SpriteSet : ScriptableObject
             return index >= 0 && index < _sprites.Count ? _sprites[index] : null;
         }
     }
+
+    public bool TryGet(string name, out Sprite sprite)
+    {
+        sprite = this[name];
+        return sprite != null;
+    }
 }
