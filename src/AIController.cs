@@ -123,6 +123,7 @@ public class AIController : MonoBehaviour
             BattleConfigs.TryGetValue("ClassicPower", out level_one_power);
             BattleConfigs.TryGetValue("ClassicTcover", out level_one_cover);
             BattleConfigs.TryGetValue("ClassicSigmaPara", out sigma_para);
+            BattleConfigs.TryGetValue("LevelPara", out skillDeclineParameter);
         }
         else
         {

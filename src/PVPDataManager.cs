@@ -950,6 +950,7 @@ public class PVPDataManager
                     }
 
                     info.comboBattleID = battles;
+                    info.classicBattleID = ToIntArray(node["BattleIDClassic"].InnerText);
                     info.preArenaChange = curChance;
                     info.nextArenaChange = nextChance;
 

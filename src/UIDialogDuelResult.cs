@@ -348,11 +348,11 @@ public class UIDialogDuelResult : UIBase, IPointerClickHandler
             {
                 if (_playerDuelPoint > _rivalDuelPoint)
                 {
-                    SetDuelResult(EResult.Lose);
+                    SetDuelResult(EResult.Win);
                 }
                 else if (_playerDuelPoint < _rivalDuelPoint)
                 {
-                    SetDuelResult(EResult.Win);
+                    SetDuelResult(EResult.Lose);
                 }
                 else
                 {

@@ -308,7 +308,7 @@ namespace PlayFab.Internal
                 {
                     int record = I(arena["battleBoxRecord"]) + 1;
                     arena["battleBoxRecord"] = record;
-                    slots[i.ToString()] = new JsonObject { ["arenaID"] = ArenaOf(p), ["boxIndex"] = record, ["isOpenning"] = false, ["openTime"] = 0L };
+                    slots[i.ToString()] = new JsonObject { ["arenaID"] = ArenaOf(p), ["boxIndex"] = (record - 1) % BattleBoxIds.Length + 1, ["isOpenning"] = false, ["openTime"] = 0L };
                     return;
                 }
             }

@@ -62,6 +62,7 @@ namespace PlayFab.Internal
                 RegisterAccount();
                 RegisterGame();
                 RegisterSocial();
+                RegisterArena();
             }
             Func<Call, JsonNode> function;
             if (request.FunctionName == null || !s_functions.TryGetValue(request.FunctionName, out function))
