@@ -9,6 +9,8 @@ public class RankManager : MonoSingleton<RankManager>
     public const int ARROUND_USER_NUM = 10;
 
     public EDataState dataState = EDataState.READY_TO_SHOW;
+    public UserLadderInfo arenaUserLadderInfo = new UserLadderInfo();
+    public UserLadderInfo dailySoloUserLadderInfo = new UserLadderInfo();
 
     public event Callback<List<UserLadderInfo>> onFinishGetGoldRankPlayers;
     public event Callback<UserLadderInfo, List<UserLadderInfo>> onFinishGetArroundUserPlayers;
@@ -33,6 +35,7 @@ public class RankManager : MonoSingleton<RankManager>
         List<UserLadderInfo> around = new List<UserLadderInfo>();
         if (ownInfo != null)
         {
+            arenaUserLadderInfo = ownInfo;
             GetDuelPointLadderParameter aroundParam = new GetDuelPointLadderParameter();
             aroundParam.startRank = System.Math.Max(1, ownInfo.rank - ARROUND_USER_NUM / 2);
             aroundParam.count = ARROUND_USER_NUM + 1;
