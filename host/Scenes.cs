@@ -26,5 +26,6 @@ public static class Scenes
         battleSession.SetActive(false);
         new GameObject("GameManager").AddComponent<GameManager>().battleSession = battleSession;
         PveParts.Build();
+        ArenaParts.Build();
     }
 }

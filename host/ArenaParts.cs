@@ -1,0 +1,98 @@
+// What the arena's prefabs hold besides their root components, as the prefab files would: the arena page's pages and
+// dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images and the
+// arena title outlines.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class ArenaParts
+{
+    static readonly string[] Hidden =
+    {
+        "uiLayoutPVPRecordPage", "uiLayoutPVPLoading", "uiLayoutArenaLoading", "uiLayoutPVPArena",
+        "uiDialogLevelUp", "uiDialogArenaChange", "uiDialogPVPMessage",
+    };
+
+    public static void Build()
+    {
+        UISceneTournament scene = Resources.Load<GameObject>("UISceneTournament").GetComponent<UISceneTournament>();
+        foreach (string name in Hidden)
+        {
+            ((Component)Get(scene, name)).gameObject.SetActive(false);
+        }
+
+        UILayoutPVPMainPage mainPage = scene.uiLayoutPVPMainPage;
+        foreach (string name in new[] { "_imgUnlockDobblesNew", "_imgUnlockDobbleBg" })
+        {
+            List<Image> images = (List<Image>)Get(mainPage, name);
+            while (images.Count < 3)
+            {
+                GameObject holder = New(name + " " + images.Count, mainPage.transform);
+                images.Add(New("Image", holder.transform).AddComponent<Image>());
+            }
+        }
+        foreach (string name in new[] { "_txtArenaName0", "_txtArenaIndex" })
+        {
+            Text text = (Text)Get(mainPage, name);
+            if (text.GetComponent<Outline>() == null)
+            {
+                text.gameObject.AddComponent<Outline>();
+            }
+        }
+
+        // The star box's states sit deeper than blank art reaches: each gets its own.
+        UIControlTournamentBox box = (UIControlTournamentBox)Get(mainPage, "_uiBox");
+        Replace<UIControlNormalState>(box, "_normalState");
+        Replace<UIControlOpenState>(box, "_openState");
+        Replace<UIControlCooldownState>(box, "_cooldownState");
+
+        List<UIControlEarnBoxCell> slots = (List<UIControlEarnBoxCell>)Get(scene.uiLayoutPVPBoxEarn, "uiEarnBoxs");
+        while (slots.Count < 4)
+        {
+            slots.Add(New("Slot " + (slots.Count + 1), scene.uiLayoutPVPBoxEarn.transform).AddComponent<UIControlEarnBoxCell>());
+        }
+    }
+
+    static void Replace<T>(Component owner, string field) where T : Component
+    {
+        Component old = (Component)Get(owner, field);
+        if (old.GetComponentsInChildren<Transform>(true).Length > 1)
+        {
+            return;
+        }
+        GameObject go = New(field, owner.transform);
+        Set(owner, field, go.AddComponent<T>());
+        Object.DestroyImmediate(old.gameObject);
+    }
+
+    static GameObject New(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static FieldInfo Field(object target, string name)
+    {
+        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return f;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, name);
+    }
+
+    static object Get(object target, string name)
+    {
+        return Field(target, name).GetValue(target);
+    }
+
+    static void Set(object target, string name, object value)
+    {
+        Field(target, name).SetValue(target, value);
+    }
+}
