@@ -140,7 +140,7 @@ public class UIDialogLoginReward : UIBase
         string tx_id_box = "login_reward_" + UserProfile.current.account.id + "_" + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + DateTime.Now.Millisecond;
         foreach (ItemInfo attachement in result.result.mail.attachements)
         {
-            MonoSingleton<AnalyticsLogger>.instance.LogGetUseDrop("player", isGet: true, AnalyticsLogger.EContext.DAILY_REWARD, AnalyticsLogger.EItemFrom.REWARD, AnalyticsLogger.EItemTo.INVENTORY, MonoSingleton<AnalyticsLogger>.instance.lastMatchSessionId, null, ItemTypeUtilty.GetItemUni(attachement.id), isCatchup: false, ItemTypeUtilty.GetItemUni(attachement.id), ItemTypeUtilty.GetItemType(attachement.id).ToString(), attachement.count, tx_id_box);
+            MonoSingleton<AnalyticsLogger>.instance.LogGetUseDrop("player", isGet: true, AnalyticsLogger.EContext.DAILY_REWARD, AnalyticsLogger.EItemFrom.REWARD, AnalyticsLogger.EItemTo.INVENTORY, MonoSingleton<AnalyticsLogger>.instance.lastMatchSessionId, null, ItemTypeUtilty.GetItemUni(attachement.id), isCostHard: false, ItemTypeUtilty.GetItemUni(attachement.id), ItemTypeUtilty.GetItemType(attachement.id).ToString(), attachement.count, tx_id_box);
         }
         UserProfile.current.gameInfo.loginRewardInfo.nextGetRewardTimestamp = result.result.nextGetLoginRewardTimestamp;
         string mailId = result.result.mail.uniqueKey;

@@ -339,7 +339,7 @@ public class UISceneGiftReward : UIBase
                 AnalyticsLogger.EItemTo.INVENTORY,
                 contextID: null, dest: null,
                 itemId: ItemTypeUtilty.GetItemUni(eachItem.id),
-                isFirstReward: false,
+                isCostHard: false,
                 virtualItemId: ItemTypeUtilty.GetItemUni(eachItem.id),
                 virtualItemCategory: ItemTypeUtilty.GetItemType(eachItem.id).ToString(),
                 value: (float)quantity,
