@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Dobble;
 using I2.Loc;
 
 public class DailyMissonController : MonoSingleton<DailyMissonController>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Dobble;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;

@@ -1,0 +1,4 @@
+// The gold rush event screen (form "UISceneEventGoldRush").
+public class UISceneEventGoldRush : UIBase
+{
+}

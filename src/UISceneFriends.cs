@@ -1,0 +1,4 @@
+// The friend screen (form "UISceneFriend").
+public class UISceneFriends : UIBase
+{
+}
