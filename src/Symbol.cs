@@ -33,6 +33,7 @@ public class Symbol : MonoBehaviour, IPointerDownHandler
 
     public bool isWaitingTimeBonus;
     public bool isLucky;
+    public Vector3 LuckySkillImgPos { get; set; }
     public bool isLinked;
     public bool IsBornBySkill { get; set; }
     public bool IsPlayerClicked { get; set; }

@@ -1,0 +1,5 @@
+public enum ESymbolUtilOrder
+{
+    ASCENDING,
+    DESCENDING
+}
