@@ -21,11 +21,13 @@ public static class Scenes
     {
         new GameObject("UIManager").AddComponent<UIManager>();
         new GameObject("AudioManager").AddComponent<AudioManager>();
-        new GameObject("BattleManager").AddComponent<BattleManager>();
         GameObject battleSession = new GameObject("BattleSession");
         battleSession.SetActive(false);
+        DobbleParts.Build(BattleParts.Build(battleSession));
         new GameObject("GameManager").AddComponent<GameManager>().battleSession = battleSession;
         PveParts.Build();
+        ShopParts.Build();
         ArenaParts.Build();
+        DobbleParts.Build(BattleManager.Instance);
     }
 }
