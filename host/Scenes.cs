@@ -28,6 +28,5 @@ public static class Scenes
         PveParts.Build();
         ShopParts.Build();
         ArenaParts.Build();
-        DobbleParts.Build(BattleManager.Instance);
     }
 }
