@@ -5,9 +5,14 @@ using UnityEngine.UI;
 
 public static class DobbleParts
 {
-    public static void Build(BattleManager battleManager)
+    public static void Build(BattleManager battleManager, GameObject battleSession)
     {
-        DobbleInBattle dobbleInBattle = new GameObject("DobbleInBattle").AddComponent<DobbleInBattle>();
+        // The dobbles' battle UI is the battle screen's: DobbleInBattle wakes up once it points there.
+        GameObject root = new GameObject("DobbleInBattle");
+        root.SetActive(false);
+        DobbleInBattle dobbleInBattle = root.AddComponent<DobbleInBattle>();
+        Object.Destroy(dobbleInBattle.uidobbleInBattle.gameObject);
+        dobbleInBattle.uidobbleInBattle = battleSession.GetComponentInChildren<UIManagerForBattle>(true).uiDobbleInbattle;
         dobbleInBattle.dobbleDataManager = DobbleDataManager.instance;
         dobbleInBattle.blackHole = dobbleInBattle.blackHole1 = Prefab("Prefabs/RecoverBlackHole");
         dobbleInBattle.ringVFX = Prefab("Prefabs/LinkRing");
@@ -33,6 +38,7 @@ public static class DobbleParts
             WireTricks(pvp);
             Set(pvp, "trickCollectorPrefab", Prefab("Prefabs/TrickCollector"));
         }
+        root.SetActive(true);
     }
 
     static void WireTricks(TrickManager trickManager)
@@ -40,8 +46,11 @@ public static class DobbleParts
         trickManager.inkTopPrefab = trickManager.inkBottomPrefab = Prefab("Prefabs/TrickInk");
         trickManager.bigGhost = Prefab("Prefabs/TrickBigGhost");
         trickManager.darkRing = Prefab("Prefabs/DarkRing");
-        trickManager.SwitchButton.AddComponent<Image>();
-        trickManager.SwitchButton.AddComponent<Button>();
+        if (trickManager.SwitchButton.GetComponent<Button>() == null)
+        {
+            trickManager.SwitchButton.AddComponent<Image>();
+            trickManager.SwitchButton.AddComponent<Button>();
+        }
     }
 
     static GameObject Prefab(string path)

@@ -23,7 +23,7 @@ public static class Scenes
         new GameObject("AudioManager").AddComponent<AudioManager>();
         GameObject battleSession = new GameObject("BattleSession");
         battleSession.SetActive(false);
-        DobbleParts.Build(BattleParts.Build(battleSession));
+        DobbleParts.Build(BattleParts.Build(battleSession), battleSession);
         new GameObject("GameManager").AddComponent<GameManager>().battleSession = battleSession;
         PveParts.Build();
         ShopParts.Build();
