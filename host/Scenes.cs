@@ -25,6 +25,7 @@ public static class Scenes
         battleSession.SetActive(false);
         DobbleParts.Build(BattleParts.Build(battleSession), battleSession);
         new GameObject("GameManager").AddComponent<GameManager>().battleSession = battleSession;
+        MainMenuParts.Build();
         PveParts.Build();
         ShopParts.Build();
         ArenaParts.Build();

@@ -17,8 +17,6 @@ public class GameManager : MonoSingleton<GameManager>
         PVEDataManager.instance.LoadXml();
         PVPDataManager.instance.LoadXml();
         BoxRewardPoolConfig.LoadXML();
-        EventDataManager.instance.LoadXML();
-        GoldRushEventDataManager.instance.LoadXML();
     }
 
     void Start()

@@ -1,0 +1,33 @@
+// What the main menu's prefab holds besides its root component, as the prefab file would: the badges holding the
+// collection and shop counters, and the adventure button's canvas group.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class MainMenuParts
+{
+    public static void Build()
+    {
+        UISceneMainMenu menu = Resources.Load<GameObject>("UISceneMainMenu").GetComponent<UISceneMainMenu>();
+        foreach (string name in new[] { "_collectionNotificateNum", "_shopNotificateNum" })
+        {
+            Text counter = (Text)Get(menu, name);
+            if (counter.transform.parent == menu.transform)
+            {
+                GameObject badge = new GameObject(name + " badge");
+                badge.transform.SetParent(menu.transform, false);
+                counter.transform.SetParent(badge.transform, false);
+            }
+        }
+        Button adventure = (Button)Get(menu, "_btnAdventure");
+        if (adventure.GetComponent<CanvasGroup>() == null)
+        {
+            adventure.gameObject.AddComponent<CanvasGroup>();
+        }
+    }
+
+    static object Get(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+}
