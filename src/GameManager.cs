@@ -8,6 +8,8 @@ public class GameManager : MonoSingleton<GameManager>
     public int promptIndex = -1;
     // The battle's objects, shown while a battle runs.
     public GameObject battleSession;
+    // Where dialogs made outside the UIManager's forms go.
+    public GameObject dialogContainer;
 
     void Awake()
     {
