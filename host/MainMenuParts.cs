@@ -1,5 +1,5 @@
 // What the main menu's prefab holds besides its root component, as the prefab file would: the badges holding the
-// collection and shop counters, and the adventure button's canvas group.
+// collection and shop counters, the adventure button's canvas group, and the flashes of the five big buttons.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,6 +23,18 @@ public static class MainMenuParts
         if (adventure.GetComponent<CanvasGroup>() == null)
         {
             adventure.gameObject.AddComponent<CanvasGroup>();
+        }
+        FieldInfo flashes = menu.GetType().GetField("buttonFlashAnimators", BindingFlags.Instance | BindingFlags.NonPublic);
+        if (((Animator[])flashes.GetValue(menu)).Length == 0)
+        {
+            Animator[] animators = new Animator[5];
+            for (int i = 0; i < animators.Length; i++)
+            {
+                GameObject flash = new GameObject("Flash " + i);
+                flash.transform.SetParent(menu.transform, false);
+                animators[i] = flash.AddComponent<Animator>();
+            }
+            flashes.SetValue(menu, animators);
         }
     }
 
