@@ -24,8 +24,16 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataFolder);
         Engine.Reset(dataFolder);
         Scenes.Register();
-        // A new process starts with no player logged in.
+        ForgetSession();
+    }
+
+    // What a new process starts without: the game's static session state (no player logged in, no store connected).
+    static void ForgetSession()
+    {
         UserProfile.current = null;
+        IAPManager.m_StoreController = null;
+        TutorialProgressRecorder.inProgressTutorialId = -1;
+        TutorialProgressRecorder.inProgressStepId = -1;
     }
 
     public virtual void Dispose()
@@ -92,6 +100,7 @@ public abstract class GameTest : IDisposable
     protected void Restart()
     {
         Engine.Reset(dataFolder);
+        ForgetSession();
         StartGame();
         WaitForMainMenu();
     }

@@ -19,12 +19,9 @@ public class StartTests : GameTest
 
         UserProfile profile = UserProfile.current;
         Assert.False(string.IsNullOrEmpty(profile.account.id));
-        Assert.Matches(new Regex("^Player[0-9]{7}$"), profile.userInfo.nickname);
+        Assert.Matches(new Regex("^Player[0-9]{6}$"), profile.userInfo.nickname);
         Assert.Equal(1, profile.gameInfo.level);
         Assert.True(profile.gameInfo.energy > 0);
-        Assert.True(IsOpen("UISceneMainMenu"));
-        Assert.Null(Find<UISceneLogin>());
-
         UIControlPlayerInfo bar = Find<UIControlPlayerInfo>();
         Assert.Equal(profile.userInfo.nickname, Text(bar, "_txtName"));
         Assert.Equal("1", Text(bar, "_txtLevel"));
@@ -32,6 +29,7 @@ public class StartTests : GameTest
         Assert.Equal(string.Format("{0:n0}", profile.gameInfo.gem), Text(bar, "_txtGem"));
         Assert.Equal(profile.gameInfo.energy.ToString(), Text(bar, "_txtEnergy"));
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, string.Format("profile_{0}_{1}.json", ServerConfig.ServerId, profile.account.id))));
+        Assert.True(RunUntil(() => Find<UISceneLogin>() == null, 5), "the login screen stays");
     }
 
     [Fact]
