@@ -2342,7 +2342,7 @@ public class LoginManager : MonoSingleton<LoginManager>
 
                     consumeItemParameter.uid = item.Value.uid;
                     consumeItemParameter.id = item.Value.id;
-                    consumeItemParameter.count = item.Value.count;
+                    consumeItemParameter.count = 1;
 
                     var consumeRecharageResult = NetworkManager.instance.SendMessage<IConsumeItemAPI, ConsumeItemParameter, ConsumeItemResult>(consumeItemParameter, null, null, true);
                     yield return StartCoroutine(consumeRecharageResult);
@@ -2358,6 +2358,7 @@ public class LoginManager : MonoSingleton<LoginManager>
             }
             if (item.Value.id.StartsWith("Bx_"))
             {
+                count = 0;
                 for(int man = 0;man < item.Value.count;man++)
                 {
                     OpenRewardBoxParameter param = new OpenRewardBoxParameter();
