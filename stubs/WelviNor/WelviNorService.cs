@@ -11,6 +11,9 @@ namespace WelviNor.Service
         public int id;
         public string name;
         public string token;
+        public string email;
+        public string password;
+        public List<WelviNorUser> friends = new List<WelviNorUser>();
         public Dictionary<string, string> partnerUserIds = new Dictionary<string, string>();
     }
 
@@ -47,6 +50,16 @@ namespace WelviNor.Service
         public static WelviNorUser ByToken(string token)
         {
             return s_users.Find(u => u.token != null && u.token == token);
+        }
+
+        public static WelviNorUser ByName(string name)
+        {
+            return s_users.Find(u => u.name == name);
+        }
+
+        public static WelviNorUser ByEmail(string email)
+        {
+            return s_users.Find(u => u.email != null && u.email == email);
         }
 
         public static WelviNorUser ById(int id)

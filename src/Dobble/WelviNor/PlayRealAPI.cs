@@ -17,21 +17,69 @@ namespace Dobble.WelviNor
             onResult(result);
         }
 
-        public static void GetUserByUserIdN(GetUserByUserIdParameter param, NetResultCallback<GetUserResult> onResult, NetworkErrorCallback<NetError> onError)
+        // Signs a user in with the account's name and password.
+        public static void LoginN(LoginParameter param, NetResultCallback<LoginResult> onResult, NetworkErrorCallback<NetError> onError)
         {
-            int id;
-            WelviNorUser found = int.TryParse(param.userId, out id) ? WelviNorService.ById(id) : null;
+            WelviNorUser found = WelviNorService.ByName(param.userName);
+            if (found == null || (found.password != null && found.password != param.password))
+            {
+                onError(NotFound());
+                return;
+            }
+            found = WelviNorService.SignIn(found.name);
+            LoginResult result = new LoginResult();
+            result.accessToken = found.token;
+            result.refreshToken = found.token;
+            result.expiresIn = 3600;
+            result.tokenType = "bearer";
+            onResult(result);
+        }
+
+        public static void RefreshAccessTokenN(RefreshAccessTokenParameter param, NetResultCallback<RefreshAccessTokenResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            WelviNorUser found = WelviNorService.ByToken(param.refreshToken);
             if (found == null)
             {
                 onError(NotFound());
                 return;
             }
-            GetUserResult result = new GetUserResult();
-            result.user = new User { userid = found.id.ToString(), username = found.name };
+            RefreshAccessTokenResult result = new RefreshAccessTokenResult();
+            result.accessToken = found.token;
+            result.refreshToken = found.token;
+            result.expiresIn = 3600;
             onResult(result);
         }
 
-        public static void GetUserInfoN(GetUserInfoParameter param, NetResultCallback<GetUserInfoResult> onResult, NetworkErrorCallback<NetError> onError)
+        public static void GetUserByUserEmailN(GetUserByUserEmailParameter param, NetResultCallback<GetUserResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            AnswerUser(WelviNorService.ByEmail(param.email), onResult, onError);
+        }
+
+        public static void GetUserByUsernameN(GetUserByUserNameParameter param, NetResultCallback<GetUserResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            AnswerUser(WelviNorService.ByName(param.userName), onResult, onError);
+        }
+
+        public static void GetUserByParterUserIdN(GetUserByParterUserIdParameter param, NetResultCallback<GetUserByParterUserIdResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            WelviNorUser found = WelviNorService.ByPartnerUserId(param.partnerId, param.partnerUserId);
+            if (found == null)
+            {
+                onError(NotFound());
+                return;
+            }
+            GetUserByParterUserIdResult result = new GetUserByParterUserIdResult();
+            result.user = ToUser(found);
+            onResult(result);
+        }
+
+        public static void GetUserInfoByUserIdN(GetUserInfoByUserIdParameter param, NetResultCallback<GetUserInfoResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            int id;
+            AnswerUserInfo(int.TryParse(param.userId, out id) ? WelviNorService.ById(id) : null, onResult, onError);
+        }
+
+        public static void GetFriendsN(GetFriendsParameter param, NetResultCallback<GetFriendsResult> onResult, NetworkErrorCallback<NetError> onError)
         {
             WelviNorUser found = WelviNorService.ByToken(param.accessToken);
             if (found == null)
@@ -39,11 +87,20 @@ namespace Dobble.WelviNor
                 onError(NotFound());
                 return;
             }
-            GetUserInfoResult result = new GetUserInfoResult();
-            result.userId = found.id;
-            result.userName = found.name;
-            result.partnerIds = new List<string>(found.partnerUserIds.Keys);
+            GetFriendsResult result = new GetFriendsResult();
+            result.friends = found.friends.ConvertAll(ToUser);
             onResult(result);
+        }
+
+        public static void GetUserByUserIdN(GetUserByUserIdParameter param, NetResultCallback<GetUserResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            int id;
+            AnswerUser(int.TryParse(param.userId, out id) ? WelviNorService.ById(id) : null, onResult, onError);
+        }
+
+        public static void GetUserInfoN(GetUserInfoParameter param, NetResultCallback<GetUserInfoResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            AnswerUserInfo(WelviNorService.ByToken(param.accessToken), onResult, onError);
         }
 
         // Links a partner's account (a game's player id) to the signed-in user; a partner account holds one user.
@@ -77,6 +134,37 @@ namespace Dobble.WelviNor
             }
             found.partnerUserIds.Remove(param.partnerId);
             onResult(new UnlinkPartnerUserIdResult());
+        }
+
+        private static User ToUser(WelviNorUser found)
+        {
+            return new User { userid = found.id.ToString(), username = found.name };
+        }
+
+        private static void AnswerUser(WelviNorUser found, NetResultCallback<GetUserResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            if (found == null)
+            {
+                onError(NotFound());
+                return;
+            }
+            GetUserResult result = new GetUserResult();
+            result.user = ToUser(found);
+            onResult(result);
+        }
+
+        private static void AnswerUserInfo(WelviNorUser found, NetResultCallback<GetUserInfoResult> onResult, NetworkErrorCallback<NetError> onError)
+        {
+            if (found == null)
+            {
+                onError(NotFound());
+                return;
+            }
+            GetUserInfoResult result = new GetUserInfoResult();
+            result.userId = found.id;
+            result.userName = found.name;
+            result.partnerIds = new List<string>(found.partnerUserIds.Keys);
+            onResult(result);
         }
 
         private static NetError NotFound()

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Dobble.Net;
 using WelviNor.Service;
 
 namespace Dobble.WelviNor
@@ -6,6 +8,9 @@ namespace Dobble.WelviNor
     // The WelviNor (PlayReal) SDK: signs the player in through the account service's page and keeps the signed-in user.
     public class PlayRealSDK : MonoSingleton<PlayRealSDK>
     {
+        // The game's partner id at the service: a user's account in this game is linked under it.
+        private const string GAME_PARTNER_ID = "19";
+
         private User _user;
 
         public User user
@@ -41,6 +46,31 @@ namespace Dobble.WelviNor
             {
                 onSuccess(_user);
             }
+        }
+
+        // The signed-in user's friends at the service who have an account in this game.
+        public void GetFriends(Callback<List<Friend>> onResult, Callback<NetError> onError)
+        {
+            WelviNorUser signedIn = WelviNorService.ByToken(accessToken);
+            if (signedIn == null)
+            {
+                onError(new NetError("NotSignedIn", "No WelviNor user is signed in", "Error", 401, ErrorCode.NotAuthenticated));
+                return;
+            }
+            List<Friend> friends = new List<Friend>();
+            foreach (WelviNorUser user in signedIn.friends)
+            {
+                string playfabId;
+                if (user.partnerUserIds.TryGetValue(GAME_PARTNER_ID, out playfabId))
+                {
+                    Friend friend = new Friend();
+                    friend.name = user.name;
+                    friend.userid = user.id.ToString();
+                    friend.internalId = playfabId;
+                    friends.Add(friend);
+                }
+            }
+            onResult(friends);
         }
 
         public void Logout()
