@@ -18,6 +18,7 @@ public class GameManager : MonoSingleton<GameManager>
         AudioManager.Instance.LoadXml();
         PVEDataManager.instance.LoadXml();
         PVPDataManager.instance.LoadXml();
+        DailyMissonController.instance.Init();
         BoxRewardPoolConfig.LoadXML();
     }
 

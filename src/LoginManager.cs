@@ -1098,7 +1098,7 @@ public class LoginManager : MonoSingleton<LoginManager>
         _loading = false;
         _loaded = true;
         _watch.Stop();
-        Debugger.Log(string.Format("<color=yellow>Login total time {0:F2} seconds</color>", _watch.Elapsed));
+        Debugger.Log(string.Format("<color=yellow>Login total time {0:F2} seconds</color>", _watch.Elapsed.TotalSeconds));
     }
 
     IEnumerator InitializeSocialSdkTask(Task task)
@@ -2181,7 +2181,7 @@ public class LoginManager : MonoSingleton<LoginManager>
         UpdateProgress(90);
 
         _severSyncWatch.Stop();
-        Debugger.Log(string.Format("<color=yellow>Login to Main sever sync time {0:F2} seconds</color>", _severSyncWatch.Elapsed));
+        Debugger.Log(string.Format("<color=yellow>Login to Main sever sync time {0:F2} seconds</color>", _severSyncWatch.Elapsed.TotalSeconds));
         Debug.Log(string.Format("<color=yellow>Network takes {0:F2} seconds</color>", _watch.Elapsed.TotalSeconds));
 
         AnalyticsLogger.instance.LogLoadingTime(AnalyticsLogger.EScreenType.LOGIN_SCENE, AnalyticsLogger.EScreenType.MAIN_MENU, AnalyticsLogger.ELoadingType.server_sync, _severSyncWatch.Elapsed.TotalSeconds);
@@ -2206,7 +2206,7 @@ public class LoginManager : MonoSingleton<LoginManager>
         yield return null;
         Destroy(login.transform.root.gameObject);
         AnalyticsLogger.instance.LogLoadingTime(AnalyticsLogger.EScreenType.LOGIN_SCENE, AnalyticsLogger.EScreenType.MAIN_MENU, AnalyticsLogger.ELoadingType.local_assets, _localAssetWatch.Elapsed.TotalSeconds);
-        Debug.Log(string.Format("<color=yellow>Login to main load asset time {0:F2} seconds</color>", _localAssetWatch.Elapsed));
+        Debug.Log(string.Format("<color=yellow>Login to main load asset time {0:F2} seconds</color>", _localAssetWatch.Elapsed.TotalSeconds));
         Debug.Log(string.Format("<color=yellow>Total loading takes {0:F2} seconds</color>", _watch.Elapsed.TotalSeconds));
         task.Success();
         _loaded = true;

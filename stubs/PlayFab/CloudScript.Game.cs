@@ -71,7 +71,10 @@ namespace PlayFab.Internal
             });
 
             // Shop and items
-            Register("getAvailableStoreActivitiesIds", c => new JsonObject { ["ids"] = Copy(PlayFabServer.Data["StoreActivities"]) });
+            Register("getAvailableStoreActivitiesIds", c => new JsonObject
+            {
+                ["ids"] = new JsonArray(PlayFabServer.Data["StoreActivities"].AsArray().Where(a => !Arr(c.me.Game, "FinishedActivities").Any(f => f.ToString() == a.ToString())).Select(Copy).ToArray()),
+            });
             Register("getShopData", c =>
             {
                 JsonObject shop = FreeBoxes(c.me);
@@ -263,7 +266,7 @@ namespace PlayFab.Internal
             };
         }
 
-        // Raises a dobble's or power's level for its gold and cards (the LevelUp table by current level).
+        // Raises a dobble's or power's level for its gold and cards, rewarding gems (the LevelUp table by current level).
         static JsonObject LevelUp(PlayerRecord p, string id, string kind, string cardPrefix)
         {
             JsonNode owned = p.Game[kind] == null ? null : p.Game[kind][id];
@@ -285,7 +288,7 @@ namespace PlayFab.Internal
             }
             PlayFabServer.Charge(p, "SC", I(gold[level - 1]));
             owned["level"] = level + 1;
-            JsonObject answer = GrantAll(p, new[] { new KeyValuePair<string, int>("SC", 0), new KeyValuePair<string, int>(id, 0), new KeyValuePair<string, int>(cardId, -I(cards[level - 1])) });
+            JsonObject answer = GrantAll(p, new[] { new KeyValuePair<string, int>("SC", 0), new KeyValuePair<string, int>("HC", I(PlayFabServer.Data["LevelUp"]["Gems"][level - 1])), new KeyValuePair<string, int>(id, 0), new KeyValuePair<string, int>(cardId, -I(cards[level - 1])) });
             return answer;
         }
 

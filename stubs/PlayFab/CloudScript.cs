@@ -149,7 +149,13 @@ namespace PlayFab.Internal
             var stacks = new List<ServerItem>();
             foreach (var item in items)
             {
+                string unlock = PlayFabServer.CardUnlock(item.Key);
+                bool had = unlock == null || Owns(p, unlock);
                 ServerItem stack = PlayFabServer.Grant(p, item.Key, item.Value);
+                if (!had && Owns(p, unlock))
+                {
+                    special[unlock] = Total(p, unlock);
+                }
                 if (stack == null)
                 {
                     special[item.Key] = Total(p, item.Key);
@@ -160,6 +166,12 @@ namespace PlayFab.Internal
                 }
             }
             return new JsonObject { ["SpecialItems"] = special, ["Inventory"] = new JsonArray(stacks.Select(s => (JsonNode)StackJson(s)).ToArray()) };
+        }
+
+        static bool Owns(PlayerRecord p, string id)
+        {
+            JsonNode owned = p.Game[PlayFabServer.UnlockKind(id)];
+            return owned != null && owned[id] != null;
         }
 
         static int Total(PlayerRecord p, string id)

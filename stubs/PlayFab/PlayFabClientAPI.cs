@@ -261,6 +261,7 @@ namespace PlayFab
                 PlayFabServer.Charge(me, request.VirtualCurrency, request.Price);
                 var result = new PurchaseItemResult();
                 result.Items.Add(PlayFabServer.Instance(PlayFabServer.Grant(me, request.ItemId, 1)));
+                PlayFabServer.GrantBundle(me, request.ItemId);
                 return result;
             }, resultCallback, errorCallback, customData);
         }

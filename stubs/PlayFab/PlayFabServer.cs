@@ -286,22 +286,47 @@ namespace PlayFab.Internal
                 string productId = item.CustomData == null ? null : (string)JsonNode.Parse(item.CustomData)[productKey];
                 if (productId != null && receipt != null && receipt.Contains("\"" + productId + "\""))
                 {
-                    JsonNode bundle = CatalogItem(item.ItemId)["Bundle"];
-                    foreach (JsonNode id in bundle["BundledItems"].AsArray())
-                    {
-                        Grant(p, (string)id, 1);
-                    }
-                    if (bundle["BundledVirtualCurrencies"] != null)
-                    {
-                        foreach (var vc in bundle["BundledVirtualCurrencies"].AsObject())
-                        {
-                            Grant(p, vc.Key, (int)vc.Value);
-                        }
-                    }
+                    Grant(p, item.ItemId, 1);
+                    GrantBundle(p, item.ItemId);
                     return;
                 }
             }
             throw Error("InvalidReceipt", "The receipt names no product of the catalog");
+        }
+
+        // A bundle's items and currencies go to the player with the bundle itself.
+        public static void GrantBundle(PlayerRecord p, string itemId)
+        {
+            JsonObject item = CatalogItem(itemId);
+            JsonNode bundle = item == null ? null : item["Bundle"];
+            if (bundle == null)
+            {
+                return;
+            }
+            foreach (JsonNode id in bundle["BundledItems"].AsArray())
+            {
+                Grant(p, (string)id, 1);
+            }
+            if (bundle["BundledVirtualCurrencies"] != null)
+            {
+                foreach (var vc in bundle["BundledVirtualCurrencies"].AsObject())
+                {
+                    Grant(p, vc.Key, (int)vc.Value);
+                }
+            }
+        }
+
+        // The dobble or power a card unlocks: "Dobble_2" for "DobbleCard_2"; null for other items.
+        public static string CardUnlock(string itemId)
+        {
+            foreach (var card in Data["CardUnlocks"].AsObject())
+            {
+                if (itemId.StartsWith(card.Key))
+                {
+                    return (string)card.Value + itemId.Substring(card.Key.Length);
+                }
+            }
+            return null;
         }
 
         public static JsonObject CatalogItem(string itemId)
@@ -358,6 +383,10 @@ namespace PlayFab.Internal
                 p.Statistics.TryGetValue(itemId, out v);
                 p.Statistics[itemId] = v + count;
                 return null;
+            }
+            if (count > 0 && CardUnlock(itemId) != null)
+            {
+                Grant(p, CardUnlock(itemId), 1);
             }
             ServerItem stack = p.Inventory.FirstOrDefault(i => i.ItemId == itemId);
             if (stack == null)

@@ -1,0 +1,138 @@
+// What the shop, box and collection prefabs hold besides their root components, as the prefab files would: badge
+// numbers inside their badges, icon and end-point lists, the prefabs they instantiate, the opening box's parts.
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class ShopParts
+{
+    public static void Build()
+    {
+        Fill(Root("UIControlBoxItem", typeof(UIControlBoxItem)), "_imgIconList", 3);
+        Fill(Root("UIControlGoldItem", typeof(UIControlGoldItem)), "_imgIconList", 3);
+        Fill(Root("DialogBuyBox", typeof(DialogBuyBox)), "_imgGOList", 3);
+        Fill(Root("DialogBuyGold", typeof(DialogBuyGold)), "_imgGOList", 3);
+        LevelBar(Root("UIControlCardSale", typeof(UIControlCardSale)), "_levelBar");
+        LevelBar(Root("DialogBuyCard", typeof(DialogBuyCard)), "_levelBar");
+        LevelBar(Root("UIControlCardItem", typeof(UIControlCardItem)), "_levelBar");
+        Set(Root("UIPanelSpecialPrompt", typeof(UIPanelSpecialPrompt)), "_itemPrefab", Resources.Load<GameObject>("UIControlSpecialItem"));
+
+        Component openBox = Root("UISceneOpenBox", typeof(UISceneOpenBox));
+        Set(openBox, "uiControlCardItemPrefab", Resources.Load<GameObject>("UIControlCardItem"));
+        Fill(openBox, "_rtfFlyEndList", 4);
+        Fill(openBox, "_rtfSpecialEndList", 5);
+        Add<Button>(((GameObject)Get(openBox, "_goBtnOK")).transform);
+        Component box = (Component)Get(openBox, "_uiControlBox");
+        foreach (string boxField in new[] { "_rtfNormalbox", "_rtfBattleBox" })
+        {
+            Component boxArt = (Component)Get(box, boxField);
+            Add<Animator>(boxArt);
+            foreach (string part in new[] { "box_top", "box_top_2", "box_top_3", "box_top_4", "box_bottom" })
+            {
+                if (boxArt.transform.Find(part) == null)
+                {
+                    Add<Image>(New(part, boxArt.transform).transform);
+                }
+            }
+        }
+        foreach (string vfx in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goUnLockVFX" })
+        {
+            Add<ParticleSystem>(((GameObject)Get(box, vfx)).transform);
+        }
+        foreach (string sprites in new[] { "_spListGoldBox", "_spListSilverBox", "_spListCopperBox", "_spListNormalBox", "_spListFreeBox", "_spListBattleSmallBox", "_spListBattleBigBox", "_spListBattleGientBox" })
+        {
+            Fill(box, sprites, 5);
+        }
+
+        foreach (System.Type panelType in new[] { typeof(UIPanelDobbleCollection), typeof(UIPanelPowerCollection) })
+        {
+            Component panel = Root("UISceneCollection", typeof(UISceneCollection)).GetComponentInChildren(panelType);
+            Set(panel, "_cardPrefab", Resources.Load<GameObject>("UIControlCardForCollection"));
+            Badge(panel, "_collectionNotificateNum");
+        }
+        LevelBar(Root("UIControlCardForCollection", typeof(UIControlCardForCollection)), "_levelBar");
+        Component cardInfo = Root("UIDialogDobbleCardInfo", typeof(UIDialogDobbleCardInfo));
+        LevelBar(cardInfo, "_levelBar");
+        Fill(cardInfo, "_listLevelUpSkillTxt", 3);
+    }
+
+    static GameObject New(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static void Add<T>(Component owner) where T : Component
+    {
+        if (owner.GetComponent<T>() == null)
+        {
+            owner.gameObject.AddComponent<T>();
+        }
+    }
+
+    // A level bar's slider fills an image.
+    static void LevelBar(Component owner, string field)
+    {
+        Slider slider = (Slider)Get(Get(owner, field), "_sliderBar");
+        Add<Image>(slider.fillRect);
+    }
+
+    static Component Root(string prefab, System.Type type)
+    {
+        return Resources.Load<GameObject>(prefab).GetComponent(type);
+    }
+
+    // A badge's number sits in the badge, which the code shows and hides.
+    static void Badge(Component owner, string field)
+    {
+        Transform number = ((Component)Get(owner, field)).transform;
+        if (number.parent == owner.transform)
+        {
+            GameObject badge = new GameObject(field + "Badge");
+            badge.transform.SetParent(owner.transform, false);
+            number.SetParent(badge.transform, false);
+        }
+    }
+
+    // Fills a serialized list up to count: new children (each in its own row) carrying the list's component type, or blank art.
+    static void Fill(Component owner, string field, int count)
+    {
+        IList list = (IList)Get(owner, field);
+        System.Type type = list.GetType().GetGenericArguments()[0];
+        while (list.Count < count)
+        {
+            if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+            {
+                list.Add(System.Activator.CreateInstance(type, true));
+                continue;
+            }
+            GameObject item = New("Item", New(field + " " + list.Count, owner.transform).transform);
+            list.Add(type == typeof(GameObject) ? (object)item : item.AddComponent(type));
+        }
+    }
+
+    static FieldInfo Field(object target, string name)
+    {
+        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return f;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, name);
+    }
+
+    static object Get(object target, string name)
+    {
+        return Field(target, name).GetValue(target);
+    }
+
+    static void Set(object target, string name, object value)
+    {
+        Field(target, name).SetValue(target, value);
+    }
+}
