@@ -14,7 +14,9 @@ public static class ShopParts
         Fill(Root("DialogBuyBox", typeof(DialogBuyBox)), "_imgGOList", 3);
         Fill(Root("DialogBuyGold", typeof(DialogBuyGold)), "_imgGOList", 3);
         LevelBar(Root("UIControlCardSale", typeof(UIControlCardSale)), "_levelBar");
-        LevelBar(Root("DialogBuyCard", typeof(DialogBuyCard)), "_levelBar");
+        Component buyCard = Root("DialogBuyCard", typeof(DialogBuyCard));
+        LevelBar(buyCard, "_levelBar");
+        Stars(buyCard);
         LevelBar(Root("UIControlCardItem", typeof(UIControlCardItem)), "_levelBar");
         Set(Root("UIPanelSpecialPrompt", typeof(UIPanelSpecialPrompt)), "_itemPrefab", Resources.Load<GameObject>("UIControlSpecialItem"));
 
@@ -51,10 +53,20 @@ public static class ShopParts
             Set(panel, "_cardPrefab", Resources.Load<GameObject>("UIControlCardForCollection"));
             Badge(panel, "_collectionNotificateNum");
         }
-        LevelBar(Root("UIControlCardForCollection", typeof(UIControlCardForCollection)), "_levelBar");
+        Component collectionCard = Root("UIControlCardForCollection", typeof(UIControlCardForCollection));
+        LevelBar(collectionCard, "_levelBar");
+        Stars(collectionCard);
         Component cardInfo = Root("UIDialogDobbleCardInfo", typeof(UIDialogDobbleCardInfo));
         LevelBar(cardInfo, "_levelBar");
+        Stars(cardInfo);
         Fill(cardInfo, "_listLevelUpSkillTxt", 3);
+        Component levelUp = Root("UIDialogDobbleLevelUp", typeof(UIDialogDobbleLevelUp));
+        LevelBar(levelUp, "_levelUpBar");
+        Stars(levelUp);
+        foreach (string list in new[] { "_listLevelUpDescTxt", "_listLevelUpBG", "_listLevelUpBGEffect", "_listLevelUpUpdateTxt" })
+        {
+            Fill(levelUp, list, 3);
+        }
     }
 
     static GameObject New(string name, Transform parent)
@@ -77,6 +89,12 @@ public static class ShopParts
     {
         Slider slider = (Slider)Get(Get(owner, field), "_sliderBar");
         Add<Image>(slider.fillRect);
+    }
+
+    // A dobble's star row: five stars the code lights.
+    static void Stars(Component owner)
+    {
+        Fill((Component)Get(owner, "_dobbleStar"), "_starList", 5);
     }
 
     static Component Root(string prefab, System.Type type)
