@@ -2,6 +2,8 @@
 //   Type.Member [args]  on the active component of that type: a handler method is called with the args, as a button's
 //                       wiring would call it; a Button (or Toggle) field is clicked so its listeners run. The tap waits
 //                       (running frames, up to 30 game seconds) for the component and button to be there and clickable.
+//                       Type@Name.Member picks the component on the object of that name (Symbol@Symbol12.OnPointerDown);
+//                       a pointer handler gets the event data the event system would pass.
 //   wait N              runs N seconds of frames
 //   show Type           prints the texts of the active component's Text fields
 // Blank lines and lines starting with # are skipped.
@@ -41,7 +43,15 @@ public static class Taps
         {
             throw new InvalidOperationException("a tap is Type.Member [args]: " + line);
         }
-        Type type = FindType(words[0].Substring(0, dot));
+        string typeName = words[0].Substring(0, dot);
+        string objectName = null;
+        int at = typeName.IndexOf('@');
+        if (at > 0)
+        {
+            objectName = typeName.Substring(at + 1);
+            typeName = typeName.Substring(0, at);
+        }
+        Type type = FindType(typeName);
         string member = words[0].Substring(dot + 1);
         string[] args = words.Skip(1).ToArray();
 
@@ -50,7 +60,7 @@ public static class Taps
         FieldInfo field = FindField(type, member);
         Engine.RunUntil(() =>
         {
-            target = Find(type);
+            target = Find(type, objectName);
             button = target != null && field != null ? field.GetValue(target) as Selectable : null;
             return target != null && (field == null || (button != null && button.isActiveAndEnabled && button.IsInteractable()));
         }, maxWait);
@@ -74,9 +84,10 @@ public static class Taps
     }
 
     // The active component of a type, the newest when there are several.
-    public static Component Find(Type type)
+    public static Component Find(Type type, string objectName = null)
     {
-        return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().LastOrDefault(c => !(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled);
+        return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().LastOrDefault(c => (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled)
+            && (objectName == null || c.gameObject.name == objectName));
     }
 
     public static string Where()
@@ -133,16 +144,22 @@ public static class Taps
             foreach (MethodInfo m in t.GetMethods(Members | BindingFlags.DeclaredOnly))
             {
                 ParameterInfo[] ps = m.GetParameters();
-                if (m.Name != name || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional))
+                if (m.Name != name || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional && !IsEventData(p.ParameterType)))
                 {
                     continue;
                 }
-                object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
+                    : IsEventData(p.ParameterType) ? Activator.CreateInstance(p.ParameterType, new object[] { null }) : p.DefaultValue).ToArray();
                 m.Invoke(target, values);
                 return;
             }
         }
         throw new InvalidOperationException(target.GetType().Name + " has no handler " + name + " taking " + args.Length + " args");
+    }
+
+    static bool IsEventData(Type type)
+    {
+        return typeof(UnityEngine.EventSystems.BaseEventData).IsAssignableFrom(type);
     }
 
     static object Convert(string value, Type type)

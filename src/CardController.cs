@@ -228,6 +228,7 @@ public class CardController : MonoBehaviour
         symbolListB = bottomCard.symbolList;
         GetSymbolPosA(symbolListA);
         GetSymbolPosB(symbolListB);
+        Debugger.Log("cards: " + topCard + " / " + bottomCard);
         once_match_timer = 0;
         isBeginTiming = true;
         MonoSingleton<GlobleStateController>.instance.currentState = GlobleStateController.GameStates.ENABLE_INPUT;
@@ -296,6 +297,7 @@ public class CardController : MonoBehaviour
         symbolListB = cardList[1].GetComponent<NormalCard>().symbolList;
         GetSymbolPosA(symbolListA);
         GetSymbolPosB(symbolListB);
+        Debugger.Log("cards: " + cardList[0].GetComponent<Card>() + " / " + cardList[1].GetComponent<Card>());
         MonoSingleton<GlobleStateController>.instance.currentState = GlobleStateController.GameStates.ENABLE_INPUT;
         OnGenerateBottomCompleteEventTrigger();
 
@@ -352,6 +354,7 @@ public class CardController : MonoBehaviour
             BattleManager.Instance.scoreManager.CalculateScore(eliminateSymbolList, isFurying || inFury, 0, isGoldenFinger,
                 inFury ? furyModeController.ScoreFactor : furyScoreFactor, isFrozenTime);
             CollectTrackerInfo(eliminateSymbolNum);
+            BattleManager.Instance.gameResult.gameplayEliminationStep++;
             eliminateDelayTime = 0;
             eliminateSymbolIndex = 0;
             cardStateController.currentState = CardStateController.CardStates.CLEAR_MATCHED_SYMBOLS_BEGIN;
@@ -537,10 +540,15 @@ public class CardController : MonoBehaviour
         cardStateController.currentState = CardStateController.CardStates.CLEAR_MATCHED_SYMBOLS_END;
         cardStateController.isScorePopUpComplete = true;
         totalEliminations++;
-        if (BattleManager.Instance.furyModeController.FuryState == EFuryState.FURY_FURYING
-            && BattleManager.Instance.furyModeController.FuryType == EFuryType.FURY_SCORE)
+        // In fury each combo spends fury time (FURY_EXTRA spends it when it picks its extra symbols); the fury step is complete.
+        FuryModeController furyModeController = BattleManager.Instance.furyModeController;
+        if (furyModeController.FuryState == EFuryState.FURY_FURYING)
         {
-            BattleManager.Instance.furyModeController.DecreaseTime();
+            if (furyModeController.FuryType == EFuryType.FURY_SCORE)
+            {
+                furyModeController.DecreaseTime();
+            }
+            LeanTween.dispatchEvent(1);
         }
         OnEliminateSymbolsCompleteTrigger();
     }

@@ -92,6 +92,7 @@ public class CardControllerClassic : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
         GenerateNormalClassicCard();
+        Debugger.Log("cards: " + cardList[0].GetComponent<Card>() + " / " + cardList[1].GetComponent<Card>());
         once_match_timer = 0;
         isBeginTiming = true;
         MonoSingleton<GlobleStateController>.instance.currentState = GlobleStateController.GameStates.ENABLE_INPUT;
@@ -185,6 +186,7 @@ public class CardControllerClassic : MonoBehaviour
             }
             AudioManager.Instance.PlaySFX("SFX_Eliminate");
             EventDispatcher.Instance.DispatchEvent("AddClassicScoreEvent", (object)battleData.classicScore);
+            BattleManager.Instance.gameResult.gameplayEliminationStep++;
             GenerateBackupCard(2);
             cardStateController.currentState = CardStateController.CardStates.CLASSIC_MATCHED_SYMBOLS_DURATION;
             MoveMiddleCardToTop();
@@ -241,6 +243,7 @@ public class CardControllerClassic : MonoBehaviour
         ReSetSymbolCardIndex(0);
         ReSetSymbolCardIndex(1);
         matchIndex = cardList[1].GetComponent<ClassicCard>().matchedSymbol.symbolID;
+        Debugger.Log("cards: " + cardList[0].GetComponent<Card>() + " / " + cardList[1].GetComponent<Card>());
         UIManagerForBattle.Instance.uiGamePlayControl.psCardLandingDust.Play(true);
         isBeginTiming = true;
         totalTime = 0;

@@ -51,7 +51,7 @@ public class CuteButton : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
 
 	public void OnPointerDown(PointerEventData eventData)
 	{
-		if (this.button != null && this.button.interactable && this.isEnableClick && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.State.TaskToturial)
+		if (this.button != null && this.button.interactable && this.isEnableClick && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
 		{
 			LeanTween.scale(base.gameObject, Vector3.one * 0.95f, 0.25f);
 			foreach (Image image in base.GetComponentsInChildren<Image>())
@@ -74,7 +74,7 @@ public class CuteButton : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
 			Shake();
 		}
 		
-		if(isEnableClick && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.State.TaskToturial)
+		if(isEnableClick && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
 		{
 			foreach (Image image in base.GetComponentsInChildren<Image>())
 			{
@@ -96,7 +96,7 @@ public class CuteButton : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
 
 	public void OnPointerClick(PointerEventData eventData)
 	{
-		if (this.button != null && this.button.interactable && this.isEnableClick && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.State.TaskToturial)
+		if (this.button != null && this.button.interactable && this.isEnableClick && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
 		{
 			isEnableClick = false;
 			if (onClickOverlayCanvasGroup != null)

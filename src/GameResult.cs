@@ -9,6 +9,8 @@ public class GameResult
     public int itemCount;
     public int combCount;
     public int starCount;
+    // the player's good taps so far
+    public int gameplayEliminationStep;
     public Dictionary<int, int> gameplayComboStorage = new Dictionary<int, int>();
 
     public GameResult()
@@ -27,6 +29,7 @@ public class GameResult
         itemCount = other.itemCount;
         combCount = other.combCount;
         starCount = other.starCount;
+        gameplayEliminationStep = other.gameplayEliminationStep;
         gameplayComboStorage = new Dictionary<int, int>(other.gameplayComboStorage);
     }
 }

@@ -307,9 +307,29 @@ public static class LeanTween
         s_Tweens.Remove(d);
     }
 
-    // Listeners hear events sent with LeanTween's dispatchEvent, which the game never sends.
+    private static readonly Dictionary<int, List<Action<LTEvent>>> s_Listeners = new Dictionary<int, List<Action<LTEvent>>>();
+
+    // Listeners hear the events sent with dispatchEvent.
     public static void addListener(int eventId, Action<LTEvent> callback)
     {
+        List<Action<LTEvent>> listeners;
+        if (!s_Listeners.TryGetValue(eventId, out listeners))
+        {
+            s_Listeners[eventId] = listeners = new List<Action<LTEvent>>();
+        }
+        listeners.Add(callback);
+    }
+
+    public static void dispatchEvent(int eventId)
+    {
+        List<Action<LTEvent>> listeners;
+        if (s_Listeners.TryGetValue(eventId, out listeners))
+        {
+            foreach (Action<LTEvent> callback in listeners.ToArray())
+            {
+                callback(new LTEvent());
+            }
+        }
     }
 
     internal static float Ease(LeanTweenType type, float t)

@@ -87,9 +87,27 @@ namespace UnityEngine
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
+                // "child/path/Type" puts the component on a child of the root (made if missing); "child/" makes the child only
+                GameObject target = go;
+                int slash = line.LastIndexOf('/');
+                if (slash >= 0)
+                {
+                    foreach (string part in line.Substring(0, slash).Split('/'))
+                    {
+                        Transform child = target.transform.Find(part);
+                        if (child == null)
+                        {
+                            child = new GameObject(part).transform;
+                            child.SetParent(target.transform, false);
+                        }
+                        target = child.gameObject;
+                    }
+                    line = line.Substring(slash + 1);
+                    if (line.Length == 0) continue;
+                }
                 Type t = FindType(line);
                 if (t == null) Debug.LogError("Prefab " + file + ": no component type " + line);
-                else go.AddComponent(t);
+                else target.AddComponent(t);
             }
             return go;
         }
