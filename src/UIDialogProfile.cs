@@ -26,6 +26,11 @@ public class UIDialogProfile : UIBase
         Show(info.nickName, info.icon, info.level, info.duelPoint);
     }
 
+    public void Init(Friend friend)
+    {
+        Show(friend.name, friend.icon, friend.level, friend.duelPoint);
+    }
+
     public void Init(UserLadderInfo info)
     {
         InitbyID(info.userId);
