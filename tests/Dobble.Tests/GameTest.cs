@@ -87,9 +87,11 @@ public abstract class GameTest : IDisposable
         Assert.True(RunUntil(() => Engine.activeScene == "MainScenes" && Find<UISceneMainMenu>() != null), "the main menu did not open; " + Taps.Where());
     }
 
-    // A new player on a new device: LoginScene, the guest button, its warning's OK, then the main menu.
+    // A new player on a new device: LoginScene, the guest button, its warning's OK, then the main menu. The first
+    // tutorial, which a new player starts in (PveTests plays it), counts as done on the device so the main menu stays.
     protected void StartNewGuest()
     {
+        TutorialProgressRecorder.UpdateProgress(1, true);
         StartGame();
         Tap("UISceneLogin._btnGuest");
         Tap("MessageBox._btnOption1");
