@@ -30,6 +30,8 @@ public static class PveParts
             spendNum.gameObject.AddComponent<CanvasGroup>();
         }
 
+        BuildWinDialog();
+
         UIControlFooter footer = Resources.Load<GameObject>("Prefabs/UIFixedFooter").GetComponent<UIControlFooter>();
         Set(footer, "_flyingEnergy", flyingEnergy.gameObject);
         while (footer._choosePowerItem.Count < 2)
@@ -38,6 +40,43 @@ public static class PveParts
             slot.transform.SetParent(footer.transform, false);
             footer._choosePowerItem.Add(slot.AddComponent<UIControlSelectedPowerEquip>());
         }
+    }
+
+    // The win dialog's box: its opening effect, the reward item it throws (icon, card back, quantity, trail) and the
+    // five places the items land on (a shadow and a trail each).
+    static void BuildWinDialog()
+    {
+        UIDialogPVEWinNew win = Resources.Load<GameObject>("UIDialogPVEWinNew").GetComponent<UIDialogPVEWinNew>();
+        if (((Transform[])Get(win, "dropZones")).Length > 0)
+        {
+            return;
+        }
+        ((GameObject)Get(win, "boxOpenVFXObj")).AddComponent<ParticleSystem>();
+
+        GameObject item = Resources.Load<GameObject>("Prefabs/PVERewardItem");
+        Transform loft = Child(item.transform, "Loft");
+        Transform upper = Child(loft, "UpperLayer");
+        Child(upper, "ItemIcon").gameObject.AddComponent<Image>();
+        Child(upper, "CardBG").gameObject.AddComponent<Image>();
+        Child(upper, "Quantity").gameObject.AddComponent<Text>();
+        Child(loft, "item_trail").gameObject.AddComponent<ParticleSystem>();
+        Set(win, "boxItemPrefab", item);
+
+        Transform[] dropZones = new Transform[5];
+        for (int i = 0; i < dropZones.Length; i++)
+        {
+            dropZones[i] = Child(win.transform, "DropZone" + i);
+            Child(dropZones[i], "Shadow").gameObject.AddComponent<CanvasGroup>();
+            dropZones[i].gameObject.AddComponent<TrailRenderer>();
+        }
+        Set(win, "dropZones", dropZones);
+    }
+
+    static Transform Child(Transform parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child.transform;
     }
 
     static FieldInfo Field(object target, string name)
