@@ -117,7 +117,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void ACombotakesEveryCopyAndScoresMoreForEachSymbol()
+    public void AComboTakesEveryCopyAndScoresMoreForEachSymbol()
     {
         CardController.symbolListForTopCard = new List<int> { 7, 7, 7, 1, 2, 3, 4, 5 };
         CardController.symbolListForBottomCard = new List<int> { 7, 11, 12, 13, 14, 15, 16, 17 };
@@ -195,5 +195,52 @@ public class BattleTests : GameTest
         Assert.True(finished.gameScoreResult.totalScore > 0);
         Assert.True(finished.gameScoreResult.aiTotalScore > 0, "the AI scored nothing");
         Assert.Equal(finished.gameScoreResult.totalScore >= finished.gameScoreResult.aiTotalScore, finished.isWin);
+    }
+    [Fact]
+    public void FuryChargedByEliminationsScoresMoreUntilItsTimeIsSpent()
+    {
+        BattleData data = StartBattle(1, d =>
+        {
+            d.percentHave2Matchable = 0;
+            d.furyType = "FURY_SCORE";
+            d.furyChargePerSymbol = 1;
+            d.furyChargeTarget = 4;
+            d.furyNormalSpeed = 0;
+            d.furyFurySpeed = 1.5f;
+            d.furySoreFactor = 2;
+        });
+        FuryModeController fury = BattleManager.Instance.furyModeController;
+        int combos = 0;
+        while (fury.FuryState == EFuryState.FURY_CHARGING)
+        {
+            TapSymbol(SharedIds()[0]);
+            WaitForCards();
+            Assert.True(++combos < 5, "fury did not start");
+        }
+        Assert.Equal(EFuryState.FURY_FURYING, fury.FuryState);
+
+        int furyCombos = 0;
+        while (fury.FuryState == EFuryState.FURY_FURYING)
+        {
+            int before = Score;
+            int shared = SharedIds()[0];
+            int n = Cards.symbolListA.Concat(Cards.symbolListB).Count(s => s.GetComponent<Symbol>().symbolID == shared);
+            TapSymbol(shared);
+            Assert.Equal(2 * ComboScore(data, n), Score - before);
+            WaitForCards();
+            Run(0.1f);
+            Assert.True(++furyCombos < 5, "fury did not end");
+        }
+        Assert.Equal(EFuryState.FURY_CHARGING, fury.FuryState);
+    }
+    [Fact]
+    public void TheLastPushAutoMatchesUntilTheRefreshesRunOut()
+    {
+        StartBattle(1, d => { d.limitationTime = 2; d.hasLastHurrah = true; d.refreshNumber = 2; });
+        Assert.True(RunUntil(() => finished != null, 30f), "the battle did not end");
+        Assert.False(BattleManager.Instance.IsInHurrah);
+        Assert.Equal(3, BattleManager.Instance.scoreManager.gameplayComboStorage.Values.Sum());
+        Assert.Equal(Score, finished.gameScoreResult.totalScore);
+        Assert.Equal(1f, Time.timeScale);
     }
 }
