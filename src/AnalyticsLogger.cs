@@ -137,7 +137,6 @@ public class AnalyticsLogger : MonoSingleton<AnalyticsLogger>
 
     private string _serverId = string.Empty;
     private string _userId = string.Empty;
-    private string _inviterId = string.Empty;
     private float _sleepBegin;
     private float _sleepSeconds;
     private Dictionary<string, float> _timingEvents = new Dictionary<string, float>();
@@ -171,8 +170,7 @@ public class AnalyticsLogger : MonoSingleton<AnalyticsLogger>
 
     public void SetupInviterId(string inviterId)
     {
-        _inviterId = inviterId ?? string.Empty;
-        headerProperties.generalHeader.invited_by = _inviterId;
+        headerProperties.generalHeader.invited_by = inviterId ?? string.Empty;
     }
 
     // A session id for a shop visit or a match, remembered as the last one of its kind.
