@@ -10,13 +10,16 @@ public static class PveParts
     public static void Build()
     {
         UIControlChapterPage chapterPage = Resources.Load<GameObject>("UISceneStory").GetComponent<UIControlChapterPage>();
+        // The second chapter's item comes first among the page's children, so a tap on a chapter item (the newest) is the first chapter's.
         List<GameObject> chapterItems = (List<GameObject>)Get(chapterPage, "_chapterItemList");
-        while (chapterItems.Count < 2)
+        if (chapterItems.Count == 0)
         {
-            GameObject item = new GameObject("Chapter " + (chapterItems.Count + 1));
-            item.transform.SetParent(chapterPage.transform, false);
-            item.AddComponent<UIControlChapterItem>();
-            chapterItems.Add(item);
+            GameObject second = Child(chapterPage.transform, "Chapter 2").gameObject;
+            GameObject first = Child(chapterPage.transform, "Chapter 1").gameObject;
+            first.AddComponent<UIControlChapterItem>();
+            second.AddComponent<UIControlChapterItem>();
+            chapterItems.Add(first);
+            chapterItems.Add(second);
         }
 
         // The level items' scroll tracker is three parents up: item, content, scroll view, page.
@@ -31,6 +34,11 @@ public static class PveParts
         }
 
         BuildWinDialog();
+
+        // The battle's story display is a prefab the battle instantiates for a level with a story.
+        BattleManager battleManager = Object.FindObjectOfType<BattleManager>();
+        Object.DestroyImmediate(((UIStoryDisplay)Get(battleManager, "uiStoryDisplayPrefab")).gameObject);
+        Set(battleManager, "uiStoryDisplayPrefab", Resources.Load<GameObject>("UIStoryDisplay").GetComponent<UIStoryDisplay>());
 
         UIControlFooter footer = Resources.Load<GameObject>("Prefabs/UIFixedFooter").GetComponent<UIControlFooter>();
         Set(footer, "_flyingEnergy", flyingEnergy.gameObject);
@@ -52,6 +60,7 @@ public static class PveParts
             return;
         }
         ((GameObject)Get(win, "boxOpenVFXObj")).AddComponent<ParticleSystem>();
+        win.btnContinue.gameObject.AddComponent<Image>();
 
         GameObject item = Resources.Load<GameObject>("Prefabs/PVERewardItem");
         Transform loft = Child(item.transform, "Loft");
