@@ -19,28 +19,27 @@ public class CardControllerAiPVP_2 : CardControllerAiPVP_1
         NormalCardAiPVP_2 normalCard = card.AddComponent<NormalCardAiPVP_2>();
         normalCard.InitCard(battleData, cardIndex);
         List<int> fixedList = cardIndex == 0 ? symbolListForTopCard : symbolListForBottomCard;
-        if (fixedList != null && fixedList.Count > 0)
-        {
-            normalCard.GenerateCardBySymbolList(fixedList);
-            normalCard.SetupSortingOrder(cardIndex == 0 ? "TopCard" : "BottomCard", cardIndex == 0 ? "Symbol" : "UpperSymbol", cardIndex == 0 ? "VFX" : "UpperVFX");
-            if (cardIndex == 0)
-            {
-                symbolListForTopCard = null;
-            }
-            else
-            {
-                symbolListForBottomCard = null;
-            }
-        }
-        else
+        if (fixedList == null || fixedList.Count == 0)
         {
             GenerateSymbols(normalCard, cardIndex, anotherReferCard);
         }
-        cardList.Add(card);
-        if (cardIndex == 1)
+        else if (cardIndex == 0)
         {
-            normalCard.UpdateMatchedSymbol();
+            // a layout the tutorial fixed
+            normalCard.GenerateCardBySymbolList(fixedList);
+            normalCard.InitRandomPool();
+            normalCard.SetupSortingOrder("TopCard", "Symbol", "VFX");
+            symbolListForTopCard = null;
         }
+        else
+        {
+            normalCard.GenerateCardBySymbolList(fixedList);
+            normalCard.SetupSortingOrder("BottomCard", "UpperSymbol", "UpperVFX");
+            symbolListA = cardList[0].GetComponent<Card>().symbolList;
+            normalCard.UpdateMatchedSymbol();
+            symbolListForBottomCard = null;
+        }
+        cardList.Add(card);
     }
 
     protected override GameObject GenerateOpponentCard()
