@@ -60,6 +60,7 @@ public static class ShopParts
         LevelBar(cardInfo, "_levelBar");
         Stars(cardInfo);
         Fill(cardInfo, "_listLevelUpSkillTxt", 3);
+        Stars((Component)Get(Root("UIDialogPreview", typeof(UIDialogPreview)), "_cardTitle"));
         Component levelUp = Root("UIDialogDobbleLevelUp", typeof(UIDialogDobbleLevelUp));
         LevelBar(levelUp, "_levelUpBar");
         Stars(levelUp);

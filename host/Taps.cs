@@ -2,10 +2,11 @@
 //   Type.Member [args]  on the active component of that type: a handler method is called with the args, as a button's
 //                       wiring would call it; a Button (or Toggle) field is clicked so its listeners run. The tap waits
 //                       (running frames, up to 30 game seconds) for the component and button to be there and clickable.
-//                       Type@Name.Member picks the component on the object of that name (Symbol@Symbol12.OnPointerDown);
+//                       Type@Name.Member picks the component on the object of that name (Symbol@Symbol12.OnPointerDown)
+//                       or showing that text in a Text field (UIControlCardForCollection@LOC_DOBBLE_2.OnPointerClick);
 //                       a pointer handler gets the event data the event system would pass.
 //   wait N              runs N seconds of frames
-//   show Type           prints the texts of the active component's Text fields
+//   show Type[@Name]    prints the texts of the active component's Text fields
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Linq;
@@ -35,7 +36,8 @@ public static class Taps
         }
         if (words[0] == "show")
         {
-            Console.WriteLine(Show(Find(FindType(words[1]))));
+            string[] pick = words[1].Split('@');
+            Console.WriteLine(Show(Find(FindType(pick[0]), pick.Length > 1 ? pick[1] : null)));
             return;
         }
         int dot = words[0].LastIndexOf('.');
@@ -87,7 +89,7 @@ public static class Taps
     public static Component Find(Type type, string objectName = null)
     {
         return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().LastOrDefault(c => (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled)
-            && (objectName == null || c.gameObject.name == objectName));
+            && (objectName == null || c.gameObject.name == objectName || Texts(c).Any(t => t.Value == objectName)));
     }
 
     public static string Where()
@@ -178,6 +180,16 @@ public static class Taps
             return "nothing active";
         }
         StringBuilder sb = new StringBuilder(target.GetType().Name);
+        foreach (var text in Texts(target))
+        {
+            sb.Append("\n  ").Append(text.Key).Append(": ").Append(text.Value);
+        }
+        return sb.ToString();
+    }
+
+    // The component's Text fields by name, with what they show.
+    static System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, string>> Texts(Component target)
+    {
         for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
@@ -185,10 +197,9 @@ public static class Taps
                 Text text = f.GetValue(target) as Text;
                 if (text != null)
                 {
-                    sb.Append("\n  ").Append(f.Name).Append(": ").Append(text.text);
+                    yield return new System.Collections.Generic.KeyValuePair<string, string>(f.Name, text.text);
                 }
             }
         }
-        return sb.ToString();
     }
 }
