@@ -20,6 +20,11 @@ public static class ShopParts
         LevelBar(Root("UIControlCardItem", typeof(UIControlCardItem)), "_levelBar");
         Set(Root("UIPanelSpecialPrompt", typeof(UIPanelSpecialPrompt)), "_itemPrefab", Resources.Load<GameObject>("UIControlSpecialItem"));
 
+        Component prompt = Root("UIDialogShopPrompt", typeof(UIDialogShopPrompt));
+        Set(Get(prompt, "_specialPanel"), "_itemPrefab", Resources.Load<GameObject>("UIControlSpecialItem"));
+        Badge((Component)Get(prompt, "_goldPanel"), "_txtCD");
+        Badge((Component)Get(prompt, "_gemPanel"), "_txtCD");
+
         Component openBox = Root("UISceneOpenBox", typeof(UISceneOpenBox));
         Set(openBox, "uiControlCardItemPrefab", Resources.Load<GameObject>("UIControlCardItem"));
         Fill(openBox, "_rtfFlyEndList", 4);

@@ -233,4 +233,21 @@ public class ShopTests : GameTest
         Assert.Equal(gold, Game.gold);
         Assert.Equal(0, Cards("DobbleCard_2"));
     }
+
+    [Fact]
+    public void TheSalePromptAtLoginSellsItsPack()
+    {
+        TutorialProgressRecorder.UpdateProgress(1, true);
+        StartNewGuest();
+        ShopDataManager.instance.ShopActivityDic["Sale_Pack_Gold"].isShowAtLogin = true;
+        int gem = Game.gem;
+        GameManager.instance.GenerateShopPromptDialog();
+        Run(1);
+        Assert.True(IsOpen("UIDialogShopPrompt"));
+        Assert.Equal("Gold pack", Text(Find<UIPanelSpecialPrompt>(), "_txtTitle"));
+
+        Tap("UIPanelSpecialPrompt._btnBuy");
+        Assert.True(RunUntil(() => Game.gem == gem - 40 && !IsOpen("UIDialogShopPrompt"), 10f), "the pack was not bought, or its prompt stayed");
+        Assert.Equal(-1, GameManager.instance.promptIndex);
+    }
 }
