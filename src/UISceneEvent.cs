@@ -1,0 +1,5 @@
+// The events hub (form "UISceneEvent").
+public class UISceneEvent : UIBase
+{
+    public static bool isFromMainMenu;
+}
