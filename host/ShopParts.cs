@@ -66,6 +66,15 @@ public static class ShopParts
         Stars(cardInfo);
         Fill(cardInfo, "_listLevelUpSkillTxt", 3);
         Stars((Component)Get(Root("UIDialogPreview", typeof(UIDialogPreview)), "_cardTitle"));
+        Component powerInfo = Root("UIDialogPowerCardInfo", typeof(UIDialogPowerCardInfo));
+        LevelBar(powerInfo, "_levelBar");
+        Fill(powerInfo, "_listLevelUpTxt", 3);
+        Component powerLevelUp = Root("UIDialogLevelUp", typeof(UIDialogLevelUp));
+        LevelBar(powerLevelUp, "_levelUpBar");
+        foreach (string list in new[] { "_listLevelUpDescTxt", "_listItemBG", "_listItemBGEffect" })
+        {
+            Fill(powerLevelUp, list, 3);
+        }
         Component levelUp = Root("UIDialogDobbleLevelUp", typeof(UIDialogDobbleLevelUp));
         LevelBar(levelUp, "_levelUpBar");
         Stars(levelUp);

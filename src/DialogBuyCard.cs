@@ -330,6 +330,7 @@ public class DialogBuyCard : UIBase
             _shopItemData.num = _accumulateCardNum;
             RequestBuy();
         }
+        else
         BackToShop();
     }
 

@@ -36,6 +36,37 @@ public class UIControlFooter : MonoBehaviour
         _btnFight.onClick.AddListener(OnClickFightBtn);
     }
 
+    void Start()
+    {
+        _chooseCharacterItem.onSelectedCharacterClick += item => ShowCollection(UISceneCollection.EPanel.DOBBLE, 0);
+        for (int i = 0; i < _choosePowerItem.Count; i++)
+        {
+            int slot = i;
+            _choosePowerItem[i].onSelectedPowerClick += item => ShowCollection(UISceneCollection.EPanel.POWER, slot);
+        }
+    }
+
+    // A slot's tap shows the collection's dobbles, or its powers for that slot.
+    void ShowCollection(UISceneCollection.EPanel panel, int slot)
+    {
+        if (!MonoSingleton<UIManager>.instance.IsOpen("UISceneCollection"))
+        {
+            MonoSingleton<UIManager>.instance.Open("UISceneCollection");
+        }
+        UISceneCollection collection = MonoSingleton<UIManager>.instance.GetUIComponent<UISceneCollection>("UISceneCollection");
+        collection.PanelType = panel;
+        collection.DispalyPanel();
+        if (panel == UISceneCollection.EPanel.DOBBLE)
+        {
+            collection._panelDobble.GenerateDobbleCards(UISceneCollection.EDobbleSettingType.Attacker);
+        }
+        else
+        {
+            collection._panelPower._currentSlotIndex = slot;
+            collection._panelPower.GeneratePowerCards(UISceneCollection.EDobbleSettingType.Attacker);
+        }
+    }
+
     void OnDestroy()
     {
         if (instance == this)

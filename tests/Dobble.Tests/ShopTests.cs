@@ -79,14 +79,19 @@ public class ShopTests : GameTest
         OpenShop();
         int gold = Game.gold;
         Tap("UIControlCardSale._buyBtn");
-        Tap("DialogBuyCard._btnBuyAll");
-        Assert.True(RunUntil(() => Cards("DobbleCard_2") == 20, 10f), "no cards came");
-        Assert.Equal(gold - 350, Game.gold);
+        Tap("DialogBuyCard._btnBuy");
+        Tap("DialogBuyCard._btnBuy");
+        Assert.Equal("18 in stock", Text(Find<DialogBuyCard>(), "_stockNum"));
+        Assert.Equal(0, Cards("DobbleCard_2"));
+        // Cards bought one by one are paid for when the dialog closes.
+        Tap("DialogBuyCard._btnCancel");
+        Assert.True(RunUntil(() => Cards("DobbleCard_2") == 2, 10f), "no cards came");
+        Assert.Equal(gold - 20, Game.gold);
         Assert.True(Game.dobbleInfos.ContainsKey("Dobble_2"));
 
         Restart();
-        Assert.Equal(20, Cards("DobbleCard_2"));
-        Assert.Equal(gold - 350, Game.gold);
+        Assert.Equal(2, Cards("DobbleCard_2"));
+        Assert.Equal(gold - 20, Game.gold);
         Assert.True(Game.dobbleInfos.ContainsKey("Dobble_2"));
     }
 
