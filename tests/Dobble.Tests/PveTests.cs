@@ -37,14 +37,21 @@ public class PveTests : GameTest
         Assert.Null(Find<UIStoryDisplay>());
     }
 
-    // Plays the running battle to its end as a player who always finds the symbol the two cards share; false: taps nothing.
-    void PlayBattle(bool play = true)
+    // Plays the running battle to its end as a player who finds the symbol the two cards share until the score reaches the cap.
+    // A tap comes a frame after the cards settle, as a player's would.
+    void PlayBattle(int scoreCap = int.MaxValue)
     {
+        bool settled = false;
+        float end = Time.unscaledTime + 300f;
         while (BattleManager.Instance.gameState != BattleManager.EGameState.COMPLETE)
         {
+            Assert.True(Time.unscaledTime < end, "the battle did not end; " + Taps.Where());
             CardController cards = BattleManager.Instance.cardController;
-            if (play && cards != null && cards.cardList.Count > 1 && cards.cardStateController.CheckIdle()
-                && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
+            bool idle = cards != null && cards.cardList.Count > 1 && cards.cardStateController.CheckIdle()
+                && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT;
+            bool tap = settled && idle && BattleManager.Instance.scoreManager.GetTotalScore() < scoreCap;
+            settled = idle;
+            if (tap)
             {
                 List<int> bottom = cards.symbolListB.Select(s => s.GetComponent<Symbol>().symbolID).ToList();
                 Symbol shared = cards.symbolListA.Select(s => s.GetComponent<Symbol>()).FirstOrDefault(s => bottom.Contains(s.symbolID));
@@ -65,6 +72,38 @@ public class PveTests : GameTest
         Tap("UIControlChapterItem._button");
         Assert.True(RunUntil(() => Find<UIControlFooter>() != null && Find<UIControlFooter>().isActiveAndEnabled, 5f));
         Assert.Equal(1, UIControlLevelPage._currentChapterIndex);
+    }
+
+    // Selects a level on the open level page, as a tap on its item does, and fights it through the footer.
+    void FightLevel(int level)
+    {
+        Run(1f); // the page scrolls to the latest open level and selects it
+        UIControlLevelItem item = Object.FindObjectsOfType<UIControlLevelItem>().Single(i => i.isActiveAndEnabled && i.data.level == level);
+        if (!item._selected)
+        {
+            Find<UIControlLevelPage>().OnClickMissionItem(item);
+        }
+        Tap("UIControlFooter._btnFight");
+        Assert.True(RunUntil(() => BattleManager.Instance.gameState == BattleManager.EGameState.INGAME, 10f), Taps.Where());
+        if (item.data.intro != null)
+        {
+            ReadStory();
+        }
+    }
+
+    // Leaves the result dialog for the level page (an outro plays after a win).
+    UIBase LeaveResult()
+    {
+        Assert.True(RunUntil(() => Find<UIDialogPVEWinNew>() != null || Find<UIDialogPVELoseNew>() != null, 10f), "no result dialog; " + Taps.Where());
+        UIBase dialog = (UIBase)Find<UIDialogPVEWinNew>() ?? Find<UIDialogPVELoseNew>();
+        bool outro = dialog is UIDialogPVEWinNew && BattleManager.Instance.battleData.outro != null;
+        Tap(dialog is UIDialogPVEWinNew ? "UIDialogPVEWinNew.btnContinue" : "UIDialogPVELoseNew.btnNext");
+        if (outro)
+        {
+            ReadStory();
+        }
+        Assert.True(RunUntil(() => Find<UIControlLevelPage>() != null, 10f), Taps.Where());
+        return dialog;
     }
 
     [Fact]
@@ -122,5 +161,89 @@ public class PveTests : GameTest
         Restart();
         Assert.False(Progress(1002).locked);
         Assert.Equal(gold + 150, Game.gold);
+    }
+
+    [Fact]
+    public void EachLevelStartsInTheModeItsDataNamesAndALossShowsTheLoseDialog()
+    {
+        StartNewGuest();
+        Progress(1002).locked = false;
+        Progress(1003).locked = false;
+        OpenFirstChapter();
+
+        FightLevel(1);
+        Assert.Equal(EGameMode.TIME_CHALLENGE, BattleManager.Instance.currentGameModeEntity.currentGameMode);
+        PlayBattle(0);
+        Assert.IsType<UIDialogPVELoseNew>(LeaveResult());
+        Assert.Equal(0, Progress(1001).starRecord);
+
+        FightLevel(2);
+        Assert.Equal(EGameMode.STEP_BY_STEP, BattleManager.Instance.currentGameModeEntity.currentGameMode);
+        PlayBattle();
+        LeaveResult();
+
+        FightLevel(3);
+        Assert.Equal(EGameMode.AI_PVP, BattleManager.Instance.currentGameModeEntity.currentGameMode);
+    }
+
+    [Fact]
+    public void StarsFollowTheScoreTheBestRecordStaysAndARepeatWinGivesTheFarmReward()
+    {
+        StartNewGuest();
+        BattleData data = PVEDataManager.instance.chapterList[0][0];
+        OpenFirstChapter();
+
+        FightLevel(1);
+        PlayBattle();
+        int best = BattleManager.Instance.scoreManager.GetTotalScore();
+        UIDialogPVEWinNew first = (UIDialogPVEWinNew)LeaveResult();
+        Assert.Equal(data.GetStar(best), Progress(1001).starRecord);
+        Assert.Equal(best, Progress(1001).score);
+        Assert.Equal(100 + 50, first.rewards["SC"]);
+
+        FightLevel(1);
+        PlayBattle(data.oneStarScore);
+        Assert.True(BattleManager.Instance.scoreManager.GetTotalScore() < best);
+        UIDialogPVEWinNew repeat = (UIDialogPVEWinNew)LeaveResult();
+        Assert.Equal(data.GetStar(best), Progress(1001).starRecord);
+        Assert.Equal(best, Progress(1001).score);
+        Assert.Equal(20 + 50, repeat.rewards["SC"]);
+    }
+
+    [Fact]
+    public void WithoutEnergyTheFightOpensTheShopForEnergyAndGemsRefillIt()
+    {
+        StartNewGuest();
+        Game.energy = 0;
+        int gems = Game.gem;
+        OpenFirstChapter();
+
+        Tap("UIControlFooter._btnFight");
+        Assert.True(RunUntil(() => Find<UIDialogBuyEnergy>() != null, 5f));
+        Assert.NotEqual(BattleManager.EGameState.INGAME, BattleManager.Instance.gameState);
+
+        Tap("UIDialogBuyEnergy._btnGemBuy");
+        Tap("UIDialogBuyEnergy._btnConfirmBuy");
+        Assert.True(RunUntil(() => Game.energy == GameConfig.GetValue<int>("EnergyMax"), 5f));
+        Assert.Equal(gems - GameConfig.GetValue<int>("GemCostForEnergy"), Game.gem);
+    }
+
+    [Fact]
+    public void EnergyComesBackOneARechargeTimeUpToTheMaximum()
+    {
+        StartNewGuest();
+        int rate = GameConfig.GetValue<int>("EnergyRechargeRate");
+        Game.energy = 3;
+        Game.lastEnergyRechargeTime = TimeManager.instance.serverStampSeconds - 2 * rate - 10;
+        UserProfileManager.instance.Save();
+
+        Restart();
+        Assert.Equal(5, Game.energy);
+        Assert.InRange(TimeManager.instance.serverStampSeconds - Game.lastEnergyRechargeTime, 10, 15);
+
+        Game.lastEnergyRechargeTime -= 100 * rate;
+        UserProfileManager.instance.Save();
+        Restart();
+        Assert.Equal(GameConfig.GetValue<int>("EnergyMax"), Game.energy);
     }
 }
