@@ -27,13 +27,16 @@ public abstract class GameTest : IDisposable
         ForgetSession();
     }
 
-    // What a new process starts without: the game's static session state (no player logged in, no store connected).
+    // What a new process starts without: the game's static session state (no player logged in, no store connected,
+    // no unlock waiting to be shown). Add here a static that leaks from one test into the next.
     static void ForgetSession()
     {
         UserProfile.current = null;
         IAPManager.m_StoreController = null;
         TutorialProgressRecorder.inProgressTutorialId = -1;
         TutorialProgressRecorder.inProgressStepId = -1;
+        UIDialogNewUnlocked.newDobbles.Clear();
+        UIDialogNewUnlocked.newPowers.Clear();
     }
 
     public virtual void Dispose()
