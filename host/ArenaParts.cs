@@ -22,6 +22,41 @@ public static class ArenaParts
             ((Component)Get(scene, name)).gameObject.SetActive(false);
         }
 
+        GameObject levelUpLight = (GameObject)Get(scene.uiDialogLevelUp, "_goVFXLight");
+        if (levelUpLight.GetComponent<ParticleSystem>() == null)
+        {
+            levelUpLight.AddComponent<ParticleSystem>();
+        }
+
+        UIDialogDuelResult result = Resources.Load<GameObject>("UIDialogDuelResult").GetComponent<UIDialogDuelResult>();
+        if (result._btnWatchVedio.GetComponentInChildren<LocalText>() == null)
+        {
+            New("Text", result._btnWatchVedio.transform).AddComponent<LocalText>();
+        }
+        foreach (string name in new[] { "_imgOwnSkills", "_txtOwnSkillLevels", "_gameObjOwnSkillLevels", "_imgRivalSkills", "_txtRivalSkillLevels", "_gameObjRivalSkillLevels" })
+        {
+            Fill(result, name, 2);
+        }
+        Fill(result, "_rtfStarList", 3);
+        foreach (GameObject vfx in Fill(result, "rankStarVFXs", 3))
+        {
+            if (vfx.GetComponent<ParticleSystem>() == null)
+            {
+                vfx.AddComponent<ParticleSystem>();
+            }
+        }
+        foreach (RectTransform reward in Fill(result, "_rtfRewardList", 5))
+        {
+            if (reward.Find("Image") == null)
+            {
+                New("Image", reward).AddComponent<Image>();
+            }
+        }
+        foreach (string name in new[] { "_txtPlayerScore", "_txtPlayerName", "_txtOwnDobbleLevel", "_txtRivalScore", "_txtRivalName", "_txtRivalDobbleLevel" })
+        {
+            Outlined((Text)Get(result, name));
+        }
+
         UILayoutPVPMainPage mainPage = scene.uiLayoutPVPMainPage;
         foreach (string name in new[] { "_imgUnlockDobblesNew", "_imgUnlockDobbleBg" })
         {
@@ -34,11 +69,7 @@ public static class ArenaParts
         }
         foreach (string name in new[] { "_txtArenaName0", "_txtArenaIndex" })
         {
-            Text text = (Text)Get(mainPage, name);
-            if (text.GetComponent<Outline>() == null)
-            {
-                text.gameObject.AddComponent<Outline>();
-            }
+            Outlined((Text)Get(mainPage, name));
         }
 
         // The star box's states sit deeper than blank art reaches: each gets its own.
@@ -51,6 +82,28 @@ public static class ArenaParts
         while (slots.Count < 4)
         {
             slots.Add(New("Slot " + (slots.Count + 1), scene.uiLayoutPVPBoxEarn.transform).AddComponent<UIControlEarnBoxCell>());
+        }
+    }
+
+    // A serialized list filled with count blank parts of its element type, as the prefab's art would hold.
+    static System.Collections.IList Fill(Component owner, string field, int count)
+    {
+        System.Collections.IList list = (System.Collections.IList)Get(owner, field);
+        System.Type element = list.GetType().GetGenericArguments()[0];
+        while (list.Count < count)
+        {
+            GameObject go = New(field + " " + list.Count, owner.transform);
+            list.Add(element == typeof(GameObject) ? (object)go : element == typeof(RectTransform) ? go.transform : go.AddComponent(element));
+        }
+        return list;
+    }
+
+    static void Outlined(Text text)
+    {
+        if (text.GetComponent<Outline>() == null)
+        {
+            text.gameObject.AddComponent<Outline>();
+            text.gameObject.AddComponent<Shadow>();
         }
     }
 

@@ -1120,6 +1120,7 @@ public class TournamentController : MonoSingleton<TournamentController> {
         info.attackerInfo = _curAttackerAiPVPPlayerInfo;
         info.defenderInfo = _curDefenderAiPlayerInfo;
         info.defenderAiInfo = _curDefenderAiBattleInfo;
+        info.gameInfo = new AiPVPGameInfo { modeId = curBattleData.id.ToString(), themeId = curThemeData.id.ToString(), challengeType = challengeType };
 
         _curResultType = UIDialogDuelResult.EResult.Draw;
         UIDialogDuelResult.EResult opponentResult = UIDialogDuelResult.EResult.Draw;

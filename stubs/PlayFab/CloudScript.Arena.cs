@@ -154,7 +154,7 @@ namespace PlayFab.Internal
 
             Register("getLevelUpReward", c =>
             {
-                int level = Math.Max(1, Stat(c.me, "LevelRewardRecord")) + 1;
+                int level = Stat(c.me, "LevelRewardRecord") + 1;
                 c.me.Statistics["LevelRewardRecord"] = level;
                 var reward = new[] { new KeyValuePair<string, int>("SC", 100 * level), new KeyValuePair<string, int>("HC", 10) };
                 return new JsonObject { ["level"] = level, ["mail"] = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_LEVEL_UP_REWARD", reward) };
