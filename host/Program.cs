@@ -10,6 +10,15 @@ public static class Program
         Engine.Reset();
         Scenes.Register();
         SceneManager.LoadScene("LoginScene");
+        string where = Taps.Where();
+        Engine.onFrame += () =>
+        {
+            if (Taps.Where() != where)
+            {
+                where = Taps.Where();
+                Console.WriteLine("= " + where);
+            }
+        };
         Engine.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
