@@ -29,5 +29,6 @@ public static class Scenes
         PveParts.Build();
         ShopParts.Build();
         ArenaParts.Build();
+        EventParts.Build();
     }
 }

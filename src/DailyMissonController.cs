@@ -85,8 +85,11 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 			isFinished = true;
 			FinishMissions();
 			GenerateMissions();
-			uiDialogDailyMission.Init(_DMStatusInfos);
-			uiDialogDailyMission.missionStatus = _DMStatusInfos;
+			if (uiDialogDailyMission != null)
+			{
+				uiDialogDailyMission.Init(_DMStatusInfos);
+				uiDialogDailyMission.missionStatus = _DMStatusInfos;
+			}
 			Debugger.Log("<color=green> Daily Mission Finish, Regenerate!!!</color>");
 		}
 	}
@@ -196,7 +199,8 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 
 	public void FinishMissions()
 	{
-		uiDialogDailyMission.Over();
+		if (uiDialogDailyMission != null)
+			uiDialogDailyMission.Over();
 	}
 
 	public void UpdateTrackInfoMission(TrackCollectionInfo trackInfo, List<string> messages = null)

@@ -19,6 +19,7 @@ public class GameManager : MonoSingleton<GameManager>
         PVEDataManager.instance.LoadXml();
         PVPDataManager.instance.LoadXml();
         DailyMissonController.instance.Init();
+        GoldRushEventDataManager.instance.LoadXML();
         BoxRewardPoolConfig.LoadXML();
     }
 

@@ -38,8 +38,11 @@ namespace PlayFab.Internal
                     throw PlayFabServer.Error("InvalidParams", "Today's login reward was already given");
                 }
                 JsonArray days = PlayFabServer.Data["Rewards"]["Login"].AsArray();
-                int day = I(login["dayIndex"]);
-                JsonObject mail = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_LOGIN_REWARD", Counts((JsonObject)Copy(days[day % days.Count])));
+                int day = Math.Max(1, I(login["dayIndex"]));
+                // A box of the day comes opened: the mail holds its contents.
+                var rewards = Counts((JsonObject)Copy(days[(day - 1) % days.Count]))
+                    .SelectMany(r => PlayFabServer.Data["DropTables"][r.Key] == null ? new[] { r } : Enumerable.Range(0, r.Value).SelectMany(n => Roll(r.Key)));
+                JsonObject mail = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_LOGIN_REWARD", rewards);
                 login["dayIndex"] = day + 1;
                 login["nextGetRewardTimestamp"] = DayStart(PlayFabServer.Now) + 86400000L;
                 return new JsonObject { ["mail"] = mail, ["nextGetLoginRewardTimestamp"] = L(login["nextGetRewardTimestamp"]) };

@@ -63,6 +63,7 @@ namespace PlayFab.Internal
                 RegisterGame();
                 RegisterSocial();
                 RegisterArena();
+                RegisterEvents();
             }
             Func<Call, JsonNode> function;
             if (request.FunctionName == null || !s_functions.TryGetValue(request.FunctionName, out function))

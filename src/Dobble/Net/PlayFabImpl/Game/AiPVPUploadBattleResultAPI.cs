@@ -11,6 +11,10 @@ namespace Dobble.Net.PlayFabImpl.Game
             {
                 result.battleBoxRecord = (int)data["battleBoxRecord"];
                 result.battleBoxStatus = DataModelHelper.ToPVPBattleBoxStatusInfos(null, data["battleBoxes"]);
+                if (Has(data, "goldRushStatus"))
+                {
+                    DataModelHelper.ToGoldRushEventStatusInfoDictionary(result.goldRushStatus, data["goldRushStatus"]);
+                }
             });
         }
     }
