@@ -67,4 +67,31 @@ public class StartTests : GameTest
         Assert.Equal(energy, UserProfile.current.gameInfo.energy);
         Assert.Equal(name, Text(Find<UIControlPlayerInfo>(), "_txtName"));
     }
+
+    [Fact]
+    public void ServerItemsSetTotalsAndUnlockWhileLocalRewardsAdd()
+    {
+        UserProfile.current = UserProfileManager.instance.CreateDefaultProfile();
+        string unlocked = null;
+        System.Action<EventBase> onUnlocked = e => unlocked = (string)e.eventValue;
+        EventDispatcher.Instance.RegistEventListener("DobbleUnlocked", onUnlocked);
+
+        UserProfileManager.instance.UpdateItems(new System.Collections.Generic.List<ItemInfo>
+        {
+            new ItemInfo { id = "SC", count = 500 }, new ItemInfo { id = "Experience", count = 160 }, new ItemInfo { id = "Dobble_2", count = 3 },
+        });
+        UserProfileManager.instance.ModifyItems(new System.Collections.Generic.List<ItemInfo>
+        {
+            new ItemInfo { id = "SC", count = 10, type = ItemType.Gold }, new ItemInfo { id = "DobbleCard_2", count = 2, type = ItemType.DobbleCard },
+        });
+        EventDispatcher.Instance.RemoveEventListener("DobbleUnlocked", onUnlocked);
+
+        GameInfo gameInfo = UserProfile.current.gameInfo;
+        Assert.Equal(510, gameInfo.gold);
+        Assert.Equal(3, gameInfo.level);
+        Assert.Equal("Dobble_2", unlocked);
+        Assert.Equal(3, gameInfo.dobbleInfos["Dobble_2"].level);
+        Assert.True(gameInfo.dobbleInfos["Dobble_2"].isNew);
+        Assert.Equal(2, gameInfo.inventoryItems["DobbleCard_2"].count);
+    }
 }
