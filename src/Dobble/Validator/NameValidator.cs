@@ -1,6 +1,6 @@
 namespace Dobble.Validator
 {
-    // A player name: not blank, no control characters.
+    // A player name: not blank, no control characters, none of the abusive words.
     public class NameValidator : Validator
     {
         private readonly string _name;
@@ -19,6 +19,13 @@ namespace Dobble.Validator
             foreach (char c in _name)
             {
                 if (char.IsControl(c))
+                {
+                    return false;
+                }
+            }
+            foreach (string word in AbusiveWordsManager.instance.words)
+            {
+                if (_name.ToLower().Contains(word))
                 {
                     return false;
                 }
