@@ -1,6 +1,6 @@
 // What the arena's prefabs hold besides their root components, as the prefab files would: the arena page's pages and
-// dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images and the
-// arena title outlines.
+// dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images, text outlines,
+// the result dialog's slots and the key reward boxes.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -37,6 +37,19 @@ public static class ArenaParts
         {
             Fill(result, name, 2);
         }
+        foreach (string name in new[] { "_goVFXwin", "_goVFXlose" })
+        {
+            GameObject vfx = (GameObject)Get(result, name);
+            if (vfx.GetComponent<ParticleSystem>() == null)
+            {
+                vfx.AddComponent<ParticleSystem>();
+            }
+        }
+        RectTransform vs = (RectTransform)Get(result, "_rtfVS");
+        if (vs.GetComponent<Image>() == null)
+        {
+            vs.gameObject.AddComponent<Image>();
+        }
         Fill(result, "_rtfStarList", 3);
         foreach (GameObject vfx in Fill(result, "rankStarVFXs", 3))
         {
@@ -55,6 +68,20 @@ public static class ArenaParts
         foreach (string name in new[] { "_txtPlayerScore", "_txtPlayerName", "_txtOwnDobbleLevel", "_txtRivalScore", "_txtRivalName", "_txtRivalDobbleLevel" })
         {
             Outlined((Text)Get(result, name));
+        }
+
+        UIDialogBoxOpening keyBoxes = Resources.Load<GameObject>("UIDialogBoxOpening").GetComponent<UIDialogBoxOpening>();
+        Fill(keyBoxes, "rewardList", 9);
+        RectTransform topRewards = (RectTransform)Get(keyBoxes, "_rtfTopRewardRoot");
+        if (topRewards.GetComponent<VerticalLayoutGroup>() == null)
+        {
+            topRewards.gameObject.AddComponent<VerticalLayoutGroup>();
+        }
+
+        UIControlTopRewardCell topReward = Resources.Load<GameObject>("UIControlTopRewardCell").GetComponent<UIControlTopRewardCell>();
+        if (topReward._rtfReward.GetComponent<Image>() == null)
+        {
+            topReward._rtfReward.gameObject.AddComponent<Image>();
         }
 
         UILayoutPVPMainPage mainPage = scene.uiLayoutPVPMainPage;

@@ -451,6 +451,16 @@ public class CardController : MonoBehaviour
                 comboHint.JudgeImageHintType(eliminateSymbolNum, combo);
             }
         }
+        // The arena's keys: a combo of the arena's size earns one, up to the goal's count.
+        if (battleData.extraGoalDic.TryGetValue(EExtraGoal.KEY, out goal))
+        {
+            GoalData key = goal as GoalData;
+            if (!key.isAchieved && eliminateSymbolNum >= key.combType)
+            {
+                key.currentCount++;
+                MonoSingleton<RewardSystemController>.instance.keyToCombo[key.currentCount] = eliminateSymbolNum;
+            }
+        }
         comboHint.ShowComboHint(comboSprite);
     }
 
