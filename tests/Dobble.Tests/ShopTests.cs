@@ -8,6 +8,14 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
+    // Dobbles and powers unlocked but not yet announced are kept in statics, which a new process would not have.
+    public override void Dispose()
+    {
+        UIDialogNewUnlocked.newDobbles.Clear();
+        UIDialogNewUnlocked.newPowers.Clear();
+        base.Dispose();
+    }
+
     GameInfo Game
     {
         get { return UserProfile.current.gameInfo; }
