@@ -22,6 +22,12 @@ public static class ArenaParts
             ((Component)Get(scene, name)).gameObject.SetActive(false);
         }
 
+        // The record page shares the page's footer (the page gives it), so it holds no footer of its own.
+        if (scene.uiLayoutPVPRecordPage._uiFooter != null)
+        {
+            Object.DestroyImmediate(scene.uiLayoutPVPRecordPage._uiFooter.gameObject);
+        }
+
         GameObject levelUpLight = (GameObject)Get(scene.uiDialogLevelUp, "_goVFXLight");
         if (levelUpLight.GetComponent<ParticleSystem>() == null)
         {
@@ -82,6 +88,12 @@ public static class ArenaParts
         if (topReward._rtfReward.GetComponent<Image>() == null)
         {
             topReward._rtfReward.gameObject.AddComponent<Image>();
+        }
+
+        UIControlTournamentBattleCell battleCell = Resources.Load<GameObject>("UIControlTournamentBattleCell").GetComponent<UIControlTournamentBattleCell>();
+        foreach (string name in new[] { "_txtResult", "_txtRivalNickName", "_txtDuelPointResult" })
+        {
+            Outlined((Text)Get(battleCell, name));
         }
 
         UILayoutPVPMainPage mainPage = scene.uiLayoutPVPMainPage;

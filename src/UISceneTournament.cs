@@ -1,7 +1,8 @@
 using UnityEngine;
 
-// The arena page: its layouts and dialogs. Each time it shows it runs the arena's start (popups, level-up, arena
-// change); opened from the menu it also fetches the arena's records and an opponent, back from a match it shows the stars won.
+// The arena page: its layouts and dialogs, and the footer its main and record pages share. Each time it shows it
+// runs the arena's start (popups, level-up, arena change); opened from the menu it also fetches the arena's records
+// and an opponent, back from a match it shows the stars won.
 public class UISceneTournament : UIBase
 {
     private const string FOOTER_PREFAB = "Prefabs/UIFixedFooter";
@@ -26,6 +27,7 @@ public class UISceneTournament : UIBase
         GameObject footer = Instantiate(MonoSingleton<ResourceManager>.instance.GetAsset<GameObject>(FOOTER_PREFAB));
         footer.GetComponent<RectTransform>().SetParent(transform, false);
         uiLayoutPVPMainPage._uiFooter = footer.GetComponent<UIControlFooter>();
+        uiLayoutPVPRecordPage._uiFooter = uiLayoutPVPMainPage._uiFooter;
         _goFooter = footer;
     }
 

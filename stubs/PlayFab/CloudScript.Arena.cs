@@ -14,7 +14,7 @@ namespace PlayFab.Internal
         static readonly int[] ArenaMinDuelPoint = { 0, 300, 700, 1200, 1800, 2500 };
         static readonly int[] ArenaCooldownMinutes = { 60, 60, 120, 120, 180, 180 };
         static readonly string[] StarBoxIds = { "Bx_Arena_Gold" };
-        static readonly int[] StarBoxStars = { 5 };
+        static readonly int[] StarBoxStars = { 3 };
         static readonly int[] SkipCosts = { 20, 50, 100, 200 };
         static readonly string[] BattleBoxIds = { "Bx_Battle_Small", "Bx_Battle_Big", "Bx_Battle_Giant" };
         static readonly int[] BattleBoxMinutes = { 60, 180, 480 };

@@ -1,14 +1,19 @@
-// The arena: a match against the AI opponent through the arena page, revenge and the star box, and the rules the
-// settlement rests on (duel points, draws, rewards, the AI's speed, the skip cost).
+// The arena (issue 8): a match against the AI opponent through the arena page with its keys and star box, a revenge
+// from the record page, and the rules the settlement rests on (duel points, draws, rewards, the AI's speed, skips).
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using Dobble.Net;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 public class ArenaTests : GameTest
 {
-    // The signed-in player's record on the server stand-in.
+    // A player's record on the server stand-in (the signed-in player's by default).
     JsonNode Record(string playerId = null)
     {
         JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, "PlayFabServer.json")));
@@ -21,44 +26,88 @@ public class ArenaTests : GameTest
         return v == null ? 0 : (int)v;
     }
 
+    static int Gold(JsonNode record)
+    {
+        return (int)record["VirtualCurrency"]["SC"];
+    }
+
     static string Text(Component owner, string field)
     {
-        return ((Text)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner)).text;
+        return ((Text)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner)).text;
     }
 
-    // A new guest opens the arena from the main menu, takes its level's reward and gets an opponent.
-    void OpenArena()
+    static List<int> Ids(List<GameObject> symbols)
     {
-        // The player skipped the tutorials: the arena gives it its first dobble.
+        return symbols.Select(s => s.GetComponent<Symbol>().symbolID).ToList();
+    }
+
+    static AiPVPPlayerInfo Rival
+    {
+        get { return TournamentController.instance.curDefenderAiPlayerInfo; }
+    }
+
+    // A new guest who skipped the tutorials (the arena gives it its first dobble).
+    void StartPlayer()
+    {
         PlayerPrefs.SetInt("isSkipRewardBack", 0);
         StartNewGuest();
-        Tap("UISceneMainMenu.OnClickDuel");
-        // A new player's first visit gives the reward of the level reached: its box opens, then the arena shows.
-        Tap("UIDialogPlayerLevelup._btnOpen");
-        Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 10f), "no level-up box; " + Taps.Where());
-        Run(5);
-        Tap("UISceneOpenBox.OnOKBtnClick");
-        Assert.True(RunUntil(() => Find<UISceneTournament>() != null && TournamentController.isFinishGetAIInfo && TournamentController.isFinishGetPVPBattleResult), "no opponent; " + Taps.Where());
     }
 
-    // The fight button, the match to its end, the result dialog and the upload.
-    UIDialogDuelResult Fight(string tap = "UILayoutPVPMainPage._btnFight")
+    // The main menu's Duel; the first visit gives the level's reward box, then the arena shows an opponent.
+    void OpenArena()
+    {
+        Tap("UISceneMainMenu.OnClickDuel");
+        if (UserProfile.current.gameInfo.level > UserProfile.current.gameInfo.levelRewardRecord)
+        {
+            Tap("UIDialogPlayerLevelup._btnOpen");
+            Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 10f), "no level-up box; " + Taps.Where());
+            Run(5);
+            Tap("UISceneOpenBox.OnOKBtnClick");
+        }
+        Assert.True(RunUntil(() => Find<UILayoutPVPMainPage>() != null && TournamentController.isFinishGetAIInfo && TournamentController.isFinishGetPVPBattleResult), "no opponent; " + Taps.Where());
+    }
+
+    void WaitForMatch()
+    {
+        Assert.True(RunUntil(() => BattleManager.Instance.currentGameModeEntity != null
+            && BattleManager.Instance.currentGameModeEntity.gameModeState == DobbleGameMode.EGameModeState.PLAYING, 30f), "no match; " + Taps.Where());
+    }
+
+    // The fight, then (when play) the player taps the symbol its cards share whenever they are still; to the result
+    // dialog and the upload.
+    UIDialogDuelResult Fight(string tap, bool play = true)
     {
         Tap(tap);
-        Assert.True(RunUntil(() => Find<UIDialogDuelResult>() != null, 300f), "no result; " + Taps.Where());
+        WaitForMatch();
+        while (play && BattleManager.Instance.currentGameModeEntity.gameModeState == DobbleGameMode.EGameModeState.PLAYING)
+        {
+            CardController cards = BattleManager.Instance.cardController;
+            if (cards.cardStateController.CheckIdle() && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
+            {
+                List<int> bottom = Ids(cards.symbolListB);
+                Tap("Symbol@Symbol" + Ids(cards.symbolListA).First(bottom.Contains) + ".OnPointerDown");
+            }
+            Run(0.3f);
+        }
+        Assert.True(RunUntil(() => Find<UIDialogDuelResult>() != null, 120f), "no result; " + Taps.Where());
         Assert.True(RunUntil(() => TournamentController.isFinishUpLoadBattleResult && TournamentController.isFinishGetPVPBattleResult, 10f), "not uploaded");
         return Find<UIDialogDuelResult>();
     }
 
-    [Fact]
-    public void AMatchAgainstTheAiOpponentIsSettledShownAndSaved()
+    void BackToArena()
     {
-        OpenArena();
-        AiPVPPlayerInfo rival = TournamentController.instance.curDefenderAiPlayerInfo;
-        Assert.Equal(rival.nickName, Text(Find<UIControlPVPPlayerInfo>(), "_txtName"));
-        int gold = Stat(Record(), "SC") + UserProfile.current.gameInfo.gold * 0;
+        Assert.True(RunUntil(() => Find<UILayoutPVPMainPage>() != null && TournamentController.isFinishGetAIInfo, 30f), "not back in the arena; " + Taps.Where());
+    }
 
-        UIDialogDuelResult result = Fight();
+    [Fact]
+    public void AMatchAgainstTheAiIsSettledShownSavedAndItsKeysAndStarsOpenBoxes()
+    {
+        StartPlayer();
+        OpenArena();
+        AiPVPPlayerInfo rival = Rival;
+        Assert.Equal(rival.nickName, Text(Find<UIControlPVPPlayerInfo>(), "_txtName"));
+
+        UIDialogDuelResult result = Fight("UILayoutPVPMainPage._btnFight");
 
         int aiScore = UIManagerForBattle.Instance.uiGamePlayControl.uiPanelAiPVP.OpponentScore;
         Assert.True(aiScore > 0, "the AI never scored");
@@ -66,8 +115,179 @@ public class ArenaTests : GameTest
         JsonNode attack = me["Game"]["Arena"]["attacks"]["0"];
         Assert.Equal(rival.userId, (string)attack["defender"]["playerId"]);
         Assert.Equal(aiScore, (int)attack["defender"]["score"]);
+        int duelPoints = (int)attack["rewards"]["DuelPoint"];
+        Assert.Equal(duelPoints, int.Parse(Text(result, "_txtDuelPointReward")));
+        Assert.Equal((int)attack["rewards"]["SC"], int.Parse(Text(result, "_txtGoldReward")));
+        Assert.Equal(duelPoints, Stat(me, "DuelPoint"));
         Assert.Equal(Stat(me, "DuelPoint"), UserProfile.current.gameInfo.duelpoint);
         Assert.Equal(Stat(me, "DobbleStar"), UserProfile.current.gameInfo.pvpStar);
-        Assert.Equal((int)attack["rewards"]["SC"], int.Parse(Text(result, "_txtGoldReward")));
+        Assert.Equal(Gold(me), UserProfile.current.gameInfo.gold);
+
+        // Combos of three won keys: each opens one of the nine boxes; what they hold reaches the server.
+        int keys = TournamentController.instance.curKeyEarn;
+        Assert.True(keys > 0, "no key won");
+        Tap("UIDialogDuelResult._btnOk");
+        if (Find<UIDialogRateMe>() != null)
+        {
+            Tap("UIDialogRateMe._btnLater");
+            Tap("UIDialogDuelResult._btnOk");
+        }
+        Assert.True(RunUntil(() => Find<UIDialogBoxOpening>() != null, 5f), "no key boxes; " + Taps.Where());
+        for (int i = 0; i < keys; i++)
+        {
+            Tap("UIDialogBoxOpening.OnClickBox " + i);
+        }
+        List<ItemInfo> won = new List<ItemInfo>(RewardSystemController.instance.rewardItems);
+        Assert.Equal(keys, won.Count);
+        Assert.True(RunUntil(() => RewardSystemController.instance.rewardItems.Count == 0, 5f));
+        Run(1);
+        int gold = Gold(me) + won.Where(i => i.id == "SC").Sum(i => i.count);
+        Assert.Equal(gold, Gold(Record()));
+        Tap("UIDialogBoxOpening._btnOK");
+        BackToArena();
+
+        // The match's stars fill the star box: it opens, spends them and brings its contents.
+        Assert.Equal(3, UserProfile.current.gameInfo.pvpStar);
+        Tap("UIControlTournamentBox._btnOpenState");
+        Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 10f), "the star box did not open; " + Taps.Where());
+        JsonNode after = Record();
+        Assert.Equal(0, Stat(after, "DobbleStar"));
+        Assert.Equal(1, (int)after["Game"]["Arena"]["starBox"]["box_num"]);
+        Assert.True(Gold(after) > gold);
+        Assert.Equal(0, UserProfile.current.gameInfo.pvpStar);
+    }
+
+    [Fact]
+    public void ARevengeFromTheRecordPageFightsTheAttackerAgain()
+    {
+        StartPlayer();
+        string me = UserProfile.current.account.id;
+
+        // Another player, on its own device, attacks this one and wins; the server keeps it as this one's defense.
+        var rivalLogin = Send<ILoginWithCustomIdAPI, LoginWithCustomIdParameter, LoginResult>(new LoginWithCustomIdParameter { customId = "rival-device", createAccount = true });
+        string rivalId = rivalLogin.accountInfo.userId;
+        AiPVPPlayerInfo defender = Send<IAiPVPGetAiInfoAPI, AiPVPGetAiInfoParameter, AiPVPGetAiInfoResult>(new AiPVPGetAiInfoParameter { userId = me }).playerInfo;
+        defender.score = 100;
+        var attack = new AiPVPUploadBattleResultParameter
+        {
+            battleType = ChallengeType.NomarlBattle, trackGameInfo = new TrackCollectionInfo(), defenderAiInfo = new AiBattleInfo(),
+            attackerInfo = new AiPVPPlayerInfo { userId = rivalId, nickName = "Rival", icon = string.Empty, level = 1, score = 300 }, defenderInfo = defender,
+            modeId = "5101", themeId = "1",
+            playerReward = new List<ItemInfo> { new ItemInfo { id = "DuelPoint", count = 29 } },
+            opponentReward = new List<ItemInfo> { new ItemInfo { id = "DuelPoint", count = -3 } },
+        };
+        Send<IAiPVPUploadBattleResultAPI, AiPVPUploadBattleResultParameter, AiPVPUploadBattleResultResult>(attack);
+        Restart();
+
+        OpenArena();
+        Tap("UILayoutPVPMainPage._btnRecord");
+        Assert.True(RunUntil(() => Find<UIControlTournamentBattleCell>() != null, 5f), "no defense record; " + Taps.Where());
+        UIControlTournamentBattleCell cell = Find<UIControlTournamentBattleCell>();
+        Assert.Equal(rivalId, cell.pvpBattleResultInfo.attackerInfo.userId);
+        ((IPointerClickHandler)cell).OnPointerClick(new PointerEventData(null));
+
+        Fight("UIControlTournamentBattleCell._btnFight", false);
+
+        JsonNode revenge = Record(me)["Game"]["Arena"]["attacks"]["0"];
+        Assert.Equal("Defend", (string)revenge["battleType"]);
+        Assert.Equal(rivalId, (string)revenge["defender"]["playerId"]);
+        Assert.Equal(ChallengeType.Defend, TournamentController.instance.challengeType);
+    }
+
+    R Send<I, P, R>(P param) where I : INetGameAPI<P, R, NetError> where P : NetParameter where R : NetResult
+    {
+        var call = NetworkManager.instance.SendMessage<I, P, R>(param);
+        Assert.True(RunUntil(() => call.finished, 5f), typeof(I).Name + " did not finish");
+        Assert.False(call.hasError, typeof(I).Name + " failed");
+        return call.result;
+    }
+
+    [Fact]
+    public void ADrawOnScoresGoesToTheHigherDuelPointsInTheSettlementAndTheDialog()
+    {
+        StartPlayer();
+        OpenArena();
+        Rival.duelPoint = 200;
+        Tap("UILayoutPVPMainPage._btnFight");
+        WaitForMatch();
+        BattleManager.Instance.AiStop = true;
+        UIDialogDuelResult result = Fight("wait 0", false);
+
+        Assert.Equal(0, UIManagerForBattle.Instance.uiGamePlayControl.uiPanelAiPVP.OpponentScore);
+        JsonNode rewards = Record()["Game"]["Arena"]["attacks"]["0"]["rewards"];
+        Assert.Equal(PVPFomula.GetArenaDuelPointReward(0, 200, UIDialogDuelResult.EResult.Lose), (int)rewards["DuelPoint"]);
+        Assert.Equal(PVPFomula.GetArenaGoldReward(1, UIDialogDuelResult.EResult.Lose), (int)rewards["SC"]);
+        Assert.Equal(LocalizationManager.Get("LOC_DEFEAT"), Text(result, "_txtResultTitle"));
+    }
+
+    [Fact]
+    public void DuelPointsFollowTheEloFormulaWithTheArenaOneAndDefenderRules()
+    {
+        GameConfig.LoadXml();
+        PVPDataManager.instance.LoadXml();
+        UIDialogDuelResult.EResult win = UIDialogDuelResult.EResult.Win, lose = UIDialogDuelResult.EResult.Lose, draw = UIDialogDuelResult.EResult.Draw;
+
+        Assert.Equal(29, PVPFomula.GetArenaDuelPointReward(400, 400, win));
+        Assert.Equal(-29, PVPFomula.GetArenaDuelPointReward(400, 400, lose));
+        Assert.Equal(0, PVPFomula.GetArenaDuelPointReward(400, 400, draw));
+        // The favourite wins less and loses more; the gap counts up to 100 points.
+        Assert.Equal(21, PVPFomula.GetArenaDuelPointReward(1000, 0, win));
+        Assert.Equal(PVPFomula.GetArenaDuelPointReward(1000, 900, win), PVPFomula.GetArenaDuelPointReward(1000, 0, win));
+        Assert.Equal(37, PVPFomula.GetArenaDuelPointReward(400, 500, win));
+        // A loser in the first arena loses a fixed few; a defender gains or loses its arena's cap.
+        Assert.Equal(-5, PVPFomula.GetArenaDuelPointReward(100, 100, lose));
+        Assert.Equal(-3, PVPFomula.GetArenaDuelPointReward(100, 100, lose, false));
+        Assert.Equal(5, PVPFomula.GetArenaDuelPointReward(100, 100, win, false));
+
+        Assert.Equal(50, PVPFomula.GetArenaGoldReward(1, win));
+        Assert.Equal(50, PVPFomula.GetArenaGoldReward(1, draw));
+        Assert.Equal(15, PVPFomula.GetArenaGoldReward(2, lose));
+        Assert.Equal(new[] { 20, 5, 10 }, new[] { win, lose, draw }.Select(r => PVPFomula.GetArenaEXPReward(r)));
+    }
+
+    [Fact]
+    public void TheAiSpeedStaysWithinItsArenasBoundsAndQuickensWithDuelPointsAndLevel()
+    {
+        StartPlayer();
+        OpenArena();
+        Tap("UILayoutPVPMainPage._btnFight");
+        WaitForMatch();
+        AIController ai = BattleManager.Instance.aiController;
+        // A new rival (0 duel points, level 1) plays at the first arena's slowest: Tmax_Arena1 seconds a card.
+        Assert.Equal(5f, ai.time_alpha, 3);
+
+        float Alpha(int duelPoint, int level)
+        {
+            ai.InitAiBattleInfo(new AiBattleInfo(), null, new AiPVPPlayerInfo { duelPoint = duelPoint, level = level });
+            return ai.time_alpha;
+        }
+        float[] arenaOne = { Alpha(0, 1), Alpha(150, 1), Alpha(299, 1) };
+        Assert.True(arenaOne[0] > arenaOne[1] && arenaOne[1] > arenaOne[2]);
+        Assert.InRange(arenaOne[2], 2 * 4.5f - 5f, 5f);
+        Assert.InRange(Alpha(5000, 1), 1.9f, 2.5f);
+        Assert.True(Alpha(150, 6) < arenaOne[1]);
+        Assert.Equal(0.3f * ai.time_alpha, ai.time_cover, 3);
+    }
+
+    [Fact]
+    public void SkippingAnOpponentCostsMoreGoldEachTimeAndBringsAnother()
+    {
+        StartPlayer();
+        OpenArena();
+        UILayoutPVPMainPage page = Find<UILayoutPVPMainPage>();
+        string first = Rival.userId;
+        int gold = Gold(Record());
+        Assert.Equal("20", Text(page, "_txtSkipCost"));
+
+        Tap("UILayoutPVPMainPage._btnSkip");
+        Assert.True(RunUntil(() => TournamentController.isFinishGetAIInfo && Rival.userId != first, 5f), "no other opponent");
+        Assert.Equal(gold - 20, Gold(Record()));
+        Assert.Equal(gold - 20, UserProfile.current.gameInfo.gold);
+        Assert.Equal("50", Text(page, "_txtSkipCost"));
+
+        Tap("UILayoutPVPMainPage._btnSkip");
+        Assert.True(RunUntil(() => TournamentController.isFinishGetAIInfo && Gold(Record()) == gold - 70, 5f), "the second skip did not cost 50");
+        Assert.Equal(2, Stat(Record(), "SkippedPlayerCount"));
+        Assert.Equal("100", Text(page, "_txtSkipCost"));
     }
 }

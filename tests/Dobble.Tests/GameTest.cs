@@ -37,6 +37,8 @@ public abstract class GameTest : IDisposable
         TutorialProgressRecorder.inProgressStepId = -1;
         UIDialogNewUnlocked.newDobbles.Clear();
         UIDialogNewUnlocked.newPowers.Clear();
+        UISceneTournament.isFromPVPResult = false;
+        TournamentController.isFinishUpLoadBattleResult = true;
     }
 
     public virtual void Dispose()
