@@ -6,7 +6,7 @@
 //                       or showing that text in a Text field (UIControlCardForCollection@LOC_DOBBLE_2.OnPointerClick);
 //                       a pointer handler gets the event data the event system would pass.
 //   wait N              runs N seconds of frames
-//   show Type[@Name]    prints the texts of the active component's Text fields
+//   show Type[@Name]    prints the texts of the active component's Text fields; show cards, the battle's two cards
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Linq;
@@ -32,6 +32,15 @@ public static class Taps
         if (words[0] == "wait")
         {
             Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+            return;
+        }
+        if (words[0] == "show" && words[1] == "cards")
+        {
+            // the battle's two cards as the game prints them: their symbol ids (a symbol on both is the match)
+            foreach (GameObject card in BattleManager.Instance.cardController.cardList.Take(2))
+            {
+                Console.WriteLine(card.GetComponent<Card>().ToString());
+            }
             return;
         }
         if (words[0] == "show")
