@@ -14,7 +14,6 @@ public class BattleTests : GameTest
     BattleData StartBattle(int level, System.Action<BattleData> change = null)
     {
         StartNewGuest();
-        TutorialProgressRecorder.UpdateProgress(1, true);
         BattleData data = PVEDataManager.instance.chapterList[0][level - 1];
         data.intro = null;
         data.outro = null;
