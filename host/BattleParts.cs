@@ -9,6 +9,7 @@ public static class BattleParts
     public static BattleManager Build(GameObject battleSession)
     {
         GameObject battle = new GameObject("Battle");
+        battle.SetActive(false); // wakes once DobbleParts has wired the dobbles' parts into it
         GameObject background = new GameObject("Background");
         background.transform.SetParent(battle.transform, false);
         new GameObject("BackgroudCover").transform.SetParent(background.transform, false);
@@ -22,8 +23,8 @@ public static class BattleParts
         managerGO.AddComponent<FuryModeController>();
         BattleManager battleManager = managerGO.AddComponent<BattleManager>();
         // the duel's trick managers are not in the scene: BattleManager loads their prefab when a duel needs them
-        Object.Destroy(battleManager.trickManagerPVP.gameObject);
-        Object.Destroy(battleManager.trickManagerPVPOpponent.gameObject);
+        Object.DestroyImmediate(battleManager.trickManagerPVP.gameObject);
+        Object.DestroyImmediate(battleManager.trickManagerPVPOpponent.gameObject);
         battleManager.trickManagerPVP = null;
         battleManager.trickManagerPVPOpponent = null;
         BattleStartCountdown countdown = (BattleStartCountdown)typeof(BattleManager)

@@ -11,8 +11,7 @@ public static class DobbleParts
         GameObject root = new GameObject("DobbleInBattle");
         root.SetActive(false);
         DobbleInBattle dobbleInBattle = root.AddComponent<DobbleInBattle>();
-        Object.Destroy(dobbleInBattle.uidobbleInBattle.gameObject);
-        dobbleInBattle.uidobbleInBattle = battleSession.GetComponentInChildren<UIManagerForBattle>(true).uiDobbleInbattle;
+        DestroyBlank(dobbleInBattle, "uidobbleInBattle", battleSession.GetComponentInChildren<UIManagerForBattle>(true).uiDobbleInbattle);
         dobbleInBattle.dobbleDataManager = DobbleDataManager.instance;
         dobbleInBattle.blackHole = dobbleInBattle.blackHole1 = Prefab("Prefabs/RecoverBlackHole");
         dobbleInBattle.ringVFX = Prefab("Prefabs/LinkRing");
@@ -27,10 +26,15 @@ public static class DobbleParts
         ((Component)Get(ui, "gambleText")).gameObject.AddComponent<CanvasGroup>();
         ((Component)Get(ui, "gambleBlackMask")).gameObject.AddComponent<CanvasGroup>();
 
+        // The battle's other holders of the dobbles' UI point at it (the battle wakes once they do).
+        DestroyBlank(battleManager.aiController, "uiDobbleInBattle", ui);
+        DestroyBlank(battleManager.aiController, "uiAiDobbleCharacter", ui.uiAiDobbleCharacter);
+        DestroyBlank(Get(battleManager, "battleStartCountdown"), "uiDobbleInBattle", ui);
+        DestroyBlank(battleManager.trickManager, "_uiDobbleInBattle", ui);
+        DestroyBlank(battleManager.trickManager, "_uiDobbleCharacterInBattle", ui.uiDobbleCharacter);
+
         TrickManager trickManager = battleManager.trickManager;
         WireTricks(trickManager);
-        Set(trickManager, "_uiDobbleInBattle", ui);
-        Set(trickManager, "_uiDobbleCharacterInBattle", ui.uiDobbleCharacter);
 
         Prefab("Prefabs/TrickCollector").GetComponent<UITrickSymbolCollector>().trickItemPrefab = Prefab("Prefabs/TrickItem");
         foreach (TrickManagerPVP pvp in Prefab("TrickManagerPVP").GetComponents<TrickManagerPVP>())
@@ -39,6 +43,18 @@ public static class DobbleParts
             Set(pvp, "trickCollectorPrefab", Prefab("Prefabs/TrickCollector"));
         }
         root.SetActive(true);
+        battleManager.transform.root.gameObject.SetActive(true);
+    }
+
+    // Points a field at the scene's object instead of the blank one the engine gave it, which goes before it wakes.
+    static void DestroyBlank(object target, string name, Component real)
+    {
+        Component blank = (Component)Get(target, name);
+        if (blank != null)
+        {
+            Object.DestroyImmediate(blank.gameObject);
+        }
+        Set(target, name, real);
     }
 
     static void WireTricks(TrickManager trickManager)
