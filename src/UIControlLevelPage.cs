@@ -462,6 +462,7 @@ public class UIControlLevelPage : UIBase
         MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.EScreenType.LEVEL_SELECT, AnalyticsLogger.EScreenType.BATTLE_SCENE, AnalyticsLogger.ENavActionType.CLICK_BUTTON, AnalyticsLogger.EScreenContextType.NA
                 , AnalyticsLogger.EScreenSubScreen.NA, null, false, null, null);
 
+        MonoSingleton<DobbleInBattle>.instance.InitDobbleInBattle();
         MonoSingleton<DobbleInBattle>.instance.SetDobbleInBattleWithChoice();
         MonoSingleton<DobbleInBattle>.instance.SetBossInBattle(_currentLevelItem.data);
         MonoSingleton<GameManager>.instance.battleSession.SetActive(true);
