@@ -263,4 +263,24 @@ public class ShopTests : GameTest
         Assert.True(RunUntil(() => Game.gem == gem - 40 && !IsOpen("UIDialogShopPrompt"), 10f), "the pack was not bought, or its prompt stayed");
         Assert.Equal(-1, GameManager.instance.promptIndex);
     }
+
+    [Fact]
+    public void ASaleOfferIsTriggeredWhenTrophiesOrTheLevelCrossTheNextThreshold()
+    {
+        TutorialProgressRecorder.UpdateProgress(1, true);
+        StartNewGuest();
+        ShopSpecialOfferTrigger.Update();
+        Assert.False(ShopSpecialOfferTrigger.IsTriggered());
+        Game.bestDuelPoint = 299;
+        Assert.False(ShopSpecialOfferTrigger.IsTriggered());
+        Game.bestDuelPoint = 300;
+        Assert.True(ShopSpecialOfferTrigger.IsTriggered());
+
+        // Once seen, the next offer waits for the next threshold.
+        ShopSpecialOfferTrigger.Update();
+        Game.bestDuelPoint = 650;
+        Assert.False(ShopSpecialOfferTrigger.IsTriggered());
+        Game.level = 5;
+        Assert.True(ShopSpecialOfferTrigger.IsTriggered());
+    }
 }
