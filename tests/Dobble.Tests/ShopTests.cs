@@ -40,6 +40,11 @@ public class ShopTests : GameTest
         return Field<Text>(owner, name).text;
     }
 
+    int CardsHeld()
+    {
+        return Game.inventoryItems.Values.Where(i => i.id.StartsWith("DobbleCard_") || i.id.StartsWith("PowerCard_")).Sum(i => i.count);
+    }
+
     int Cards(string id)
     {
         return Game.inventoryItems.Values.Where(i => i.id == id).Sum(i => i.count);
@@ -59,11 +64,12 @@ public class ShopTests : GameTest
         Assert.Equal(gold + 100, Game.gold);
         UIControlCardItem[] shown = Object.FindObjectsOfType<UIControlCardItem>();
         Assert.Equal(3, shown.Length);
-        Assert.Equal(4, Game.inventoryItems.Values.Where(i => i.id.StartsWith("DobbleCard_") || i.id.StartsWith("PowerCard_")).Sum(i => i.count));
+        Assert.Equal(4, CardsHeld());
 
         Restart();
         Assert.Equal(gem - 24, Game.gem);
         Assert.Equal(gold + 100, Game.gold);
+        Assert.Equal(4, CardsHeld());
     }
 
     [Fact]
