@@ -164,7 +164,7 @@ public class PveTests : GameTest
     }
 
     [Fact]
-    public void EachLevelStartsInTheModeItsDataNamesAndALossShowsTheLoseDialog()
+    public void EachLevelStartsInTheModeItsDataNamesAndALossOffersARetryForEnergy()
     {
         StartNewGuest();
         Progress(1002).locked = false;
@@ -173,6 +173,12 @@ public class PveTests : GameTest
 
         FightLevel(1);
         Assert.Equal(EGameMode.TIME_CHALLENGE, BattleManager.Instance.currentGameModeEntity.currentGameMode);
+        PlayBattle(0);
+        int energy = Game.energy;
+        Assert.True(RunUntil(() => Find<UIDialogPVELoseNew>() != null, 10f), "no lose dialog; " + Taps.Where());
+        Tap("UIDialogPVELoseNew.btnRetry");
+        ReadStory();
+        Assert.Equal(energy - 1, Game.energy);
         PlayBattle(0);
         Assert.IsType<UIDialogPVELoseNew>(LeaveResult());
         Assert.Equal(0, Progress(1001).starRecord);
