@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     internal static class Runtime
     {
-        internal const int PlaceholderDepth = 3;
+        internal const int PlaceholderDepth = 8;
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static readonly List<Object> s_pendingDestroy = new List<Object>();
@@ -73,7 +73,8 @@ namespace UnityEngine
             return t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component) || t == typeof(Object) || t == typeof(object);
         }
 
-        // Unset serialized GameObject/Component fields get a child object named after the field, as a prefab's blank art would;
+        // Unset serialized GameObject/Component fields get a child object named after the field, as a prefab's blank art would
+        // (not of a game type that the object or its parents already carry, which would repeat without end);
         // unset serialized lists and arrays are empty, as Unity deserializes them.
         static void FillPlaceholders(Component c)
         {
@@ -101,13 +102,21 @@ namespace UnityEngine
                         continue;
                     }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
-                    if (depth >= PlaceholderDepth || IsMonoSingleton(ft)) continue;
+                    if (depth >= PlaceholderDepth || IsMonoSingleton(ft) || OnChain(go, ft)) continue;
                     GameObject child = new GameObject(f.Name);
                     child.m_placeholderDepth = depth + 1;
                     child.m_transform.SetParent(go.m_transform, false);
                     f.SetValue(c, ft == typeof(GameObject) ? (object)child : AddComponent(child, ft));
                 }
             }
+        }
+
+        static bool OnChain(GameObject go, Type ft)
+        {
+            if (ft.Assembly == typeof(Object).Assembly) return false;
+            for (Transform t = go.m_transform; t != null; t = t.m_parent)
+                foreach (Component c in t.m_gameObject.m_components) if (ft.IsInstanceOfType(c)) return true;
+            return false;
         }
 
         // A game field of an engine art/sound asset type (sprite, material, mixer...) gets a blank asset, as the prefab's art would.
