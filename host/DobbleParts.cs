@@ -17,6 +17,8 @@ public static class DobbleParts
         dobbleInBattle.ringVFX = Prefab("Prefabs/LinkRing");
         dobbleInBattle.lineVFX = Prefab("Prefabs/LinkLine");
         Set(battleManager, "dobbleInBattle", dobbleInBattle);
+        FillLights(dobbleInBattle.gambleLightCtrl, dobbleInBattle.gambleLightCtrl.gambleLight1_list);
+        FillLights(dobbleInBattle.gambleLightCtrl, dobbleInBattle.gambleLightCtrl.gambleLight2_list);
 
         UIDobbleInBattle ui = dobbleInBattle.uidobbleInBattle;
         Set(ui, "dobbleInBattle", dobbleInBattle);
@@ -35,6 +37,9 @@ public static class DobbleParts
 
         TrickManager trickManager = battleManager.trickManager;
         WireTricks(trickManager);
+        Set(trickManager, "symbolFilteredProbability", 0.5f);
+        Set(trickManager, "symbolFilteredColor", new Color(0.2f, 0.2f, 0.2f));
+        Set(trickManager, "symbolScaledProbability", 0.5f);
 
         Prefab("Prefabs/TrickCollector").GetComponent<UITrickSymbolCollector>().trickItemPrefab = Prefab("Prefabs/TrickItem");
         foreach (TrickManagerPVP pvp in Prefab("TrickManagerPVP").GetComponents<TrickManagerPVP>())
@@ -66,6 +71,19 @@ public static class DobbleParts
         {
             trickManager.SwitchButton.AddComponent<Image>();
             trickManager.SwitchButton.AddComponent<Button>();
+        }
+    }
+
+    // The gamble's lights around the screen, hidden until it lights them.
+    static void FillLights(DobbleSkillGambleLightCtrl ctrl, System.Collections.Generic.List<GameObject> lights)
+    {
+        while (lights.Count < 40)
+        {
+            GameObject light = new GameObject("GambleLight");
+            light.transform.SetParent(ctrl.transform, false);
+            light.AddComponent<ParticleSystem>();
+            light.SetActive(false);
+            lights.Add(light);
         }
     }
 

@@ -238,14 +238,10 @@ public class Symbol : MonoBehaviour, IPointerDownHandler
         icon.material = normalMaterial;
     }
 
+    // The recover power's spiral (its material set by the power): the symbol shrinks away; the power pools it after.
     public void DestroyWithSpiral()
     {
-        ChangeSpiralMaterial();
-        LeanTween.scale(gameObject, Vector3.zero, eliminateTime).setOnComplete(() =>
-        {
-            ResetMaterial();
-            DestroySymbol(false);
-        });
+        LeanTween.scale(gameObject, Vector3.zero, eliminateTime);
     }
 
     // Back to the battle's symbol pool for reuse, or gone.

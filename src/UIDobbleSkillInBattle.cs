@@ -52,7 +52,14 @@ public class UIDobbleSkillInBattle : MonoBehaviour
     public bool IsImgBlueBar { set { imgFillBlue.gameObject.SetActive(value); } }
     public bool IsDobblePop { set { dobblePop.SetActive(value); } }
     public bool IsBtnSkillReady { set { btnSkill.interactable = value; } }
-    public bool IsTxtSkillReady { set { txtSkillReady.gameObject.SetActive(value); } }
+    public bool IsTxtSkillReady
+    {
+        set
+        {
+            txtSkillReady.gameObject.SetActive(value);
+            txtSkillReady.text = value ? LocalizationManager.Get("LOC_SKILL_READY") : string.Empty;
+        }
+    }
     public bool IsVfxSkillFullConstant { set { PlayVfx(vfxSkillFullConstant, value); } }
     public bool IsVfxSkillFullBurst { set { PlayVfx(vfxSkillFullBurst, value); } }
 
@@ -73,6 +80,7 @@ public class UIDobbleSkillInBattle : MonoBehaviour
         IsTimeBonus = false;
         TimeCounter = null;
         txtSkillPara.text = string.Empty;
+        IsTxtSkillReady = false;
         ShowCooldownBar();
 
         //a passive skill casts by itself: its paras are set once the battle's game mode has started

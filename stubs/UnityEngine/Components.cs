@@ -61,6 +61,7 @@ namespace UnityEngine
         public float lengthScale { get; set; } = 2f;
     }
 
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         bool m_playing, m_paused;
