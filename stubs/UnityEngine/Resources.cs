@@ -112,16 +112,22 @@ namespace UnityEngine
             return go;
         }
 
+        // By full name, else by simple name; assemblies in name order, so the same line always names the same type.
+        static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
         static Type FindType(string name)
         {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            Type found;
+            if (s_types.TryGetValue(name, out found)) return found;
+            var types = new List<Type>();
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.FullName, StringComparer.Ordinal))
             {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                foreach (Type t in types)
-                    if ((t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t)) return t;
+                try { types.AddRange(asm.GetTypes()); }
+                catch (System.Reflection.ReflectionTypeLoadException e) { types.AddRange(e.Types.Where(t => t != null)); }
             }
-            return null;
+            types.RemoveAll(t => !typeof(Component).IsAssignableFrom(t));
+            found = types.FirstOrDefault(t => t.FullName == name) ?? types.FirstOrDefault(t => t.Name == name);
+            if (found != null) s_types[name] = found;
+            return found;
         }
 
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
