@@ -132,6 +132,24 @@ public class PveTests : GameTest
     }
 
     [Fact]
+    public void SkippingTheTutorialEndsItForGood()
+    {
+        StartGame();
+        Tap("UISceneLogin._btnGuest");
+        Tap("MessageBox._btnOption1");
+        Tap("TutorialManager._btnSkipTutorial");
+
+        Assert.True(RunUntil(() => Find<UIDialogGetReward>() != null, 10f), Taps.Where());
+        Assert.False(TutorialManager.instance.IsInTutorial);
+        Assert.True(TutorialProgressRecorder.IsTutorialCompleted(1));
+        Assert.NotEqual(BattleManager.EGameState.INGAME, BattleManager.Instance.gameState);
+
+        Restart();
+        Run(2);
+        Assert.False(TutorialManager.instance.IsInTutorial);
+    }
+
+    [Fact]
     public void WinningALevelThroughTheLevelPageGivesStarsAndRewardsAndOpensTheNextLevel()
     {
         StartNewGuest();
