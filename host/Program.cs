@@ -8,6 +8,8 @@ public static class Program
     public static int Main()
     {
         Engine.Reset();
+        // a debug build: DOBBLE_DEBUG=1 turns the game's debugging on (its log, log.txt, the QA cheat menu)
+        Debugger.IsDEBUG = Environment.GetEnvironmentVariable("DOBBLE_DEBUG") == "1";
         Scenes.Register();
         SceneManager.LoadScene("LoginScene");
         string where = Taps.Where();

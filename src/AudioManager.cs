@@ -102,7 +102,7 @@ public class AudioManager : MonoBehaviour
 					{
 						var clip = ResourceManager.instance.GetAsset<AudioClip>(path, true, false);
 						audioClips[key] = clip;
-						reversedAudioClips[clip] = key;
+						if (clip != null) reversedAudioClips[clip] = key;
 					}
 					else
 					{
@@ -136,7 +136,7 @@ public class AudioManager : MonoBehaviour
 			{
 				clip = ResourceManager.instance.GetAsset<AudioClip>(audioClipPaths[sound], true, false);
 				audioClips[sound] = clip;
-				reversedAudioClips[clip] = sound;
+				if (clip != null) reversedAudioClips[clip] = sound;
 				audioClipReferences[sound] = Time.unscaledTime;
 			}
 			else
@@ -218,7 +218,7 @@ public class AudioManager : MonoBehaviour
 			{
 				clip = ResourceManager.instance.GetAsset<AudioClip>(audioClipPaths[sound], true, false);
 				audioClips[sound] = clip;
-				reversedAudioClips[clip] = sound;
+				if (clip != null) reversedAudioClips[clip] = sound;
 				audioClipReferences[sound] = Time.unscaledTime;
 			}
 			else
@@ -360,7 +360,7 @@ public class AudioManager : MonoBehaviour
 			{
 				clip = ResourceManager.instance.GetAsset<AudioClip>(audioClipPaths[sound], true, false);
 				audioClips[sound] = clip;
-				reversedAudioClips[clip] = sound;
+				if (clip != null) reversedAudioClips[clip] = sound;
 				audioClipReferences[sound] = Time.unscaledTime;
 			}
 			else

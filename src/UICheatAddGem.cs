@@ -31,7 +31,7 @@ public class UICheatAddGem : MonoBehaviour
 
     void OnClick_1000_Gem()
     {
-        StartCoroutine(GetGem(10000));
+        StartCoroutine(GetGem(1000));
     }
 
     IEnumerator GetGem(int count)

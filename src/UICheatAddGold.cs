@@ -26,12 +26,12 @@ public class UICheatAddGold : MonoBehaviour
 
     void OnClick_1000_Gold()
     {
-        StartCoroutine(GetGold(10000));
+        StartCoroutine(GetGold(1000));
     }
 
     void OnClick_10000_Gold()
     {
-        StartCoroutine(GetGold(100000));
+        StartCoroutine(GetGold(10000));
     }
 
     IEnumerator GetGold(int count)

@@ -179,7 +179,6 @@ public class UIDialogResetProgress : UIBase
     void OnClickCleanProgressBtn()
     {
         AudioManager.Instance.PlaySFX( "SFX_Button" );
-        TutorialProgressRecorder.ClearProgress();
 
         if( MonoSingleton<NetworkManager>.instance.offline )
         {
@@ -227,6 +226,7 @@ public class UIDialogResetProgress : UIBase
         LoginRecordManager.instance.Delete();
         UserProfileManager.instance.Delete();
         UserProfile.current = null;
+        MonoSingleton<LoginManager>.instance.Logout();
         Application.LoadLevel( "LoginScene" );
     }
 

@@ -98,6 +98,15 @@ namespace UnityEngine
             return true;
         }
 
+        // One GUI event: the active behaviours' OnGUI, with a click on the button or toggle showing that text.
+        public static void ClickGUI(string text)
+        {
+            GUI.s_click = text;
+            foreach (MonoBehaviour b in Runtime.s_behaviours.ToArray())
+                if (!b.m_destroyed && b.isActiveAndEnabled && !b.m_gameObject.isAsset) Runtime.Call(b, "OnGUI");
+            GUI.s_click = null;
+        }
+
         // Sends OnApplicationPause(paused) and OnApplicationFocus(!paused) to the active behaviours, as a phone's home button would.
         public static void SetPaused(bool paused)
         {

@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine: the immediate-mode GUI (GUI, GUILayout, GUIStyle); it draws nothing and OnGUI is never called.
+// Stand-in for Unity's engine: the immediate-mode GUI (GUI, GUILayout, GUIStyle); it draws nothing. OnGUI runs only for a
+// click the host feeds (Engine.ClickGUI): the enabled button or toggle showing that text is the one clicked.
 namespace UnityEngine
 {
     public class GUIStyleState
@@ -54,8 +55,15 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        internal static string s_click;
+        internal static bool Clicked(string text)
+        {
+            if (!enabled || s_click == null || s_click != text) return false;
+            s_click = null;
+            return true;
+        }
+        public static bool Button(Rect position, string text) { return Clicked(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(text); }
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static void Label(Rect position, string text) { }
@@ -64,8 +72,8 @@ namespace UnityEngine
         public static string TextField(Rect position, string text, GUIStyle style) { return text; }
         public static string TextArea(Rect position, string text) { return text; }
         public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
-        public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
+        public static bool Toggle(Rect position, bool value, string text) { return Clicked(text) ? !value : value; }
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Clicked(text) ? !value : value; }
     }
 
     public static class GUILayout
@@ -75,8 +83,8 @@ namespace UnityEngine
         public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(); }
         public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(); }
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Clicked(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(text); }
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Box(string text, params GUILayoutOption[] options) { }
@@ -84,7 +92,7 @@ namespace UnityEngine
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
         public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
