@@ -30,5 +30,6 @@ public static class Scenes
         ShopParts.Build();
         ArenaParts.Build();
         EventParts.Build();
+        FriendParts.Build();
     }
 }

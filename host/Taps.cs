@@ -7,6 +7,8 @@
 //                       a pointer handler gets the event data the event system would pass.
 //   wait N              runs N seconds of frames
 //   show Type[@Name]    prints the texts of the active component's Text fields; show cards, the battle's two cards
+//   type Type.Field text  types the text into the active component's InputField and ends the editing, as the keyboard's Done
+//   welvinor NAME       signs that user in on the WelviNor stand-in (made the first time); facebook ID NAME, that Facebook user
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Linq;
@@ -41,6 +43,27 @@ public static class Taps
             {
                 Console.WriteLine(card.GetComponent<Card>().ToString());
             }
+            return;
+        }
+        if (words[0] == "welvinor")
+        {
+            WelviNor.Service.WelviNorService.SignIn(words[1]);
+            return;
+        }
+        if (words[0] == "facebook")
+        {
+            Facebook.Unity.FB.TestLogIn(words[1], string.Join(" ", words.Skip(2)));
+            return;
+        }
+        if (words[0] == "type")
+        {
+            string[] typed = words[1].Split('.');
+            Component owner = null;
+            Engine.RunUntil(() => (owner = Find(FindType(typed[0]))) != null, maxWait);
+            InputField input = (InputField)owner.GetType().GetField(typed[1], Members).GetValue(owner);
+            input.text = string.Join(" ", words.Skip(2));
+            input.onEndEdit.Invoke(input.text);
+            Engine.Frame();
             return;
         }
         if (words[0] == "show")

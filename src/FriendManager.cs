@@ -178,6 +178,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 					errorHandle(e);
 
 				Debugger.Log(string.Format("<color=green>[Message]Error:{0}</color>",e.message));
+				isGetPlayRealFriends = true;
 			});
 		}else
 		{
@@ -228,6 +229,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 					errorHandle(e);
 
 				Debugger.Log(string.Format("<color=green>Error:{0}</color>",e.message));
+				isGetFBFriends = true;
 			}));
 		}else
 		{
@@ -275,6 +277,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 				errorHandle(e);
 			
 			Debugger.Log(string.Format("<color=green>Error:{0}</color>",e.message));
+			isGetPlayFabFriends = true;
 		}));
 
 		while(isGetPlayRealFriends == false || isGetFBFriends == false || isGetPlayFabFriends == false)
@@ -313,6 +316,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 			e => 
 			                                {
 				Debugger.Log(string.Format("<color=green>[Message]Error:{0}</color>",e.message));
+				isGetPlayRealFriends = true;
 			});
 		}else
 		{
@@ -338,6 +342,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 			                                         e => 
 			                                         {
 				Debugger.Log(string.Format("<color=green>Error:{0}</color>",e.message));
+				isGetFBFriends = true;
 			}));
 		}else
 		{
@@ -360,6 +365,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 		                                       e => 
 		                                       {
 			Debugger.Log(string.Format("<color=green>Error:{0}</color>",e.message));
+			isGetPlayFabFriends = true;
 		}));
 		
 		while(isGetPlayRealFriends == false || isGetFBFriends == false || isGetPlayFabFriends == false)
@@ -592,7 +598,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 			Debugger.Log(sb.ToString());
 
 			sendCount = getAsync.result.sendInfo.count;
-			timeStamp = getAsync.result.sendInfo.lastTime;
+			timeStamp = System.Math.Max(timeStamp, getAsync.result.sendInfo.lastTime);
 		}
 		
 		if(getAsync.result.receiveInfo != null)
@@ -610,7 +616,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 			Debugger.Log(sb.ToString());
 
 			receiveCount = getAsync.result.receiveInfo.count;
-			timeStamp = getAsync.result.receiveInfo.lastTime;
+			timeStamp = System.Math.Max(timeStamp, getAsync.result.receiveInfo.lastTime);
 		}
 		
 		if(getAsync.result.sendRecords != null)
@@ -635,7 +641,7 @@ public class FriendManager : MonoSingleton<FriendManager> {
 					playerIDs.Add(item.Value.userId);
 				}
 
-				timeStamp = item.Value.lastTime;
+				timeStamp = System.Math.Max(timeStamp, item.Value.lastTime);
 			}
 		}
 

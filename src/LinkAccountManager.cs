@@ -657,7 +657,7 @@ public class LinkAccountManager : MonoSingleton<LinkAccountManager>
         rgiParam.accessToken = sessionTicket;
         var rgiAsync = NetworkManager.instance.SendMessageWithAPI<RemoveGenericIdParameter, RemoveGenericIdResult, NetError>(PlayFabAPIWithWWW.instance.RemoveGenericId, rgiParam, null, null, true, 0, false, (NetError e) =>
         {
-            return e.code == ErrorCode.IdentifierNotLinked;
+            return e.code != ErrorCode.IdentifierNotLinked;
         });
 
         yield return StartCoroutine(rgiAsync);
@@ -777,6 +777,7 @@ public class LinkAccountManager : MonoSingleton<LinkAccountManager>
         }
 
         LinkedAccountInfo.playrealId = customId;
+        LinkedAccountInfo.playrealName = userName;
 
         LoadingManager.instance.HideLoading();
         if (onPlayRealLinkResult != null)
@@ -1634,7 +1635,7 @@ public class LinkAccountManager : MonoSingleton<LinkAccountManager>
             LoadingManager.instance.HideLoading();
             if (onFacebookLinkError != null)
             {
-                onFacebookLinkError("Success");
+                onFacebookLinkError(ukfAsync.error.message);
             }
             yield break;
         }

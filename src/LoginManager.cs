@@ -508,6 +508,8 @@ public class LoginManager : MonoSingleton<LoginManager>
         }, err =>
         {
             Debugger.Log(string.Format("<color=red>Login playreal failed with error: {0}.</color>", err.message));
+            handle.error = err;
+            handle.finished = true;
         });
 
         yield return StartCoroutine(handle);
@@ -1623,7 +1625,7 @@ public class LoginManager : MonoSingleton<LoginManager>
             var dobbleInfo = new DobbleInfo("", 1);
             dobbleInfo.id = "Dobble_9";
             dobbleInfo.level = 1;
-            UserProfile.current.gameInfo.dobbleInfos.Add(dobbleInfo.id, dobbleInfo);
+            UserProfile.current.gameInfo.dobbleInfos[dobbleInfo.id] = dobbleInfo;
             UserProfile.current.gameInfo.hasNewDobble = true;
             UserProfileManager.instance.Save();
             UIDialogNewUnlocked.newDobbles.Add("Dobble_9");

@@ -384,7 +384,7 @@ public class UIPanelFriendList : UIBase
         {
             if (receiveRecords.Contains(item.friendInfo.internalId))
             {
-                yield return MonoSingleton<FriendManager>.instance.StartCoroutine(MonoSingleton<FriendManager>.instance.RunSendGift(item.friendInfo.internalId));
+                yield return MonoSingleton<FriendManager>.instance.StartCoroutine(MonoSingleton<FriendManager>.instance.RunGetGift(item.friendInfo.internalId));
             }
         }
     }

@@ -12,7 +12,7 @@ namespace PlayFab.Internal
         {
             // Mail
             Register("getMailList", c => new JsonObject { ["mails"] = Mails(c.me, m => I(m["emailType"]) != (int)MailKind.FriendGift) });
-            Register("getFriendGiftMailList", c => new JsonObject { ["mails"] = Mails(c.me, m => I(m["emailType"]) == (int)MailKind.FriendGift) });
+            Register("getFriendGiftMailList", c => new JsonObject { ["mails"] = Mails(c.me, m => I(m["emailType"]) == (int)MailKind.FriendGift && !(bool)m["picked"]) });
             Register("removeMail", c =>
             {
                 foreach (JsonNode key in c.Json("email_tokens").AsArray())

@@ -21,7 +21,8 @@ namespace PlayFab.Internal
                     throw PlayFabServer.Error("AlreadyRequestMakeFriend", "A request is already waiting");
                 if (c.me.Friends.Count >= max) throw PlayFabServer.Error("FriendListIsFull", "Your friend list is full");
                 if (target.Friends.Count >= max) throw PlayFabServer.Error("ThisPlayerFriendIsFull", "That player's friend list is full");
-                SendMail(target, (int)MailKind.FriendRequest, c.me.PlayFabId, Nick(c.me) ?? c.me.DisplayName ?? string.Empty, new KeyValuePair<string, int>[0]);
+                JsonObject request = SendMail(target, (int)MailKind.FriendRequest, c.me.PlayFabId, Nick(c.me) ?? c.me.DisplayName ?? string.Empty, new KeyValuePair<string, int>[0]);
+                Obj(target.Game, "Mails")[request["uniqueKey"].ToString()]["content"] = new JsonObject { ["RequestPlayFabId"] = c.me.PlayFabId }.ToJsonString();
                 return null;
             });
             Register("confirmMakeFriend", c =>
@@ -158,7 +159,7 @@ namespace PlayFab.Internal
             {
                 ["sendInfo"] = Today(Obj(gifts, "send")).DeepClone(),
                 ["receiveInfo"] = Today(Obj(gifts, "receive")).DeepClone(),
-                ["sendRecords"] = Obj(gifts, "sendRecords").DeepClone(),
+                ["sendRecords"] = new JsonObject(Obj(gifts, "sendRecords").Select(r => KeyValuePair.Create(r.Key, Today((JsonObject)r.Value).DeepClone()))),
             };
         }
 

@@ -117,7 +117,8 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier { get { return "dobble-device-0001"; } }
+        // DOBBLE_DEVICE names another device (a second player on the same data folder's server)
+        public static string deviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("DOBBLE_DEVICE") ?? "dobble-device-0001"; } }
         public static string deviceModel { get { return "Stand-in Phone"; } }
         public static string deviceName { get { return "stand-in"; } }
         public static string operatingSystem { get { return "Android OS 8.0.0 / API-26"; } }

@@ -43,6 +43,7 @@ public abstract class GameTest : IDisposable
 
     public virtual void Dispose()
     {
+        Environment.SetEnvironmentVariable("DOBBLE_DEVICE", null);
         Engine.Reset(dataFolder);
         try
         {
@@ -101,6 +102,15 @@ public abstract class GameTest : IDisposable
         Tap("UISceneLogin._btnGuest");
         Tap("MessageBox._btnOption1");
         WaitForMainMenu();
+    }
+
+    // The program started on another device (null: the first) that shares this data folder's server, to its login screen.
+    protected void StartOnDevice(string deviceId)
+    {
+        Environment.SetEnvironmentVariable("DOBBLE_DEVICE", deviceId);
+        Engine.Reset(dataFolder);
+        ForgetSession();
+        StartGame();
     }
 
     // The program started again on the same device (same data folder): a returning player logs in by itself.

@@ -1,0 +1,57 @@
+// What the friend screen's and the account choice's prefabs hold besides their root components, as the prefab files
+// would: the friend screen's three tabs (friends, search, messages) with their buttons and panels, the search and
+// message panels hidden at first; the three texts (name, gems, gold) of each side of the local-versus-cloud choice.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class FriendParts
+{
+    public static void Build()
+    {
+        UISceneFriends scene = Resources.Load<GameObject>("UISceneFriends").GetComponent<UISceneFriends>();
+        UIControlFriendTab tabs = (UIControlFriendTab)Get(scene, "_friendTab");
+        if (tabs.friendTabEntrys.Count == 0)
+        {
+            string[] panels = { "_panelFriendList", "_panelFriendSearch", "_panelFriendMessage" };
+            for (int i = 0; i < panels.Length; i++)
+            {
+                FriendTabEntry entry = new FriendTabEntry();
+                entry.tabType = (FriendTabEntry.ETab)i;
+                GameObject panel = ((Component)Get(scene, panels[i])).gameObject;
+                panel.SetActive(i == 0);
+                GameObject button = new GameObject("Tab " + entry.tabType);
+                button.transform.SetParent(tabs.transform, false);
+                Set(entry, "panel", panel);
+                Set(entry, "tabBtn", button.AddComponent<Button>());
+                tabs.friendTabEntrys.Add(entry);
+            }
+        }
+
+        LoginSelectBox choice = Resources.Load<GameObject>("Prefabs/LoginSelectBox").GetComponent<LoginSelectBox>();
+        foreach (GameObject side in new[] { choice.BtnLocal, choice.BtnAir })
+        {
+            ShowSimplifiedLinkProfileInfo info = side.GetComponent<ShowSimplifiedLinkProfileInfo>();
+            if (info.simplifiedProfileInfo.Length == 0)
+            {
+                info.simplifiedProfileInfo = new Text[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    GameObject text = new GameObject(new[] { "Name", "Gems", "Gold" }[i]);
+                    text.transform.SetParent(side.transform, false);
+                    info.simplifiedProfileInfo[i] = text.AddComponent<Text>();
+                }
+            }
+        }
+    }
+
+    static object Get(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    static void Set(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+}
