@@ -42,10 +42,16 @@ public static class DobbleParts
         Set(trickManager, "symbolScaledProbability", 0.5f);
 
         Prefab("Prefabs/TrickCollector").GetComponent<UITrickSymbolCollector>().trickItemPrefab = Prefab("Prefabs/TrickItem");
-        foreach (TrickManagerPVP pvp in Prefab("TrickManagerPVP").GetComponents<TrickManagerPVP>())
+        // The player's and the opponent's dobble tricks share the prefab's one trick symbol.
+        TrickManagerPVP[] pvps = Prefab("TrickManagerPVP").GetComponents<TrickManagerPVP>();
+        foreach (TrickManagerPVP pvp in pvps)
         {
             WireTricks(pvp);
             Set(pvp, "trickCollectorPrefab", Prefab("Prefabs/TrickCollector"));
+            if (pvp._trickSymbolManager != pvps[0]._trickSymbolManager)
+            {
+                DestroyBlank(pvp, "_trickSymbolManager", pvps[0]._trickSymbolManager);
+            }
         }
         root.SetActive(true);
         battleManager.transform.root.gameObject.SetActive(true);
