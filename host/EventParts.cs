@@ -19,7 +19,7 @@ public static class EventParts
             Transform row = New("Reward " + rewardItems.Count, missions.transform).transform;
             UIDialogDailyMissions.UIMissionRewardItem item = new UIDialogDailyMissions.UIMissionRewardItem();
             item.goItem = row.gameObject;
-            item.imgIcon = New("imgIcon", row).AddComponent<Image>();
+            item.imgIcon = New("ProgressReward" + (rewardItems.Count + 1), row).AddComponent<Image>();
             item.imgIcon.gameObject.AddComponent<AutoScalePingPong>();
             item.rftIcon = item.imgIcon.rectTransform;
             item.imgCheckMark = New("imgCheckMark", row).AddComponent<Image>();

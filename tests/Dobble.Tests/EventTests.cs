@@ -31,15 +31,96 @@ public class EventTests : GameTest
         return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
     }
 
+    static void WinTrophies(int count)
+    {
+        DailyMissonController.instance.UpdateMission(EMissionType.win_x_trophies, DailyMissonController.ECompareType.None, 0, "-1", count);
+    }
+
     [Fact]
-    public void TheMissionsDialogListsTheDaysMissions()
+    public void TheDaysMissionsRunOutAtTheDailyHourAndComeBackNew()
     {
         StartNewGuest();
+        // The three days of DailyMissions.xml follow each other from 2017-01-01 on, each with its shop mission.
+        System.DateTime now = TimeUtility.ToDateTimeUTC(TimeManager.instance.serverStampSeconds);
+        string shopMission = new[] { "DM_gem_purchase", "DM_buy_cards", "DM_use_energy" }[((now.Date - new System.DateTime(2017, 1, 1)).Days + 1) % 3];
+        Assert.Equal(new[] { "DM_win_challenge", "DM_win_trophies", shopMission }, Missions.missions.Keys.ToArray());
+        System.DateTime end = now.Date.AddHours(16) > now ? now.Date.AddHours(16) : now.Date.AddHours(40);
+        Assert.Equal(TimeUtility.UTCToStamp(end) * 1000, Missions.endTimestamp);
+
+        // They run out while the dialog is closed: new ones, with nothing done, and the server has them.
+        WinTrophies(25);
+        Missions.endTimestamp = TimeManager.instance.serverStampMilliseconds - 1;
+        Run(0.5f);
+        Assert.Equal(TimeUtility.UTCToStamp(end) * 1000, Missions.endTimestamp);
+        Assert.All(Missions.missions.Values, m => Assert.Equal(0, m.progress));
+        EditRecord(me => Assert.Equal(0, (int)JsonNode.Parse((string)me["UserData"]["DailyMissionStatus"])["missionsStatus"]["DM_win_trophies"]["progress"]));
+
+        // They run out while the dialog shows them: it shows the new ones.
+        WinTrophies(25);
         Tap("UISceneMainMenu.OnClickDailyMission");
-        Assert.True(RunUntil(() => Find<UIControlMissionCell>() != null, 5f), Taps.Where());
-        UIControlMissionCell[] cells = Object.FindObjectsOfType<UIControlMissionCell>();
-        Assert.Equal(Missions.missions.Keys.OrderBy(k => k), cells.Select(c => c.missionStatus.missionID).OrderBy(k => k));
-        Assert.Equal(3, cells.Length);
+        Assert.True(RunUntil(() => Find<UIControlMissionCell>("25/20") != null, 5f), Taps.Where());
+        Missions.endTimestamp = TimeManager.instance.serverStampMilliseconds - 1;
+        Run(0.5f);
+        Assert.Null(Find<UIControlMissionCell>("25/20"));
+        Assert.Equal(3, Object.FindObjectsOfType<UIControlMissionCell>().Length);
+        Assert.NotNull(Find<UIControlMissionCell>("0/20"));
+    }
+
+    [Fact]
+    public void ProgressCountsUpToTheGoalAndDoneMissionsOpenTheProgressRewardsOnce()
+    {
+        StartNewGuest();
+        WinTrophies(12);
+        Assert.Equal(12, Missions.missions["DM_win_trophies"].progress);
+        Assert.False(Missions.missions["DM_win_trophies"].isFinished);
+        DailyMissonController.instance.UpdateMission(EMissionType.win_x_times_with_y_stars, DailyMissonController.ECompareType.None, 0, "1", 12);
+        WinTrophies(0);
+        Assert.Equal(12, Missions.missions["DM_win_trophies"].progress);
+        WinTrophies(12);
+        Assert.True(Missions.missions["DM_win_trophies"].isFinished);
+        WinTrophies(12);
+        Assert.Equal(24, Missions.missions["DM_win_trophies"].progress);
+        Assert.Equal(1, Missions.progress);
+
+        // One mission done opens the first progress reward, once; the second needs two.
+        Tap("UISceneMainMenu.OnClickDailyMission");
+        Run(0.5f);
+        int gold = Game.gold, gem = Game.gem;
+        Tap("InputListener@ProgressReward2.OnPointerClick");
+        Tap("InputListener@ProgressReward1.OnPointerClick");
+        Assert.True(RunUntil(() => Game.gold == gold + 100, 5f), Taps.Where());
+        Tap("InputListener@ProgressReward1.OnPointerClick");
+        Run(1);
+        Assert.Equal(gold + 100, Game.gold);
+        Assert.Equal(gem, Game.gem);
+        Assert.Equal(1, Missions.rewardRecord);
+        EditRecord(me => Assert.Equal(1, (int)JsonNode.Parse((string)me["UserData"]["DailyMissionStatus"])["rewardRecord"]));
+    }
+
+    [Fact]
+    public void TheTaskMessageSlidesInTheGoldRushsMessagesThenTheMissionsOnes()
+    {
+        StartNewGuest();
+        UIControlEventTaskMessage toast = TournamentController.instance.uiControlTaskMessage;
+        toast.SetMessage(new List<string> { "gold rush 1", "gold rush 2" });
+        List<string> missions = new List<string>();
+        WinTrophies(20);
+        DailyMissonController.instance.UpdateMission(EMissionType.win_x_trophies, DailyMissonController.ECompareType.None, 0, "-1", 20, missions);
+        Assert.Empty(missions);
+        DailyMissonController.instance.UpdateMission(EMissionType.win_x_time_in_challenge, DailyMissonController.ECompareType.None, 0, "-1", 1, missions);
+        Assert.Equal(new[] { "Done: Win 1 challenge" }, missions);
+        toast.SetDailyMission(missions);
+        toast.OnShow();
+        Text title = Field<Text>(toast, "_txtTitle"), message = Field<Text>(toast, "_txtMessage");
+        Assert.Equal("Gold rush", title.text);
+        Assert.Equal("gold rush 1", message.text);
+        Run(3.5f);
+        Assert.Equal("gold rush 2", message.text);
+        Run(3.5f);
+        Assert.Equal("Daily missions", title.text);
+        Assert.Equal("Done: Win 1 challenge", message.text);
+        Run(3.5f);
+        Assert.False(toast.gameObject.activeSelf);
     }
 
     // A new guest opens the arena from the main menu, takes its level's reward and gets an opponent.
@@ -86,8 +167,23 @@ public class EventTests : GameTest
     {
         OpenArena();
         WinMatch();
-        MissionStatus trophies = Missions.missions["DM_win_trophies"];
-        Assert.True(trophies.isFinished);
+        Assert.True(Missions.missions["DM_win_trophies"].isFinished);
+
+        // The server keeps the missions' progress: the program started again shows it from the main menu.
+        Restart();
+        Tap("UISceneMainMenu.OnClickDailyMission");
+        string progress = Missions.missions["DM_win_trophies"].progress + "/20";
+        Assert.True(RunUntil(() => Find<UIControlMissionCell>(progress) != null, 5f), "the trophies mission is not shown; " + Taps.Where());
+        Run(0.5f);
+        int gem = Game.gem;
+        Tap("UIControlMissionCell@" + progress + "._btnClaim");
+        Assert.True(RunUntil(() => Game.gem == gem + 5, 5f), Taps.Where());
+        Assert.False(Field<Button>(Find<UIControlMissionCell>(progress), "_btnClaim").gameObject.activeSelf);
+        EditRecord(me => Assert.True((bool)JsonNode.Parse((string)me["UserData"]["DailyMissionStatus"])["missionsStatus"]["DM_win_trophies"]["isGotReward"]));
+
+        DailyMissonController.instance.GetReward("DM_win_trophies", Vector3.zero);
+        Run(1);
+        Assert.Equal(gem + 5, Game.gem);
     }
 
     // The player's record on the server stand-in, changed by edit and read again by the server.
@@ -184,38 +280,62 @@ public class EventTests : GameTest
         status["finished"] = true;
     }
 
-    [Fact]
-    public void AFinishedGoldRushTaskPaysOnceAndTheRoundsBoxOpens()
+    // A player of the level the events open at, back at the main menu.
+    void LevelUpTo3()
     {
-        StartNewGuest();
         Game.experience = 150;
         UserProfileManager.instance.Save();
         Restart();
-        EditRecord(me => FinishTask(me, 1));
-        int gold = Game.gold;
-        OpenGoldRush();
-        Button claim = Field<Button>(Find<UIControlGoldRushTaskCell>("100"), "_btnClaim");
-        Assert.False(Field<Button>(Find<UIControlGoldRushTaskCell>("200"), "_btnClaim").interactable);
-        Assert.False(Field<Button>(Find<UISceneEventGoldRush>(), "_btnBox").interactable);
-        Tap("UIControlGoldRushTaskCell@100._btnClaim");
-        Assert.True(RunUntil(() => Game.gold == gold + 100 && !IsLoading(), 5f), Taps.Where());
-        Assert.False(claim.interactable);
-        Assert.True(Field<RectTransform>(Find<UIControlGoldRushTaskCell>("100"), "_rtfComplete").gameObject.activeSelf);
-        EditRecord(me => Assert.True((bool)GoldRushRound(me, 1)["tasks"][0]["gotReward"]));
+    }
 
+    [Fact]
+    public void AnArenaWinMovesAGoldRushTaskOnWhoseRewardIsPaidOnce()
+    {
+        OpenArena();
+        WinMatch();
         EditRecord(me =>
         {
-            FinishTask(me, 2);
-            FinishTask(me, 3);
+            Assert.True((bool)GoldRushRound(me, 1)["tasks"][0]["finished"]);
+            Assert.Equal(1, (int)GoldRushRound(me, 1)["tasks"][1]["progress"]);
+            Assert.False((bool)GoldRushRound(me, 1)["tasks"][1]["finished"]);
+        });
+
+        LevelUpTo3();
+        int gold = Game.gold;
+        OpenGoldRush();
+        Assert.Equal("1/2", Field<Text>(Find<UIControlGoldRushTaskCell>("200"), "_txtProcess").text);
+        Assert.False(Field<Button>(Find<UIControlGoldRushTaskCell>("200"), "_btnClaim").interactable);
+        Tap("UIControlGoldRushTaskCell@100._btnClaim");
+        Assert.True(RunUntil(() => Game.gold == gold + 100 && !IsLoading(), 5f), Taps.Where());
+        Assert.False(Field<Button>(Find<UIControlGoldRushTaskCell>("100"), "_btnClaim").interactable);
+        Assert.True(Field<RectTransform>(Find<UIControlGoldRushTaskCell>("100"), "_rtfComplete").gameObject.activeSelf);
+
+        GoldRushEventController.instance.StartGetTaskReward("GR_1", 1, 1);
+        Run(1);
+        Assert.Equal(gold + 100, Game.gold);
+        EditRecord(me => Assert.Equal(gold + 100, (int)me["VirtualCurrency"]["SC"]));
+    }
+
+    [Fact]
+    public void ARoundWithEveryTaskDoneOpensItsBoxOnceAndTheNextRoundFollows()
+    {
+        StartNewGuest();
+        LevelUpTo3();
+        EditRecord(me =>
+        {
+            for (int task = 1; task <= 3; task++)
+            {
+                FinishTask(me, task);
+            }
             GoldRushRound(me, 1)["finished"] = true;
         });
-        Tap("UISceneEventGoldRush._btnBack");
-        Tap("UISceneEvent._btnGoldRush");
-        Assert.True(RunUntil(() => Field<Button>(Find<UISceneEventGoldRush>(), "_btnBox").interactable, 5f), Taps.Where());
+        OpenGoldRush();
+        Assert.True(Field<Button>(Find<UISceneEventGoldRush>(), "_btnBox").interactable);
         Tap("UISceneEventGoldRush._btnBox");
         Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 5f), Taps.Where());
         Assert.Equal(2, GoldRushEventController.instance.GRStatusInfo.currentRound);
         EditRecord(me => Assert.True((bool)GoldRushRound(me, 1)["gotReward"]));
         Assert.NotNull(Find<UIControlGoldRushTaskCell>("400"));
+        Assert.False(Field<Button>(Find<UISceneEventGoldRush>(), "_btnBox").interactable);
     }
 }
