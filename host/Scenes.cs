@@ -30,6 +30,7 @@ public static class Scenes
         ShopParts.Build();
         ArenaParts.Build();
         EventParts.Build();
+        SettingsParts.Build();
         FriendParts.Build();
     }
 }

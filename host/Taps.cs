@@ -6,7 +6,9 @@
 //                       or showing that text in a Text field (UIControlCardForCollection@LOC_DOBBLE_2.OnPointerClick);
 //                       a pointer handler gets the event data the event system would pass.
 //   wait N              runs N seconds of frames
-//   show Type[@Name]    prints the texts of the active component's Text fields; show cards, the battle's two cards
+//   show Type[@Name]    prints the texts of the active component's Text fields (a Text, its own); show cards, the battle's two cards
+//   Type.Dropdown N     picks the dropdown's option N
+//   gui Text            clicks the OnGUI button or toggle showing that text (the debug panels: gui Cheat for QA)
 //   type Type.Field text  types the text into the active component's InputField and ends the editing, as the keyboard's Done
 //   welvinor NAME       signs that user in on the WelviNor stand-in (made the first time); facebook ID NAME, that Facebook user
 // Blank lines and lines starting with # are skipped.
@@ -34,6 +36,12 @@ public static class Taps
         if (words[0] == "wait")
         {
             Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+            return;
+        }
+        if (words[0] == "gui")
+        {
+            Engine.ClickGUI(line.Substring(3).Trim());
+            Engine.Frame();
             return;
         }
         if (words[0] == "show" && words[1] == "cards")
@@ -108,7 +116,7 @@ public static class Taps
             {
                 throw new InvalidOperationException(type.Name + "." + member + " is not shown or not clickable");
             }
-            Click(button);
+            Click(button, args);
         }
         else
         {
@@ -158,12 +166,17 @@ public static class Taps
         return null;
     }
 
-    static void Click(Selectable button)
+    static void Click(Selectable button, string[] args)
     {
         Toggle toggle = button as Toggle;
+        Dropdown dropdown = button as Dropdown;
         if (toggle != null)
         {
             toggle.isOn = !toggle.isOn;
+        }
+        else if (dropdown != null)
+        {
+            dropdown.value = int.Parse(args[0]);
         }
         else
         {
@@ -212,6 +225,10 @@ public static class Taps
             return "nothing active";
         }
         StringBuilder sb = new StringBuilder(target.GetType().Name);
+        if (target is Text)
+        {
+            sb.Append(": ").Append(((Text)target).text);
+        }
         foreach (var text in Texts(target))
         {
             sb.Append("\n  ").Append(text.Key).Append(": ").Append(text.Value);

@@ -5,9 +5,10 @@ using Dobble.Net.PlayFabImpl.Game;
 using LitJson;
 using PlayFab.ClientModels;
 using UnityEngine;
+using UnityEngine.Analytics;
 
-// The game's analytics: each Log call makes a named event with its properties. No analytics service runs here:
-// events go to the debug log. headerProperties keeps the player's lifetime counters (TrackManager.cs).
+// The game's analytics: each Log call sends a named event with its properties to Unity Analytics (and the debug log).
+// headerProperties keeps the player's lifetime counters (TrackManager.cs).
 public class AnalyticsLogger : MonoSingleton<AnalyticsLogger>
 {
     public enum EScreenType
@@ -381,18 +382,29 @@ public class AnalyticsLogger : MonoSingleton<AnalyticsLogger>
             "cards", log.UpgradeRequirementCards, "gold", log.UpgradeRequirementGold, "action", log.ActionOnItem);
     }
 
+    // Sends the event, with the player's headers (TrackManager.cs) once the main scene has loaded the game's data.
     private void Send(string eventName, params object[] properties)
     {
-        if (!Debugger.IsDEBUG)
-        {
-            return;
-        }
         Dictionary<string, object> data = new Dictionary<string, object>();
         for (int i = 0; i + 1 < properties.Length; i += 2)
         {
             object value = properties[i + 1];
             data[(string)properties[i]] = value is Enum ? value.ToString() : value;
         }
-        Debugger.Log(string.Format("[Analytics] {0} {1}", eventName, JsonMapper.ToJson(data)));
+        if (Debugger.IsDEBUG)
+        {
+            Debugger.Log(string.Format("[Analytics] {0} {1}", eventName, JsonMapper.ToJson(data)));
+        }
+        if (UserProfile.current != null && GameManager.HasCreatedInstance)
+        {
+            foreach (KeyValuePair<string, object> header in headerProperties.UpdatedState())
+            {
+                if (!data.ContainsKey(header.Key))
+                {
+                    data[header.Key] = header.Value;
+                }
+            }
+        }
+        Analytics.CustomEvent(eventName, data);
     }
 }

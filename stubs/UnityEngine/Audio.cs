@@ -16,9 +16,3 @@ namespace UnityEngine.Audio
         public AudioMixer audioMixer { get; internal set; }
     }
 }
-
-namespace UnityEngine.Analytics
-{
-    // Only a using line names this namespace.
-    public static class Analytics { }
-}

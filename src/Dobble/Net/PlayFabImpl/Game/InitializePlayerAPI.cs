@@ -85,6 +85,14 @@ namespace Dobble.Net.PlayFabImpl.Game
             result.aiPvpDefenseInfos = new Dictionary<int, AiPVPBattleResultInfo>();
             result.arenaBoxStatusInfo = new AiPVPArenaBoxStatusInfo();
             result.trackLtdHeaderDic = new Dictionary<string, int>();
+            if (Has(userData, "TrackLtdHeader"))
+            {
+                JsonData ltd = JsonMapper.ToObject((string)userData["TrackLtdHeader"]);
+                foreach (string key in ltd.Keys)
+                {
+                    result.trackLtdHeaderDic[key] = (int)ltd[key];
+                }
+            }
         }
     }
 }
