@@ -68,7 +68,8 @@ public class SymbolFreshCalculator : MonoSingleton<SymbolFreshCalculator>
         matchedSymbolList.Clear();
         Card ownCard = symbol.GetComponentInParent<Card>();
         List<GameObject> ownSymbols = ownCard != null ? ownCard.symbolList : new List<GameObject> { symbol.gameObject };
-        bool isMatch = false;
+        // a symbol a power marked to go (id -1: eater, active helper) goes without a match
+        bool isMatch = symbol.symbolID == -1;
         foreach (GameObject go in otherCardSymbols)
         {
             Symbol other = go.GetComponent<Symbol>();
