@@ -10,7 +10,8 @@
 //   Type.Dropdown N     picks the dropdown's option N
 //   gui Text            clicks the OnGUI button or toggle showing that text (the debug panels: gui Cheat for QA)
 //   type Type.Field text  types the text into the active component's InputField and ends the editing, as the keyboard's Done
-//   welvinor NAME       signs that user in on the WelviNor stand-in (made the first time); facebook ID NAME, that Facebook user
+//   welvinor NAME [FRIEND..]  signs that user in on the WelviNor stand-in (made the first time), friends there with the
+//                       users named; facebook ID NAME signs that Facebook user in
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Linq;
@@ -56,6 +57,10 @@ public static class Taps
         if (words[0] == "welvinor")
         {
             WelviNor.Service.WelviNorService.SignIn(words[1]);
+            foreach (string friend in words.Skip(2))
+            {
+                WelviNor.Service.WelviNorService.Befriend(words[1], friend);
+            }
             return;
         }
         if (words[0] == "facebook")

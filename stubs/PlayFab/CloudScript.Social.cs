@@ -124,7 +124,7 @@ namespace PlayFab.Internal
             Register("getNordadexReward", c =>
             {
                 JsonObject got = Obj(c.me.Game, "SocialRewards");
-                if (got["Nordadex"] != null || !c.me.GenericIds.ContainsKey("zenmerix")) throw PlayFabServer.Error("InvalidParams", "No Nordadex reward to give");
+                if (got["Nordadex"] != null || c.me.CustomId == null) throw PlayFabServer.Error("InvalidParams", "No Nordadex reward to give");
                 got["Nordadex"] = true;
                 return GrantAll(c.me, Counts(Rewards("Nordadex")));
             });

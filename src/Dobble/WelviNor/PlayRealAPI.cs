@@ -88,7 +88,7 @@ namespace Dobble.WelviNor
                 return;
             }
             GetFriendsResult result = new GetFriendsResult();
-            result.friends = found.friends.ConvertAll(ToUser);
+            result.friends = WelviNorService.Friends(found).ConvertAll(ToUser);
             onResult(result);
         }
 
@@ -112,27 +112,22 @@ namespace Dobble.WelviNor
                 onError(NotFound());
                 return;
             }
-            WelviNorUser holder = WelviNorService.ByPartnerUserId(param.partnerId, param.partnerUserId);
-            string linked;
-            if ((holder != null && holder != found) || (found.partnerUserIds.TryGetValue(param.partnerId, out linked) && linked != param.partnerUserId))
+            if (!WelviNorService.LinkPartner(found, param.partnerId, param.partnerUserId))
             {
                 onError(new NetError("PartnerLinkConflict", "The partner account is linked to another user", "Error", 409, ErrorCode.PlayRealPartnerLinkConflict));
                 return;
             }
-            found.partnerUserIds[param.partnerId] = param.partnerUserId;
             onResult(new LinkPartnerUserIdResult());
         }
 
         public static void UnlinkPartnerUserIdN(UnlinkPartnerUserIdParameter param, NetResultCallback<UnlinkPartnerUserIdResult> onResult, NetworkErrorCallback<NetError> onError)
         {
             WelviNorUser found = WelviNorService.ByToken(param.accessToken);
-            string linked;
-            if (found == null || !found.partnerUserIds.TryGetValue(param.partnerId, out linked) || linked != param.partnerUserId)
+            if (found == null || !WelviNorService.UnlinkPartner(found, param.partnerId, param.partnerUserId))
             {
                 onError(NotFound());
                 return;
             }
-            found.partnerUserIds.Remove(param.partnerId);
             onResult(new UnlinkPartnerUserIdResult());
         }
 
@@ -163,7 +158,7 @@ namespace Dobble.WelviNor
             GetUserInfoResult result = new GetUserInfoResult();
             result.userId = found.id;
             result.userName = found.name;
-            result.partnerIds = new List<string>(found.partnerUserIds.Keys);
+            result.partnerIds = new List<string>(found.partnerUserIds.Values);
             onResult(result);
         }
 

@@ -58,7 +58,7 @@ namespace Dobble.WelviNor
                 return;
             }
             List<Friend> friends = new List<Friend>();
-            foreach (WelviNorUser user in signedIn.friends)
+            foreach (WelviNorUser user in WelviNorService.Friends(signedIn))
             {
                 string playfabId;
                 if (user.partnerUserIds.TryGetValue(GAME_PARTNER_ID, out playfabId))
