@@ -84,7 +84,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || NotSerialized(f)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                     if (f.IsDefined(typeof(HideInInspector), true)) continue;
                     Type ft = f.FieldType;
@@ -391,10 +391,13 @@ namespace UnityEngine
 
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsNotSerialized) return false;
+            if (NotSerialized(f)) return false;
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
             return IsSerializableType(f.FieldType, true);
         }
+
+        static bool NotSerialized(FieldInfo f) { return f.IsDefined(typeof(NonSerializedAttribute), false); }
+        static bool Serializable(Type t) { return t.IsDefined(typeof(SerializableAttribute), false); }
 
         static bool IsSerializableType(Type t, bool allowCollection)
         {
@@ -403,7 +406,7 @@ namespace UnityEngine
             if (t.IsGenericType)
                 return allowCollection && t.GetGenericTypeDefinition() == typeof(List<>) && IsSerializableType(t.GetGenericArguments()[0], false);
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract) return false;
-            return t.IsValueType && t.Assembly == typeof(Object).Assembly || t.IsSerializable;
+            return t.IsValueType && t.Assembly == typeof(Object).Assembly || Serializable(t);
         }
 
         static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -436,11 +439,11 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in (IDictionary)v) d[e.Key] = e.Value;
                 return d;
             }
-            if (!t.IsSerializable) return v;
+            if (!Serializable(t)) return v;
             object c = s_memberwiseClone.Invoke(v, null);
             for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
                 foreach (FieldInfo f in b.GetFields(Fields))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && !f.FieldType.IsValueType) f.SetValue(c, CloneValue(f.GetValue(v), map, depth + 1));
+                    if (!f.IsInitOnly && !NotSerialized(f) && !f.FieldType.IsValueType) f.SetValue(c, CloneValue(f.GetValue(v), map, depth + 1));
             return c;
         }
     }
