@@ -395,7 +395,7 @@ public class AnalyticsLogger : MonoSingleton<AnalyticsLogger>
         {
             Debugger.Log(string.Format("[Analytics] {0} {1}", eventName, JsonMapper.ToJson(data)));
         }
-        if (UserProfile.current != null && GameManager.HasCreatedInstance)
+        if (UserProfile.current != null && Application.loadedLevelName == "MainScenes")
         {
             foreach (KeyValuePair<string, object> header in headerProperties.UpdatedState())
             {

@@ -93,7 +93,11 @@ namespace UnityEngine
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
         public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }
-        public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
+        public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options)
+        {
+            for (int i = 0; i < texts.Length; i++) if (GUI.Clicked(texts[i])) return i;
+            return selected;
+        }
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
