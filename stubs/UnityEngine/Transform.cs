@@ -73,7 +73,7 @@ namespace UnityEngine
             GameObject go = m_gameObject;
             bool was = go.activeInHierarchy;
             var before = was ? Runtime.ActiveSubtree(go) : null;
-            if (m_parent != null) m_parent.m_children.Remove(this);
+            if (m_parent != null) RemoveChild(m_parent, this);
             m_parent = p;
             if (p != null) p.m_children.Add(this);
             if (worldPositionStays)
@@ -85,7 +85,9 @@ namespace UnityEngine
             if (was && !go.activeInHierarchy) Runtime.Disable(before);
             else if (!was && go.activeInHierarchy) Runtime.Activate(go);
         }
-        internal void DetachFromParent() { if (m_parent != null) m_parent.m_children.Remove(this); m_parent = null; }
+        internal void DetachFromParent() { if (m_parent != null) RemoveChild(m_parent, this); m_parent = null; }
+        // by reference: a destroyed child equals any other destroyed one
+        static void RemoveChild(Transform parent, Transform child) { parent.m_children.RemoveAll(c => ReferenceEquals(c, child)); }
 
         public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
         public void SetSiblingIndex(int index)

@@ -27,12 +27,14 @@ public class DobbleTests : GameTest
         UserProfileManager.instance.Save();
     }
 
-    // The first level (a timed one), its data changed first, fought from its level page.
+    // The first level (a timed one, here without its boss tricks), its data changed first, fought from its level page.
     BattleData Fight(System.Action<BattleData> change = null)
     {
         BattleData data = PVEDataManager.instance.chapterList[0][0];
         data.intro = null;
         data.limitationTime = 60;
+        data.trickType = new int[0];
+        data.trickChance = new float[0];
         if (change != null)
         {
             change(data);
