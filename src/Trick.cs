@@ -33,6 +33,7 @@ public class Trick : MonoBehaviour
 
     public virtual void DestroyTrick()
     {
+        Debugger.Log("Trick " + GetType().Name + " ends");
         isCasting = false;
         if (trickManager != null)
             trickManager.onCastTrick -= OnManagerCastTrick;
@@ -45,6 +46,7 @@ public class Trick : MonoBehaviour
 
     protected virtual void CastTrick()
     {
+        Debugger.Log("Trick " + GetType().Name + " cast");
         isCasting = true;
     }
 
