@@ -1,5 +1,5 @@
-// What MainScenes holds for the battle, as the scene file would: the battle root with its background and camera, the
-// BattleManager (with its FuryModeController), the battle screen (UIManagerForBattle) inside the battle session, and the
+// What MainScenes holds for the battle, as the scene file would, inside the battle session: the battle root with its background
+// and camera, the BattleManager (with its FuryModeController), the battle screen (UIManagerForBattle), and the
 // start countdown's clip, whose animation events end the 3-2-1.
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,6 +9,7 @@ public static class BattleParts
     public static BattleManager Build(GameObject battleSession)
     {
         GameObject battle = new GameObject("Battle");
+        battle.transform.SetParent(battleSession.transform, false);
         battle.SetActive(false); // wakes once DobbleParts has wired the dobbles' parts into it
         GameObject background = new GameObject("Background");
         background.transform.SetParent(battle.transform, false);
@@ -73,5 +74,14 @@ public class BattleStartCountdownClip : MonoBehaviour
             countdown.Setting();
             time = 0f;
         }
+    }
+}
+
+// The battle session's own start: hidden once the battle's parts have started, until a battle shows it.
+public class HideOnStart : MonoBehaviour
+{
+    void Start()
+    {
+        gameObject.SetActive(false);
     }
 }

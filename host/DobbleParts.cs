@@ -54,7 +54,7 @@ public static class DobbleParts
             }
         }
         root.SetActive(true);
-        battleManager.transform.root.gameObject.SetActive(true);
+        battleManager.transform.parent.gameObject.SetActive(true);
     }
 
     // Points a field at the scene's object instead of the blank one the engine gave it, which goes before it wakes.

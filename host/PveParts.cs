@@ -36,7 +36,7 @@ public static class PveParts
         BuildWinDialog();
 
         // The battle's story display is a prefab the battle instantiates for a level with a story.
-        BattleManager battleManager = Object.FindObjectOfType<BattleManager>();
+        BattleManager battleManager = BattleManager.Instance;
         Object.DestroyImmediate(((UIStoryDisplay)Get(battleManager, "uiStoryDisplayPrefab")).gameObject);
         Set(battleManager, "uiStoryDisplayPrefab", Resources.Load<GameObject>("UIStoryDisplay").GetComponent<UIStoryDisplay>());
 

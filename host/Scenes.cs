@@ -24,6 +24,9 @@ public static class Scenes
         GameObject battleSession = new GameObject("BattleSession");
         battleSession.SetActive(false);
         DobbleParts.Build(BattleParts.Build(battleSession), battleSession);
+        // the battle wakes and starts with the scene, then hides until a battle (a quit battle's coroutines stop with it)
+        battleSession.AddComponent<HideOnStart>();
+        battleSession.SetActive(true);
         new GameObject("GameManager").AddComponent<GameManager>().battleSession = battleSession;
         MainMenuParts.Build();
         PveParts.Build();
