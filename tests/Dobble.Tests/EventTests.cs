@@ -212,7 +212,6 @@ public class EventTests : GameTest
     [Fact]
     public void TheLoginRewardOpensOnANewDayAndPaysOnce()
     {
-        TutorialProgressRecorder.UpdateProgress(5, true);
         StartNewGuest();
         int gold = Game.gold;
         ClaimLoginReward(1);
@@ -228,6 +227,26 @@ public class EventTests : GameTest
         ClaimLoginReward(2);
         Assert.Equal(gold + 300, Game.gold);
         Assert.Equal(3, Game.loginRewardInfo.dayIndex);
+    }
+
+    [Fact]
+    public void TheSeventhDaysBoxComesOpenedWithItsContents()
+    {
+        StartNewGuest();
+        EditRecord(me =>
+        {
+            me["Game"]["LoginReward"]["dayIndex"] = 7;
+            me["Game"]["LoginReward"]["nextGetRewardTimestamp"] = 0;
+        });
+        Restart();
+        int gold = Game.gold;
+        Run(1);
+        Tap("UIDialogLoginReward.btnGetReward");
+        Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 5f), "no box opened; " + Taps.Where());
+        Assert.Equal(UISceneOpenBox.EBoxType.DailyRewardBox, Find<UISceneOpenBox>().BoxType);
+        Assert.Equal(gold + 100, Game.gold);
+        Assert.Equal(4, Game.inventoryItems.Values.Where(i => i.id.Contains("Card_")).Sum(i => i.count));
+        Assert.Equal(8, Game.loginRewardInfo.dayIndex);
     }
 
     [Fact]
