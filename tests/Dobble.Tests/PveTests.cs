@@ -143,6 +143,8 @@ public class PveTests : GameTest
         Assert.False(TutorialManager.instance.IsInTutorial);
         Assert.True(TutorialProgressRecorder.IsTutorialCompleted(1));
         Assert.NotEqual(BattleManager.EGameState.INGAME, BattleManager.Instance.gameState);
+        Run(5); // the quit battle stops with its session: it does not finish as a lost match
+        Assert.DoesNotContain("match_stop", File.ReadAllText(Path.Combine(dataFolder, "Analytics.log")));
 
         Restart();
         Run(2);
