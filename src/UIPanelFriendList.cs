@@ -622,6 +622,7 @@ public class UIPanelFriendList : UIBase
         {
             _txtSendNum.text = string.Format(LocalizationManager.Get("LOC_FRIENDS_SENDNUMBER2"), 0);
             _txtReceiveNum.text = string.Format(LocalizationManager.Get("LOC_FRIENDS_GETNUMBER2"), 0);
+            RefreshGiftBtnState(0, 0);
         }
         else
         {

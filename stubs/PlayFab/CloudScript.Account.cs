@@ -169,7 +169,7 @@ namespace PlayFab.Internal
             p.UserData.TryGetValue("InviterId", out inviter);
             return new JsonObject
             {
-                ["userId"] = p.PlayFabId, ["userName"] = p.DisplayName, ["nickName"] = Nick(p), ["deviceId"] = p.DeviceId, ["deviceName"] = p.DeviceModel,
+                ["userId"] = p.PlayFabId, ["userName"] = p.Username, ["nickName"] = Nick(p), ["deviceId"] = p.DeviceId, ["deviceName"] = p.DeviceModel,
                 ["playrealId"] = p.CustomId, ["facebookId"] = p.FacebookId, ["inviterId"] = inviter,
             };
         }

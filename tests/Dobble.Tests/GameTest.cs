@@ -39,6 +39,10 @@ public abstract class GameTest : IDisposable
         UIDialogNewUnlocked.newPowers.Clear();
         UISceneTournament.isFromPVPResult = false;
         TournamentController.isFinishUpLoadBattleResult = true;
+        UIPanelFriendList.CUR_SENDGIFT_COUNT = 0;
+        UIPanelFriendList.CUR_RECEIVEGIFT_COUNT = 0;
+        Facebook.Unity.FB.TestLogIn(null, null);
+        EventDispatcher.Instance.RemoveAllEventListener();
     }
 
     public virtual void Dispose()

@@ -18,7 +18,7 @@ namespace Dobble.Net.PlayFabImpl.User
             result.accessToken = answer.SessionTicket;
             result.accountInfo = new AccountInfo();
             result.accountInfo.userId = answer.PlayFabId;
-            result.accountInfo.userName = account.DisplayName ?? string.Empty;
+            result.accountInfo.userName = account.Username ?? string.Empty;
             result.accountInfo.nickName = Value(payload.UserData, "NickName");
             result.accountInfo.deviceId = account.AndroidDeviceId ?? string.Empty;
             result.accountInfo.deviceName = account.AndroidDevice ?? string.Empty;
