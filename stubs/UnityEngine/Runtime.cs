@@ -235,7 +235,7 @@ namespace UnityEngine
         internal static void QueueDestroy(Object obj, float t)
         {
             if (t > 0f) s_timedDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
-            else if (!s_pendingDestroy.Contains(obj)) s_pendingDestroy.Add(obj);
+            else if (!s_pendingDestroy.Exists(o => ReferenceEquals(o, obj))) s_pendingDestroy.Add(obj);
         }
 
         internal static void ProcessDestroys()
@@ -262,7 +262,7 @@ namespace UnityEngine
             if (go != null)
             {
                 List<GameObject> all = go.SelfAndDescendants().ToList();
-                HashSet<GameObject> active = new HashSet<GameObject>(all.Where(g => g.activeInHierarchy));
+                var active = new HashSet<GameObject>(all.Where(g => g.activeInHierarchy), ReferenceEqualityComparer.Instance);
                 foreach (GameObject g in all)
                     foreach (Component c in g.m_components.ToArray())
                     {
@@ -279,8 +279,9 @@ namespace UnityEngine
                 {
                     foreach (Component c in g.m_components) Forget(c);
                     g.m_destroyed = true;
-                    s_objects.Remove(g);
                 }
+                var gone = new HashSet<GameObject>(all, ReferenceEqualityComparer.Instance);
+                s_objects.RemoveAll(gone.Contains);
                 go.m_transform.DetachFromParent();
             }
             else if (comp != null)
@@ -290,7 +291,7 @@ namespace UnityEngine
                 if (b != null && b.m_awoken && b.m_enabled && b.m_gameObject.activeInHierarchy) Call(b, "OnDisable");
                 if (b != null && b.m_awoken) Call(b, "OnDestroy");
                 Forget(comp);
-                comp.m_gameObject.m_components.Remove(comp);
+                comp.m_gameObject.m_components.RemoveAll(o => ReferenceEquals(o, comp));
             }
             else obj.m_destroyed = true;
         }
@@ -300,7 +301,7 @@ namespace UnityEngine
             c.m_destroyed = true;
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb == null) return;
-            s_behaviours.Remove(mb);
+            s_behaviours.RemoveAll(o => ReferenceEquals(o, mb));
             Scheduler.StopAll(mb);
             Scheduler.CancelInvoke(mb, null);
         }

@@ -89,12 +89,12 @@ namespace UnityEngine
         // by reference: a destroyed child equals any other destroyed one
         static void RemoveChild(Transform parent, Transform child) { parent.m_children.RemoveAll(c => ReferenceEquals(c, child)); }
 
-        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
+        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.FindIndex(c => ReferenceEquals(c, this)); }
         public void SetSiblingIndex(int index)
         {
             if (m_parent == null) return;
             List<Transform> list = m_parent.m_children;
-            list.Remove(this);
+            RemoveChild(m_parent, this);
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }

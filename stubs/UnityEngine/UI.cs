@@ -160,7 +160,7 @@ namespace UnityEngine.UI
             get { return m_group; }
             set
             {
-                if (m_group != null) m_group.m_toggles.Remove(this);
+                if (m_group != null) m_group.m_toggles.RemoveAll(t => ReferenceEquals(t, this));
                 m_group = value;
                 if (m_group != null) m_group.m_toggles.Add(this);
             }
