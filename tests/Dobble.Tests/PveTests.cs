@@ -132,7 +132,7 @@ public class PveTests : GameTest
     }
 
     [Fact]
-    public void SkippingTheTutorialEndsItForGood()
+    public void SkippingTheTutorialEndsItForGoodWithTheFirstDobble()
     {
         StartGame();
         Tap("UISceneLogin._btnGuest");
@@ -145,6 +145,8 @@ public class PveTests : GameTest
         Assert.NotEqual(BattleManager.EGameState.INGAME, BattleManager.Instance.gameState);
         Run(5); // the quit battle stops with its session: it does not finish as a lost match
         Assert.DoesNotContain("match_stop", File.ReadAllText(Path.Combine(dataFolder, "Analytics.log")));
+        Tap("UIDialogGetReward._btnClose"); // the skip's reward brings the first dobble, equipped
+        Assert.Equal("Dobble_1", DobbleDataManager.instance.GetEquiped().Single().dobbleID);
 
         Restart();
         Run(2);
