@@ -11,7 +11,7 @@
 //   gui Text            clicks the OnGUI button or toggle showing that text (the debug panels: gui Cheat for QA)
 //   type Type.Field text  types the text into the active component's InputField and ends the editing, as the keyboard's Done
 //   welvinor NAME [FRIEND..]  signs that user in on the WelviNor stand-in (made the first time), friends there with the
-//                       users named; facebook ID NAME signs that Facebook user in
+//                       users named; facebook ID NAME makes Facebook's sign-in accept that user
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Linq;
@@ -66,13 +66,17 @@ public static class Taps
         if (words[0] == "facebook")
         {
             Facebook.Unity.FB.TestLogIn(words[1], string.Join(" ", words.Skip(2)));
+            Facebook.Unity.FB.LogOut();
             return;
         }
         if (words[0] == "type")
         {
             string[] typed = words[1].Split('.');
             Component owner = null;
-            Engine.RunUntil(() => (owner = Find(FindType(typed[0]))) != null, maxWait);
+            if (!Engine.RunUntil(() => (owner = Find(FindType(typed[0]))) != null, maxWait))
+            {
+                throw new InvalidOperationException("no active " + typed[0]);
+            }
             InputField input = (InputField)owner.GetType().GetField(typed[1], Members).GetValue(owner);
             input.text = string.Join(" ", words.Skip(2));
             input.onEndEdit.Invoke(input.text);

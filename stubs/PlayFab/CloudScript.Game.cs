@@ -119,6 +119,7 @@ namespace PlayFab.Internal
                 List<KeyValuePair<string, int>> contents = Roll(box.ItemId);
                 PlayFabServer.Consume(c.me, box.ItemInstanceId, 1);
                 JsonObject answer = GrantAll(c.me, contents);
+                answer["Inventory"].AsArray().Add(StackJson(box));
                 answer["rewardItems"] = ItemList(contents);
                 return answer;
             });

@@ -231,8 +231,8 @@ public class FriendTests : GameTest
         Assert.Equal("Success", linkResult);
         Assert.Equal("fb-42", Record()["FacebookId"].ToString());
         Assert.Equal("fb-42", LinkedAccountInfo.facebookId);
-        Assert.Equal(gems + 20, UserProfile.current.gameInfo.gem);
-        Assert.Equal(gems + 20, (int)Record()["VirtualCurrency"]["HC"]);
+        Assert.Equal(gems + 50, UserProfile.current.gameInfo.gem);
+        Assert.Equal(gems + 50, (int)Record()["VirtualCurrency"]["HC"]);
 
         LinkFacebook(unlink: true);
         Tap("MessageBox._btnOption1");
@@ -489,5 +489,38 @@ public class FriendTests : GameTest
         Assert.Empty(Record(a)["Game"]["Mails"].AsObject().Where(m => (int)m.Value["emailType"] == 10));
         Assert.Empty(Record(a)["Friends"].AsArray());
         Assert.Empty(Record(b)["Friends"].AsArray());
+    }
+
+    void LinkFacebookAs(string id, string name)
+    {
+        FB.TestLogIn(id, name);
+        FB.LogOut();
+        LinkFacebook();
+        Tap("UIDialogSingleReward._btnOk");
+        Assert.True(RunUntil(() => linkResult != null || linkError != null));
+    }
+
+    [Fact]
+    public void AFacebookInvitationMakesTheInviterTheNewPlayersInviterAndRewardsThem()
+    {
+        StartNewGuest();
+        string a = UserProfile.current.account.id;
+        LinkFacebookAs("fb-ann", "Ann");
+        string invited = null;
+        FB.TestPickFriends("fb-ben");
+        LinkAccountManager.instance.InviteFacebookFriends(r => invited = r);
+        Assert.True(RunUntil(() => invited != null));
+        Assert.Equal("Request sent", GlobalUIHint.instance.curTextHint);
+
+        NewGuestOn(SECOND_DEVICE);
+        LinkFacebookAs("fb-ben", "Ben");
+        Assert.Equal(a, Record()["UserData"]["InviterId"].ToString());
+        Assert.Equal("fb-ben", Record(a)["Game"]["FacebookInvites"][0]["facebookId"].ToString());
+
+        StartOnDevice(null);
+        Tap("UISceneLogin._btnGuest");
+        WaitForMainMenu();
+        Assert.True((bool)Record(a)["Game"]["FacebookInvites"][0]["gotReward"]);
+        Assert.Equal(1, UserProfile.current.gameInfo.facebookInvitationSuccessCount);
     }
 }
