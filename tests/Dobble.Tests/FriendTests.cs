@@ -173,6 +173,8 @@ public class FriendTests : GameTest
         Assert.Equal(new[] { b[1], UserProfile.current.gameInfo.gem.ToString(), UserProfile.current.gameInfo.gold.ToString() }, local.Select(t => t.text));
         Assert.Equal(new[] { Record(a)["UserData"]["NickName"].ToString(), Record(a)["VirtualCurrency"]["HC"].ToString(), Record(a)["VirtualCurrency"]["SC"].ToString() }, cloud.Select(t => t.text));
 
+        // the other account lost its WelviNor generic id meanwhile: removing it there is refused, which the move passes over
+        EditRecord(a, me => me["GenericIds"].AsObject().Remove("zenmerix"));
         Tap("Button@BtnLocal.OnPointerClick");
         Assert.True(RunUntil(() => Find<UIDialogNewUnlocked>() != null));
         Run(1.5f);
@@ -181,7 +183,6 @@ public class FriendTests : GameTest
         Assert.True(RunUntil(() => linkResult != null || linkError != null));
         Assert.Equal("Success", linkResult);
         Assert.Null(Record(a)["CustomId"]);
-        Assert.Null(Record(a)["GenericIds"]["zenmerix"]);
         Assert.Equal("PlayReal_" + WelviNor.Service.WelviNorService.ByName("wendy").id, Record(b[0])["CustomId"].ToString());
         Assert.Equal(b[0], WelviNor.Service.WelviNorService.ByName("wendy").partnerUserIds["19"]);
     }
@@ -522,5 +523,39 @@ public class FriendTests : GameTest
         WaitForMainMenu();
         Assert.True((bool)Record(a)["Game"]["FacebookInvites"][0]["gotReward"]);
         Assert.Equal(1, UserProfile.current.gameInfo.facebookInvitationSuccessCount);
+    }
+
+    [Fact]
+    public void TheLoginScreensFacebookAndWelviNorButtonsLinkANewDevicesAccount()
+    {
+        TutorialProgressRecorder.UpdateProgress(1, true);
+        StartGame();
+        Assert.True(RunUntil(() => Find<UISceneLogin>() != null && Find<UISceneLogin>().interactable));
+        FB.TestLogIn("fb-fay", "Fay");
+        FB.LogOut();
+        Tap("UISceneLogin._btnFacebook");
+        WaitForMainMenu();
+        Assert.Equal("fb-fay", Record()["FacebookId"].ToString());
+        Assert.Equal("fb-fay", LinkedAccountInfo.facebookId);
+
+        string b = WelviNorPlayerOn(SECOND_DEVICE, "wes");
+        WelviNor.Service.WelviNorUser wes = WelviNor.Service.WelviNorService.ByName("wes");
+        Assert.Equal("PlayReal_" + wes.id, Record(b)["CustomId"].ToString());
+        Assert.Equal("PlayReal_" + wes.id, Record(b)["GenericIds"]["zenmerix"].ToString());
+        Assert.Equal(b, wes.partnerUserIds["19"]);
+        Assert.Equal("wes", LinkedAccountInfo.playrealName);
+    }
+
+    [Fact]
+    public void ALinkedWelviNorPlayerGetsTheNordadexDobbleAtLoginOnceTheTutorialIsDone()
+    {
+        WelviNorPlayerOn(null, "nora");
+        Assert.False(NordadexAccountDobbleUtility.IsUnlocked());
+        TutorialProgressRecorder.UpdateProgress(12, true);
+        StartOnDevice(null);
+        Tap("UISceneLogin._btnGuest");
+        WaitForMainMenu();
+        Assert.True(NordadexAccountDobbleUtility.IsUnlocked());
+        Assert.NotNull(Record()["Game"]["Dobbles"]["Dobble_9"]);
     }
 }
