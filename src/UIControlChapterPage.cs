@@ -121,5 +121,6 @@ public class UIControlChapterPage : UIBase
 
     void OnClickReturn()
     {
+        MonoSingleton<UIManager>.instance.CloseTop();
     }
 }

@@ -168,7 +168,11 @@ public class UIControlLevelPage : UIBase
             {
                 if (tempProgress.locked)
                 {
-                    if (_currentProgressInfo.starRecord > 0)
+                    if (_currentProgressInfo == null)
+                    {
+                        _currentProgressInfo = tempProgress;
+                    }
+                    else if (_currentProgressInfo.starRecord > 0)
                     {
                         UpdateProgressByLevel(tempProgress);
                     }

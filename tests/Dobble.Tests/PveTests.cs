@@ -154,6 +154,23 @@ public class PveTests : GameTest
     }
 
     [Fact]
+    public void AChapterWithItsFirstLevelLockedShowsItLockedAndTheReturnsLeadBackToTheMainMenu()
+    {
+        StartNewGuest();
+        Tap("UISceneMainMenu.OnClickStory");
+        Tap("UIControlChapterItem@2._button");
+        Run(1f); // the level list slides in
+        Assert.Equal(2, UIControlLevelPage._currentChapterIndex);
+        Assert.True(Object.FindObjectsOfType<UIControlLevelItem>().Single(i => i.isActiveAndEnabled && i.data.level == 1).locked);
+
+        Tap("UIControlFooter._btnReturn");
+        Assert.False(IsOpen("UISceneLevelPage"));
+        Tap("UIControlChapterPage.OnClickReturn");
+        Assert.False(IsOpen("UISceneStory"));
+        Assert.True(IsOpen("UISceneMainMenu"));
+    }
+
+    [Fact]
     public void WinningALevelThroughTheLevelPageGivesStarsAndRewardsAndOpensTheNextLevel()
     {
         StartNewGuest();
