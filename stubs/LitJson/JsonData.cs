@@ -248,7 +248,8 @@ namespace LitJson
                     sb.Append(']');
                     break;
                 case JsonType.String:
-                    WriteString((string)d.value, sb);
+                    if (d.value == null) sb.Append("null");
+                    else WriteString((string)d.value, sb);
                     break;
                 case JsonType.Boolean:
                     sb.Append((bool)d.value ? "true" : "false");
