@@ -59,7 +59,7 @@ public class UISceneEventGoldRush : UIBase
 
     void Update()
     {
-        _txtRemainTime.text = TimeManager.instance.CDFormatStr((int)(_endStamp - TimeManager.instance.serverStampSeconds));
+        _txtRemainTime.text = TimeManager.instance.CDFormatStr((int)System.Math.Min(int.MaxValue, _endStamp - TimeManager.instance.serverStampSeconds));
     }
 
     public void SetEventIsFinish(bool isFinish)
