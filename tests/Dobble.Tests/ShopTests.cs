@@ -118,6 +118,20 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void ADobbleAtLevelFiveShowsItsCardInfoWithTheNextLevelUpsCost()
+    {
+        StartNewGuest();
+        Game.dobbleInfos["Dobble_2"] = new DobbleInfo("Dobble_2", 5);
+        DobbleDataManager.instance.UpdateDobbleData();
+        Tap("UISceneMainMenu.OnClickCollections");
+        Object.FindObjectsOfType<UIControlCardForCollection>().Single(c => c.isActiveAndEnabled && c._dobbleProperty.id == "Dobble_2").OnPointerClick(null);
+        Run(0.1f);
+        UIDialogDobbleCardInfo info = Find<UIDialogDobbleCardInfo>();
+        Assert.Equal("5", Text(info, "_txtLevel"));
+        Assert.Equal("500", Text(info, "_txtLevelUpCost"));
+    }
+
+    [Fact]
     public void TheCollectionShowsTheBoughtCardsAndALevelUpRaisesTheLevel()
     {
         OpenShop();
