@@ -33,6 +33,7 @@ public static class Scenes
         ShopParts.Build();
         ArenaParts.Build();
         EventParts.Build();
+        DailySoloParts.Build();
         SettingsParts.Build();
         FriendParts.Build();
     }

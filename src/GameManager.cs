@@ -20,6 +20,7 @@ public class GameManager : MonoSingleton<GameManager>
         PVPDataManager.instance.LoadXml();
         DailyMissonController.instance.Init();
         GoldRushEventDataManager.instance.LoadXML();
+        EventDataManager.instance.LoadXML();
         BoxRewardPoolConfig.LoadXML();
     }
 

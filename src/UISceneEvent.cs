@@ -22,6 +22,12 @@ public class UISceneEvent : UIBase
         base.Open(userData);
         MonoSingleton<UIManager>.instance.TopScreenType = AnalyticsLogger.EScreenType.EVENT;
         _btnGoldRush.interactable = MonoSingleton<GoldRushEventController>.instance.GREventInfo != null;
+        // the events seen once: the main menu's daily solo button leads to the daily solo from then on
+        if (!TutorialProgressRecorder.IsTutorialCompleted(1004))
+        {
+            TutorialProgressRecorder.UpdateProgress(1004, true);
+            TutorialProgressRecorder.SyncProgress();
+        }
     }
 
     protected override void OnEscape()

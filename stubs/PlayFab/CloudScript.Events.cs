@@ -1,5 +1,5 @@
 // Stands in for the game's CloudScript: the gold rush events (the title's GoldRush table): each player's status, the
-// tasks that arena battles move on, task rewards and round boxes.
+// tasks that arena battles move on, task rewards and round boxes; the daily solo's ranking and rewards.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,6 +60,65 @@ namespace PlayFab.Internal
                 answer["goldRushStatus"] = GoldRushStatuses(c.me);
                 return answer;
             });
+        }
+
+        // Daily solo: each player's best score in the time slot played (Game.DailySolo {slot, score}), ranked among the
+        // players of that slot; a call naming another slot ends the last one: its players get their rank's reward by mail.
+        static void RegisterDailySolo()
+        {
+            Register("refreshDailySoloInfo", c =>
+            {
+                string slot = c.Opt("solo_group_id") ?? string.Empty;
+                CloseDailySolo(slot);
+                if (c.Opt("score") != null)
+                {
+                    JsonObject solo = Obj(c.me.Game, "DailySolo");
+                    solo["slot"] = slot;
+                    solo["score"] = Math.Max(I(solo["score"]), int.Parse(c.Opt("score")));
+                }
+                List<PlayerRecord> board = DailySoloBoard(slot);
+                var ranks = new JsonArray();
+                foreach (JsonNode position in c.Json("ranks").AsArray())
+                {
+                    ranks.Add(DailySoloEntry(board, I(position)));
+                }
+                return new JsonObject { ["day"] = slot, ["ranks"] = ranks, ["user"] = DailySoloEntry(board, board.IndexOf(c.me)) };
+            });
+        }
+
+        static List<PlayerRecord> DailySoloBoard(string slot)
+        {
+            return PlayFabServer.State.Players.Values.Where(p => p.Game["DailySolo"] != null && p.Game["DailySolo"]["slot"].ToString() == slot)
+                .OrderByDescending(p => I(p.Game["DailySolo"]["score"])).ToList();
+        }
+
+        // A leaderboard entry {PlayFabId, DisplayName, StatValue, Position}, empty past the board's end.
+        static JsonObject DailySoloEntry(List<PlayerRecord> board, int position)
+        {
+            if (position < 0 || position >= board.Count)
+            {
+                return new JsonObject();
+            }
+            PlayerRecord p = board[position];
+            return new JsonObject { ["PlayFabId"] = p.PlayFabId, ["DisplayName"] = p.DisplayName ?? string.Empty, ["StatValue"] = I(p.Game["DailySolo"]["score"]), ["Position"] = position };
+        }
+
+        // A reward box comes opened: the mail holds its contents; the mail's content names the rank and the slot.
+        static void CloseDailySolo(string slot)
+        {
+            foreach (string old in PlayFabServer.State.Players.Values.Where(p => p.Game["DailySolo"] != null).Select(p => p.Game["DailySolo"]["slot"].ToString()).Where(s => s != slot).Distinct().ToList())
+            {
+                List<PlayerRecord> board = DailySoloBoard(old);
+                for (int i = 0; i < board.Count; i++)
+                {
+                    JsonNode reward = PlayFabServer.Data["Rewards"]["DailySolo"].AsArray().First(r => I(r["RankMax"]) >= i + 1);
+                    var items = Counts((JsonObject)Copy(reward["Items"]))
+                        .SelectMany(r => PlayFabServer.Data["DropTables"][r.Key] == null ? new[] { r } : Enumerable.Range(0, r.Value).SelectMany(n => Roll(r.Key)));
+                    JsonObject mail = SendMail(board[i], (int)MailKind.DailySoloReward, "system", "LOC_DAILYSOLO_REWARD", items);
+                    Obj(board[i].Game, "Mails")[mail["uniqueKey"].ToString()]["content"] = new JsonObject { ["RankIndex"] = (i + 1).ToString(), ["SoloID"] = old }.ToJsonString();
+                    board[i].Game.Remove("DailySolo");
+                }
+            }
         }
 
         static IEnumerable<KeyValuePair<string, JsonNode>> GoldRushEvents()

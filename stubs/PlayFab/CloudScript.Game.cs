@@ -232,16 +232,6 @@ namespace PlayFab.Internal
                 return new JsonObject { ["infos"] = new JsonArray(Ladder().Skip(start - 1).Take(count).Select(e => (JsonNode)e).ToArray()) };
             });
             Register("getCharacterRank", c => new JsonObject { ["info"] = Ladder().First(e => e["PlayFabId"].ToString() == c.me.PlayFabId) });
-            Register("refreshDailySoloInfo", c =>
-            {
-                string day = c.Opt("solo_group_id") ?? DateTime.UtcNow.ToString("yyyyMMdd");
-                JsonObject solo = Obj(c.me.Game, "DailySolo");
-                if (c.Opt("score") != null && int.Parse(c.Opt("score")) > I(solo[day]))
-                {
-                    solo[day] = int.Parse(c.Opt("score"));
-                }
-                return new JsonObject { ["day"] = day };
-            });
         }
 
         static JsonObject Mails(PlayerRecord p, Func<JsonNode, bool> kind)

@@ -15,6 +15,7 @@ namespace PlayFab.Internal
         Reward = 0,
         DuelReward = 1,
         PVPResult = 2,
+        DailySoloReward = 8,
         FriendRequest = 10,
         FriendGift = 13,
     }
@@ -64,6 +65,7 @@ namespace PlayFab.Internal
                 RegisterSocial();
                 RegisterArena();
                 RegisterEvents();
+                RegisterDailySolo();
             }
             Func<Call, JsonNode> function;
             if (request.FunctionName == null || !s_functions.TryGetValue(request.FunctionName, out function))

@@ -357,4 +357,143 @@ public class EventTests : GameTest
         Assert.NotNull(Find<UIControlGoldRushTaskCell>("400"));
         Assert.False(Field<Button>(Find<UISceneEventGoldRush>(), "_btnBox").interactable);
     }
+
+    // The player at level 3, back at the main menu at that time (UTC), the events hub seen once (tutorial 1004) or not.
+    void DailySoloPlayerAt(System.DateTime utc, bool hubSeen = true)
+    {
+        TutorialProgressRecorder.UpdateProgress(1004, hubSeen);
+        LevelUpTo3();
+        SetTime(utc);
+    }
+
+    static void SetTime(System.DateTime utc)
+    {
+        TimeManager.instance.Initialize(TimeUtility.UTCToStamp(utc) * 1000);
+    }
+
+    static readonly System.DateTime Monday = new System.DateTime(2026, 12, 7, 0, 0, 0, System.DateTimeKind.Utc);
+
+    UISceneEventDailySolo OpenDailySolo()
+    {
+        Tap("UISceneMainMenu.OnClickDailySolo");
+        Assert.True(RunUntil(() => Find<UISceneEventDailySolo>() != null && !IsLoading(), 10f), "no daily solo; " + Taps.Where());
+        Run(0.5f);
+        return Find<UISceneEventDailySolo>();
+    }
+
+    [Fact]
+    public void ADailySoloBattleFromTheMainMenuUploadsItsScoreAndShowsTheResult()
+    {
+        StartNewGuest();
+        DailySoloPlayerAt(Monday.AddHours(17), false);
+        // The first time the button shows the events hub; from then on the daily solo, Monday's speed run.
+        Tap("UISceneMainMenu.OnClickDailySolo");
+        Tap("UISceneEvent._btnBack");
+        UISceneEventDailySolo screen = OpenDailySolo();
+        Assert.Equal("Speed run", Field<Text>(screen, "_txtEventName").text);
+        Assert.Equal("-", Field<Text>(screen, "_txtRank").text);
+
+        Tap("UISceneEventDailySolo._btnPlay");
+        Assert.True(RunUntil(() => BattleManager.Instance.currentGameModeEntity != null
+            && BattleManager.Instance.currentGameModeEntity.gameModeState == DobbleGameMode.EGameModeState.PLAYING, 30f), "no battle; " + Taps.Where());
+        Assert.Equal(EBattleType.EVENT_DAILY_SOLO, BattleManager.Instance.battleType);
+        Assert.Equal(EGameMode.TIME_CHALLENGE, BattleManager.Instance.gameMode);
+        while (Find<UISceneEventDailySolo>() == null && BattleManager.Instance.currentGameModeEntity.gameModeState == DobbleGameMode.EGameModeState.PLAYING)
+        {
+            CardController cards = BattleManager.Instance.cardController;
+            if (cards.cardStateController.CheckIdle() && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
+            {
+                List<int> bottom = Ids(cards.symbolListB);
+                Tap("Symbol@Symbol" + Ids(cards.symbolListA).FirstOrDefault(bottom.Contains) + ".OnPointerDown");
+            }
+            Run(0.3f);
+        }
+        Assert.True(RunUntil(() => Find<UISceneEventDailySolo>() != null && !IsLoading(), 60f), "no result; " + Taps.Where());
+
+        int score = BattleManager.Instance.gameResult.gameScoreResult.totalScore;
+        Assert.True(score > 0);
+        EditRecord(me =>
+        {
+            Assert.Equal("1", (string)me["Game"]["DailySolo"]["slot"]);
+            Assert.Equal(score, (int)me["Game"]["DailySolo"]["score"]);
+        });
+        string points = string.Format("{0:n0} pts", score);
+        Assert.Equal(points, Field<Text>(screen, "_txtScore").text);
+        Assert.Equal("You are in the ranking: your reward comes when the event ends", Field<Text>(screen, "_txtResult").text);
+        Assert.Equal("1", Field<Text>(screen, "_txtRank").text);
+        UIControlDailySoloRewardItem first = Find<UIControlDailySoloRewardItem>("1st!");
+        Assert.Equal(points, Field<Text>(first, "_txtScoreToBeat").text);
+        Assert.True(Field<Image>(first, "_imgPlayerMark").gameObject.activeSelf);
+    }
+
+    static void PlaceInDailySolo(JsonNode player, string slot, int score)
+    {
+        player["Game"]["DailySolo"] = new JsonObject { ["slot"] = slot, ["score"] = score };
+    }
+
+    [Fact]
+    public void AnEndedSlotMailsEachPlayerTheRewardOfTheirRankCollectedOnce()
+    {
+        StartNewGuest();
+        DailySoloPlayerAt(Monday.AddHours(17));
+        EditRecord(me =>
+        {
+            PlaceInDailySolo(me, "1", 300);
+            JsonNode rival = JsonNode.Parse("{\"PlayFabId\":\"rival\",\"Game\":{}}");
+            PlaceInDailySolo(rival, "1", 500);
+            me.Parent["rival"] = rival;
+        });
+        UISceneEventDailySolo screen = OpenDailySolo();
+        Assert.Equal("2", Field<Text>(screen, "_txtRank").text);
+        Assert.Null(Find<UIDialogDailySoloReward>());
+
+        // Tuesday's slot ends Monday's: second place, a silver box, which comes opened.
+        Tap("UISceneEventDailySolo._btnBack");
+        SetTime(Monday.AddDays(1).AddHours(17));
+        screen = OpenDailySolo();
+        Assert.Equal("-", Field<Text>(screen, "_txtRank").text);
+        UIDialogDailySoloReward dialog = Find<UIDialogDailySoloReward>();
+        Assert.Equal("2", Field<Text>(dialog, "_txtRank").text);
+        Assert.Equal("Speed run", Field<Text>(dialog, "_txtEventName").text);
+        int gold = Game.gold;
+        Tap("UIDialogDailySoloReward._btnCollect");
+        Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 5f), "no box; " + Taps.Where());
+        Assert.Equal(UISceneOpenBox.EBoxType.DailySoloEventBox, Find<UISceneOpenBox>().BoxType);
+        Assert.Equal(gold + 300, Game.gold);
+        Assert.True(RunUntil(() => !IsOpen("UIDialogDailySoloReward"), 5f));
+        EditRecord(me =>
+        {
+            Assert.Null(me["Game"]["DailySolo"]);
+            Assert.True((bool)me["Game"]["Mails"].AsObject().Select(m => m.Value).Single(m => (int)m["emailType"] == 8)["picked"]);
+            JsonNode rivalMail = me.Parent["rival"]["Game"]["Mails"].AsObject().Single().Value;
+            Assert.Equal("{\"RankIndex\":\"1\",\"SoloID\":\"1\"}", (string)rivalMail["content"]);
+        });
+
+        Restart();
+        SetTime(Monday.AddDays(1).AddHours(17));
+        OpenDailySolo();
+        Assert.Null(Find<UIDialogDailySoloReward>());
+        Assert.Equal(gold + 300, Game.gold);
+    }
+
+    [Fact]
+    public void TheDailySoloSlotFollowsTheWeekdayFromTheRefreshTimeOn()
+    {
+        StartNewGuest();
+        Tap("UISceneMainMenu.OnClickDailySolo");
+        Assert.False(IsOpen("UISceneEventDailySolo"));
+        Assert.False(IsOpen("UISceneEvent"));
+
+        DailySoloPlayerAt(Monday.AddHours(15));
+        // Slots turn at 16:00 UTC; the weekend's runs from Saturday's to Monday's.
+        var slots = new[] { new { hours = 15.9, slot = 6 }, new { hours = 16.1, slot = 1 }, new { hours = 4 * 24 + 15.9, slot = 4 }, new { hours = 4 * 24 + 16.1, slot = 5 }, new { hours = 5 * 24 + 16.1, slot = 6 }, new { hours = 6 * 24 + 12.0, slot = 6 } };
+        foreach (var at in slots)
+        {
+            SetTime(Monday.AddHours(at.hours));
+            UISceneEventDailySolo screen = OpenDailySolo();
+            Assert.Equal(at.slot, DailySoloEventController.instance.dailySoloTimeSlot);
+            Assert.Equal(at.slot == 6 ? "Weekend" : Monday.AddDays(at.slot - 1).DayOfWeek.ToString(), Field<Text>(screen, "_txtDay").text);
+            Tap("UISceneEventDailySolo._btnBack");
+        }
+    }
 }

@@ -12,6 +12,8 @@ namespace Dobble.Net
     public class RefreshDailySoloInfoResult : NetResult
     {
         public string day;
+        public List<UserEventRankInfo> ranks = new List<UserEventRankInfo>();
+        public UserEventRankInfo userRank;
     }
 
     public interface IRefreshDailySoloInfoAPI : INetGameAPI<RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult, NetError>
