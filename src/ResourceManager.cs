@@ -38,9 +38,10 @@ public class ResourceManager : MonoSingleton<ResourceManager>
         return null;
     }
 
+    // A bundle's file, named after it: its request finishes at once and its assets load from Resources.
     public string GetResourceFileName(string assetBundleName)
     {
-        return null;
+        return assetBundleName;
     }
 
     public bool IsTagedFileLoaded(List<string> tags)

@@ -138,6 +138,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
         string m_state = "";
+        // the events at the end of its default state's clip (a prefab line "Animator Event ..."): no clip plays here, so it ends at once
+        internal string[] m_clipEndEvents;
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -153,6 +155,10 @@ namespace UnityEngine
         public void Rebind() { m_params.Clear(); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_name = m_state, normalizedTime = 1f }; }
         public static int StringToHash(string name) { return name.GetHashCode(); }
+        void OnEnable()
+        {
+            if (m_clipEndEvents != null) foreach (string e in m_clipEndEvents) SendMessage(e, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public class Camera : Behaviour

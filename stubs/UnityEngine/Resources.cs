@@ -105,9 +105,15 @@ namespace UnityEngine
                     line = line.Substring(slash + 1);
                     if (line.Length == 0) continue;
                 }
-                Type t = FindType(line);
+                // "Animator Event ...": the events at the end of the animator's default clip
+                string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                Type t = FindType(words[0]);
                 if (t == null) Debug.LogError("Prefab " + file + ": no component type " + line);
-                else target.AddComponent(t);
+                else
+                {
+                    Animator animator = target.AddComponent(t) as Animator;
+                    if (animator != null && words.Length > 1) animator.m_clipEndEvents = words.Skip(1).ToArray();
+                }
             }
             return go;
         }
