@@ -109,11 +109,12 @@ public static class Taps
         Component target = null;
         Selectable button = null;
         FieldInfo field = FindField(type, member);
+        // as a player's tap: once the target has started and the button is shown, clickable and wired
         Engine.RunUntil(() =>
         {
             target = Find(type, objectName);
             button = target != null && field != null ? field.GetValue(target) as Selectable : null;
-            return target != null && (field == null || (button != null && button.isActiveAndEnabled && button.IsInteractable()));
+            return target != null && Started(target) && (field == null || Clickable(button));
         }, maxWait);
         if (target == null)
         {
@@ -121,9 +122,9 @@ public static class Taps
         }
         if (field != null)
         {
-            if (button == null || !button.isActiveAndEnabled || !button.IsInteractable())
+            if (!Clickable(button))
             {
-                throw new InvalidOperationException(type.Name + "." + member + " is not shown or not clickable");
+                throw new InvalidOperationException(type.Name + "." + member + " is not shown, not clickable or not wired");
             }
             Click(button, args);
         }
@@ -132,6 +133,18 @@ public static class Taps
             Call(target, member, args);
         }
         Engine.Frame();
+    }
+
+    static readonly FieldInfo s_started = typeof(Behaviour).GetField("m_started", Members);
+
+    static bool Started(Component c)
+    {
+        return !(c is MonoBehaviour) || (bool)s_started.GetValue(c);
+    }
+
+    static bool Clickable(Selectable button)
+    {
+        return button != null && button.isActiveAndEnabled && button.IsInteractable() && (!(button is Button) || ((Button)button).onClick.listenerCount > 0);
     }
 
     // The active component of a type, the newest when there are several.
