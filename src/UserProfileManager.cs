@@ -161,6 +161,14 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
                 break;
             case ItemType.Symbol: gameInfo.symbolInfos[item.id] = new SymbolInfo { id = item.id }; break;
             case ItemType.DobbleCard:
+                // a card of a dobble the player lacks unlocks it, as the server's grant does
+                DobbleCardTemplateInfo card;
+                if (GamePlayDataManager.instance.dobbleCardInfos.TryGetValue(item.id, out card) && !gameInfo.dobbleInfos.ContainsKey(card.dobbleId))
+                {
+                    SetDobble(card.dobbleId, 1);
+                }
+                AddToInventory(item.id, item.count);
+                break;
             case ItemType.PowerCard:
             case ItemType.Box:
             case ItemType.UnlimitEnergy:
@@ -260,6 +268,11 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
         info.isNew = true;
         UserProfile.current.gameInfo.dobbleInfos[id] = info;
         UserProfile.current.gameInfo.hasNewDobble = true;
+        if (MonoSingleton<DobbleDataManager>.HasCreatedInstance)
+        {
+            // the collection reads what the dobble data holds: a first dobble is equipped at once
+            MonoSingleton<DobbleDataManager>.instance.UpdateDobbleData();
+        }
         EventDispatcher.Instance.DispatchEvent("DobbleUnlocked", id);
     }
 

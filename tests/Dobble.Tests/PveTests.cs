@@ -120,15 +120,19 @@ public class PveTests : GameTest
 
         PlayBattle();
         Tap("UIDialogPVEWinNew.btnContinue");
+        Tap("UIDialogNewUnlocked.btnOk"); // the level's first win brings the first dobble, shown in its preview
+        Tap("UIDialogPreview._btnGotIt");
 
         Assert.True(RunUntil(() => !TutorialManager.instance.IsInTutorial && Find<UISceneMainMenu>() != null, 10f), Taps.Where());
         Assert.True(TutorialProgressRecorder.IsTutorialCompleted(1));
         Assert.True(Progress(983).starRecord > 0);
+        Assert.Equal("Dobble_1", DobbleDataManager.instance.GetEquiped().Single().dobbleID);
 
         Restart();
         Run(2);
         Assert.False(TutorialManager.instance.IsInTutorial);
         Assert.True(IsOpen("UISceneMainMenu"));
+        Assert.True(Game.dobbleInfos.ContainsKey("Dobble_1"), "the first dobble is not kept");
     }
 
     [Fact]
