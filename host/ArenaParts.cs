@@ -2,9 +2,9 @@
 // dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images, text outlines,
 // the result dialog's slots and the key reward boxes.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class ArenaParts
 {
@@ -163,28 +163,5 @@ public static class ArenaParts
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent, false);
         return go;
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, name);
-    }
-
-    static object Get(object target, string name)
-    {
-        return Field(target, name).GetValue(target);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target, name).SetValue(target, value);
     }
 }

@@ -1,8 +1,8 @@
 // What the daily solo prefabs hold besides their root components, as the prefab files would: the screen's reward
 // rank item and the rank sprites of the rank items and of the reward dialog.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
+using static Fields;
 
 public static class DailySoloParts
 {
@@ -26,10 +26,5 @@ public static class DailySoloParts
     static T Root<T>(string prefab) where T : Component
     {
         return Resources.Load<GameObject>(prefab).GetComponent<T>();
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

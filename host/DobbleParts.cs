@@ -1,7 +1,7 @@
 // What the battle scene holds for the dobbles, their skills and the tricks, wired to their prefabs as the scene file would be.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class DobbleParts
 {
@@ -96,28 +96,5 @@ public static class DobbleParts
     static GameObject Prefab(string path)
     {
         return Resources.Load<GameObject>(path);
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, name);
-    }
-
-    static object Get(object target, string name)
-    {
-        return Field(target, name).GetValue(target);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target, name).SetValue(target, value);
     }
 }

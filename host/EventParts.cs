@@ -2,10 +2,10 @@
 // would: the progress reward items of the missions dialog, a mission's icon parts, the seven day cells of the login
 // grids with the reward item they instantiate, the flying reward and the gold rush's task cell.
 using System.Collections;
-using System.Reflection;
 using Dobble;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class EventParts
 {
@@ -74,20 +74,5 @@ public static class EventParts
     static Component Root(string prefab, System.Type type)
     {
         return Resources.Load<GameObject>(prefab).GetComponent(type);
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    }
-
-    static object Get(object target, string name)
-    {
-        return Field(target, name).GetValue(target);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target, name).SetValue(target, value);
     }
 }

@@ -1,9 +1,9 @@
 // What the friend screen's and the account choice's prefabs hold besides their root components, as the prefab files
 // would: the friend screen's three tabs (friends, search, messages) with their buttons and panels, the search and
 // message panels hidden at first; the three texts (name, gems, gold) of each side of the local-versus-cloud choice.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class FriendParts
 {
@@ -43,15 +43,5 @@ public static class FriendParts
                 }
             }
         }
-    }
-
-    static object Get(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

@@ -3,6 +3,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class MainMenuParts
 {
@@ -36,10 +37,5 @@ public static class MainMenuParts
             }
             flashes.SetValue(menu, animators);
         }
-    }
-
-    static object Get(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 }

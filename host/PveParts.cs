@@ -1,9 +1,9 @@
 // What the adventure screens' prefabs hold besides their root components, as the prefab files would: the chapter
 // page's chapter items, the level page's scroll view, the footer's power slots and its flying energy.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class PveParts
 {
@@ -86,28 +86,5 @@ public static class PveParts
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent, false);
         return child.transform;
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, name);
-    }
-
-    static object Get(object target, string name)
-    {
-        return Field(target, name).GetValue(target);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target, name).SetValue(target, value);
     }
 }

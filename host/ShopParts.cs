@@ -1,9 +1,9 @@
 // What the shop, box and collection prefabs hold besides their root components, as the prefab files would: badge
 // numbers inside their badges, icon and end-point lists, the prefabs they instantiate, the opening box's parts.
 using System.Collections;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Fields;
 
 public static class ShopParts
 {
@@ -144,28 +144,5 @@ public static class ShopParts
             GameObject item = New("Item", New(field + " " + list.Count, owner.transform).transform);
             list.Add(type == typeof(GameObject) ? (object)item : item.AddComponent(type));
         }
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, name);
-    }
-
-    static object Get(object target, string name)
-    {
-        return Field(target, name).GetValue(target);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target, name).SetValue(target, value);
     }
 }
