@@ -11,6 +11,12 @@ public class GameManager : MonoSingleton<GameManager>
     // Where dialogs made outside the UIManager's forms go.
     public GameObject dialogContainer;
 
+    // The older duels' result menu (PVPManager).
+    public UIDuelGameResultMenu uiDialogDuelGameResultVC
+    {
+        get { return UIDuelGameResultMenu.instance; }
+    }
+
     void Awake()
     {
         GameConfig.LoadXml();

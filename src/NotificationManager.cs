@@ -17,4 +17,10 @@ public class NotificationManager : MonoSingleton<NotificationManager>
     {
         onResult(null);
     }
+
+    // A push to another player's device: there is no push service here, so it is only logged.
+    public void PostNotification(string notificationId, string message)
+    {
+        Debugger.Log(string.Format("Notification to {0}: {1}", notificationId, message));
+    }
 }

@@ -407,8 +407,8 @@ public class PVPManager : MonoSingleton<PVPManager>
         {
             Debug.Log(string.Format("<color=red>start challenge failed!</color>"));
             GameManager.instance.battleSession.SetActive(false);
-            UIContextManager.instance.Push(GameManager.instance.uisceneDuel.gameObject, AnalyticsLogger.EScreenType.CHALLENGE);
-			GameManager.instance.uiFixedPlayerInfoVC.gameObject.SetActive(true);
+            UIManager.instance.Open("UISceneDuel");
+			UIManager.instance.Open("UIFixedPlayerInfo");
 			LoadingManager.instance.HideLoading();
             yield break;
         }
@@ -423,7 +423,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         if (!string.IsNullOrEmpty(rivalNotificationId))
         {
             var notification = string.Format("{0} has challenged you! Play Now!", rivalName);
-            OneSignalManager.instance.PostNotification(rivalNotificationId, notification);
+            NotificationManager.instance.PostNotification(rivalNotificationId, notification);
         } 
 
         yield return StartCoroutine(StartNetGetPVPInfo(_info));
@@ -484,7 +484,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         if (!string.IsNullOrEmpty(rivalNotificationId))
         {
             var notification = string.Format("{0} answered your challenge! Check out the result!", rivalName);
-            OneSignalManager.instance.PostNotification(rivalNotificationId, notification);
+            NotificationManager.instance.PostNotification(rivalNotificationId, notification);
         }
         UserProfileManager.instance.Save();
         if (!string.IsNullOrEmpty(epbResult.result.mail.uniqueKey))
@@ -817,12 +817,12 @@ public class PVPManager : MonoSingleton<PVPManager>
 		LoadingManager.instance.HideLoading();
 
         AnalyticsLogger.instance.LogScreen(
-			UIContextManager.instance.TopScreenType,
+			UIManager.instance.TopScreenType,
 			AnalyticsLogger.EScreenType.BATTLE_SCENE,
         	AnalyticsLogger.ENavActionType.CLICK_BUTTON
 		);
-		UIContextManager.instance.Pop();
-		UIContextManager.instance.PushScreenType(AnalyticsLogger.EScreenType.BATTLE_SCENE);
+		UIManager.instance.CloseTop();
+		UIManager.instance.TopScreenType = AnalyticsLogger.EScreenType.BATTLE_SCENE;
 	}
 
 	private IEnumerator StartTutorialBattleProc(PVPBattleInfo info)
@@ -866,12 +866,12 @@ public class PVPManager : MonoSingleton<PVPManager>
 
 
         AnalyticsLogger.instance.LogScreen(
-			UIContextManager.instance.TopScreenType,
+			UIManager.instance.TopScreenType,
 			AnalyticsLogger.EScreenType.BATTLE_SCENE,
         	AnalyticsLogger.ENavActionType.CLICK_BUTTON
 		);
-		UIContextManager.instance.Pop();
-		UIContextManager.instance.PushScreenType(AnalyticsLogger.EScreenType.BATTLE_SCENE);
+		UIManager.instance.CloseTop();
+		UIManager.instance.TopScreenType = AnalyticsLogger.EScreenType.BATTLE_SCENE;
 
 		yield break;
 	}
@@ -1225,7 +1225,7 @@ public class PVPManager : MonoSingleton<PVPManager>
     {
         if (UserProfileManager.instance.energy < 1)
         {
-            GameManager.instance.uiDialogBuyEnergyVC.Show();
+            UIDialogBuyEnergy.ShowDialog();
             AnalyticsLogger.instance.LogScreen(AnalyticsLogger.ENavActionType.CLICK_CURRENCY);
             return;
         }
@@ -1236,24 +1236,22 @@ public class PVPManager : MonoSingleton<PVPManager>
 		DobbleInBattle.instance.ReTryDobbleInBattle();
         GameManager.instance.uiDialogDuelGameResultVC.DestryDialog();
         GameManager.instance.uiDialogDuelGameResultVC.gameObject.SetActive(false);
-        UIContextManager.instance.PopScreenType();
         StartPVPBattle(PrepareRematchBattleInfo(_info));
     }
 
     private void OnClickOkDuelResult()
     {
         DobbleInBattle.instance.DestroyDobbleInBattle();
-        GameManager.instance.uiDialogDuelResultVC.gameObject.SetActive(false);
+        GameManager.instance.uiDialogDuelGameResultVC.DestryDialog();
         GameManager.instance.battleSession.SetActive(false);
         AnalyticsLogger.instance.LogScreen(
-			UIContextManager.instance.TopScreenType,
+			UIManager.instance.TopScreenType,
 			AnalyticsLogger.EScreenType.CHALLENGE,
         	AnalyticsLogger.ENavActionType.CLICK_BUTTON
 		);
-		UIContextManager.instance.PopScreenType();
-        UIContextManager.instance.Push(GameManager.instance.uisceneDuel.gameObject, AnalyticsLogger.EScreenType.CHALLENGE);
-        UIContextManager.instance.TopScreenType = AnalyticsLogger.EScreenType.CHALLENGE;
-        GameManager.instance.uiFixedPlayerInfoVC.gameObject.SetActive(true);
+        UIManager.instance.Open("UISceneDuel");
+        UIManager.instance.TopScreenType = AnalyticsLogger.EScreenType.CHALLENGE;
+        UIManager.instance.Open("UIFixedPlayerInfo");
     }
     #endregion
 

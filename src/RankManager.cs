@@ -11,6 +11,13 @@ public class RankManager : MonoSingleton<RankManager>
     public EDataState dataState = EDataState.READY_TO_SHOW;
     public UserLadderInfo arenaUserLadderInfo = new UserLadderInfo();
     public UserLadderInfo dailySoloUserLadderInfo = new UserLadderInfo();
+    // The older leaderboards (UIDialogDuelRanking, UIDialogPWWRanking): the last page of the duel point ladder read,
+    // and the MMR ladder. The server keeps no bronze, silver or friend ladder, so those stay empty.
+    public List<UserLadderInfo> goldLadderInfo = new List<UserLadderInfo>();
+    public List<UserLadderInfo> silverLadderInfo = new List<UserLadderInfo>();
+    public List<UserLadderInfo> bronzeLadderInfo = new List<UserLadderInfo>();
+    public List<UserLadderInfo> FriendLadderInfos = new List<UserLadderInfo>();
+    public List<UserMMRRankInfo> mmrRankInfo = new List<UserMMRRankInfo>();
 
     public event Callback<List<UserLadderInfo>> onFinishGetGoldRankPlayers;
     public event Callback<UserLadderInfo, List<UserLadderInfo>> onFinishGetArroundUserPlayers;
@@ -24,9 +31,10 @@ public class RankManager : MonoSingleton<RankManager>
         topParam.count = INITNUM;
         var top = NetworkManager.instance.SendMessage<IGetDuelPointLadderAPI, GetDuelPointLadderParameter, GetDuelPointLadderResult>(topParam);
         yield return top;
+        goldLadderInfo = top.hasError ? new List<UserLadderInfo>() : top.result.infos;
         if (onFinishGetGoldRankPlayers != null)
         {
-            onFinishGetGoldRankPlayers(top.hasError ? new List<UserLadderInfo>() : top.result.infos);
+            onFinishGetGoldRankPlayers(goldLadderInfo);
         }
 
         var own = NetworkManager.instance.SendMessage<IGetCharacterRankAPI, GetCharacterRankParameter, GetCharacterRankResult>(new GetCharacterRankParameter());
@@ -51,6 +59,31 @@ public class RankManager : MonoSingleton<RankManager>
             onFinishGetArroundUserPlayers(ownInfo, around);
         }
 
+        dataState = EDataState.READY_TO_SHOW;
+    }
+
+    // Reads the duel point ladder's page from startRank into goldLadderInfo.
+    public IEnumerator InitGoldRankListInfo(int startRank, int count)
+    {
+        dataState = EDataState.LOADING;
+        GetDuelPointLadderParameter param = new GetDuelPointLadderParameter();
+        param.startRank = startRank;
+        param.count = count;
+        var result = NetworkManager.instance.SendMessage<IGetDuelPointLadderAPI, GetDuelPointLadderParameter, GetDuelPointLadderResult>(param);
+        yield return result;
+        goldLadderInfo = result.hasError ? new List<UserLadderInfo>() : result.result.infos;
+        dataState = EDataState.READY_TO_SHOW;
+    }
+
+    // Reads the top of the MMR ladder into mmrRankInfo.
+    public IEnumerator InitPWWRankingData()
+    {
+        dataState = EDataState.LOADING;
+        GetMMRLadderParameter param = new GetMMRLadderParameter();
+        param.count = INITNUM;
+        var result = NetworkManager.instance.SendMessage<IGetMMRLadderAPI, GetMMRLadderParameter, GetMMRLadderResult>(param);
+        yield return result;
+        mmrRankInfo = result.hasError ? new List<UserMMRRankInfo>() : result.result.infos;
         dataState = EDataState.READY_TO_SHOW;
     }
 }

@@ -11,6 +11,7 @@ public class UIControlDuelRankCell : MonoBehaviour
     [SerializeField] private Image _imgIcon;
     [SerializeField] private Image _imgBg;
     [SerializeField] private Sprite _spOwnBg;
+    [SerializeField] private UIRewardCell _rewardCell;
 
     public Callback<UserLadderInfo> onClickProfile;
 
@@ -21,8 +22,19 @@ public class UIControlDuelRankCell : MonoBehaviour
         set
         {
             _info = value;
-            _txtRank.text = value.rank.ToString();
-            _txtDuelPoint.text = string.Format("{0:n0}", value.duelPoint);
+            _txtRank.text = value == null ? string.Empty : value.rank.ToString();
+            _txtDuelPoint.text = value == null ? string.Empty : string.Format("{0:n0}", value.duelPoint);
+        }
+    }
+
+    // A row of the MMR leaderboard (UIDialogPWWRanking).
+    public UserMMRRankInfo mmrInfo
+    {
+        set
+        {
+            _txtRank.text = value == null ? string.Empty : value.rank.ToString();
+            _txtName.text = value == null ? string.Empty : value.nickName;
+            _txtDuelPoint.text = value == null ? string.Empty : string.Format("{0:n0}", value.mmr);
         }
     }
 
@@ -46,8 +58,23 @@ public class UIControlDuelRankCell : MonoBehaviour
 
     public void SetIconAndName(SimplifiedPlayerInfo player)
     {
-        _txtName.text = player.nickName;
-        _imgIcon.sprite = MonoSingleton<ResourceManager>.instance.GetAsset<Sprite>(player.iconId) ?? MonoSingleton<UserPortraitManager>.instance.defaultPortrait;
+        SetIconAndName(player.nickName, player.iconId);
+    }
+
+    public void SetIconAndName(string nickName, string iconId)
+    {
+        _txtName.text = nickName;
+        _imgIcon.sprite = MonoSingleton<ResourceManager>.instance.GetAsset<Sprite>(iconId) ?? MonoSingleton<UserPortraitManager>.instance.defaultPortrait;
+    }
+
+    // The reward of the row's rank (UIDialogDuelRanking).
+    public void InitReward(ItemInfo reward)
+    {
+        _rewardCell.gameObject.SetActive(reward != null);
+        if (reward != null)
+        {
+            _rewardCell.SetData(reward);
+        }
     }
 
     void OnClick(object obj, PointerEventData eventData)

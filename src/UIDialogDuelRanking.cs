@@ -401,7 +401,7 @@ public class UIDialogDuelRanking : MonoBehaviour
     public void OnBtnCloseClicked()
     {
         AudioManager.Instance.PlaySFX("SFX_Back", 1, false);
-        MonoSingleton<UIContextManager>.instance.TopScreenType = AnalyticsLogger.EScreenType.ARENA;
+        MonoSingleton<UIManager>.instance.TopScreenType = AnalyticsLogger.EScreenType.ARENA;
         MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.EScreenType.ARENA_LEADERBOARD,
                                                           AnalyticsLogger.EScreenType.ARENA,
                                                           AnalyticsLogger.ENavActionType.CLOSE_DIALOG);

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Dobble.Net;
 
-public class UIDialogDuelResultLose : UIViewControlBase {
+public class UIDialogDuelResultLose : UIBase {
     // layout player info
     [Header("LayoutPlayerInfo")]
     [SerializeField] private RectTransform rtfPlayerInfo;
@@ -61,7 +61,6 @@ public class UIDialogDuelResultLose : UIViewControlBase {
 
 #region Override
     private void Awake() {
-        uiContextType = EUIContextType.DIALOG;
         _btnRematch.onClick.AddListener(OnClickRematch);
         _btnOk.onClick.AddListener(OnClickOk);
     }
@@ -122,8 +121,8 @@ public class UIDialogDuelResultLose : UIViewControlBase {
                     rivalDuelPoint1 = info.attackerDuelPoint;
                 }
                 var goldReward = 0;
-                var dualPointReward = PVPFomula.GetPVPDuelPointReward(playerDuelPoint, rivalDuelPoint1, false, _info.BattleType);
-                goldReward = PVPFomula.GetPVPGoldReward(MonoSingleton<DobbleDataManager>.instance.GetHighestLevelOfDobble(), _info.BattleType, false);
+                var dualPointReward = PVPFomula.GetArenaDuelPointReward(playerDuelPoint, rivalDuelPoint1, UIDialogDuelResult.EResult.Lose);
+                goldReward = PVPFomula.GetArenaGoldReward(PVPDataManager.instance.GetArenaByDuelPoint(playerDuelPoint), UIDialogDuelResult.EResult.Lose);
                 if (_txtDualPointLose != null) {
                     _txtDualPointLose.text = dualPointReward.ToString();
                 }

@@ -96,6 +96,27 @@ public class UIDuelGameResultMenu : MonoSingleton<UIDuelGameResultMenu>
             AnalyticsLogger.ENavActionType.GAME_ENDS);
     }
 
+    // The older duels' result (PVPManager): unknown while the rival has not played, else the finished match.
+    public void ShowGameResultMenu(PVPBattleInfo info)
+    {
+        if (info.attackerScore < 0 || info.defenderScore < 0)
+        {
+            UIDialogDuelResultUnknown dlg = (UIDialogDuelResultUnknown)MonoSingleton<UIManager>.instance.Open(dialogUnKnown);
+            dlg.info = info;
+            dlg.onClickOk += d => onClickOk();
+            dlg.onClickRematch += d => OnClickRematchDuelResult();
+            dialogObj = dlg.gameObject;
+        }
+        else
+        {
+            UIDialogDuelResultLose dlg = (UIDialogDuelResultLose)MonoSingleton<UIManager>.instance.Open("UIDialogDuelResultLose");
+            dlg.info = info;
+            dlg.onClickOk += d => onClickOk();
+            dlg.onClickRematch += d => OnClickRematchDuelResult();
+            dialogObj = dlg.gameObject;
+        }
+    }
+
     private void OnClickWatchVedio(int gold, int exp)
     {
         goldReward = gold;

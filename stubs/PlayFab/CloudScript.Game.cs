@@ -231,6 +231,11 @@ namespace PlayFab.Internal
                 int start = Math.Max(1, int.Parse(c.Arg("startRank"))), count = int.Parse(c.Arg("count"));
                 return new JsonObject { ["infos"] = new JsonArray(Ladder().Skip(start - 1).Take(count).Select(e => (JsonNode)e).ToArray()) };
             });
+            Register("getMMRLadder", c =>
+            {
+                int start = Math.Max(1, int.Parse(c.Arg("startRank"))), count = int.Parse(c.Arg("count"));
+                return new JsonObject { ["infos"] = new JsonArray(Ladder("MMR").Skip(start - 1).Take(count).Select(e => (JsonNode)e).ToArray()) };
+            });
             Register("getCharacterRank", c => new JsonObject { ["info"] = Ladder().First(e => e["PlayFabId"].ToString() == c.me.PlayFabId) });
         }
 
@@ -301,11 +306,11 @@ namespace PlayFab.Internal
             return SendMail(p, (int)MailKind.PVPResult, "system", "LOC_DUEL_RESULT", Counts(Rewards(result)));
         }
 
-        // Leaderboard of duel points: [{PlayFabId, DisplayName, StatValue, Position}], best first.
-        static List<JsonObject> Ladder()
+        // Leaderboard of a statistic (duel points unless named): [{PlayFabId, DisplayName, StatValue, Position}], best first.
+        static List<JsonObject> Ladder(string stat = "DuelPoint")
         {
-            return PlayFabServer.State.Players.Values.OrderByDescending(p => Stat(p, "DuelPoint")).ThenBy(p => p.PlayFabId)
-                .Select((p, i) => new JsonObject { ["PlayFabId"] = p.PlayFabId, ["DisplayName"] = p.DisplayName, ["StatValue"] = Stat(p, "DuelPoint"), ["Position"] = i })
+            return PlayFabServer.State.Players.Values.OrderByDescending(p => Stat(p, stat)).ThenBy(p => p.PlayFabId)
+                .Select((p, i) => new JsonObject { ["PlayFabId"] = p.PlayFabId, ["DisplayName"] = p.DisplayName, ["StatValue"] = Stat(p, stat), ["Position"] = i })
                 .ToList();
         }
     }

@@ -1,0 +1,7 @@
+// A row of the MMR leaderboard.
+public class UserMMRRankInfo
+{
+    public int rank;
+    public string nickName;
+    public int mmr;
+}
