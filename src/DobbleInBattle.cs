@@ -413,6 +413,7 @@ public class DobbleInBattle : MonoSingleton<DobbleInBattle> {
         //For modify new dobble slot system, need refresh all time when dobble data changed
         dobbleActivatedList.Clear();
         dobbleSkillList.Clear();
+        isDataReady = false;
     }
 
     public void SetBossInBattle(BattleData data)

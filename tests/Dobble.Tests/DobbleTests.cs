@@ -210,6 +210,24 @@ public class DobbleTests : GameTest
     }
 
     [Fact]
+    public void APowerBoughtAndEquippedAfterSkippingTheTutorialGoesIntoTheBattle()
+    {
+        StartGame();
+        foreach (string tap in new[] { "UISceneLogin._btnGuest", "MessageBox._btnOption1", "TutorialManager._btnSkipTutorial",
+            "UIDialogGetReward._btnClose", "UIDialogNewUnlocked.btnOk", "UIDialogPreview._btnGotIt",
+            "UIDialogLoginReward.btnGetReward", "UIDialogLoginReward.btnOk", "UILayoutPVPMainPage.OnClickReturn",
+            "UISceneMainMenu.OnClickShop", "UIControlCardSale@Goldfinger._buyBtn", "DialogBuyCard._btnBuyAll",
+            "UIDialogNewUnlocked.btnOk", "UISceneShop._btnBack", "UISceneMainMenu.OnClickCollections",
+            "UIPanelDobbleCollection._viewPowerBtn", "UIControlCardForCollection@Goldfinger.OnPointerClick",
+            "UIDialogPowerCardInfo._btnEquip", "UISceneCollection.OnClickBack" })
+        {
+            Tap(tap);
+        }
+        Fight();
+        Assert.Equal(new[] { 1001, 2001 }, DobbleInBattle.instance.dobbleInBattleList.Single().equipedSkill.Select(s => s.SkillProperty.id).OrderBy(id => id));
+    }
+
+    [Fact]
     public void EquippingAnotherDobbleTakesTheFormerOnesSkillOff()
     {
         StartNewGuest();
