@@ -68,9 +68,12 @@ namespace PlayFab.Internal
         {
             Register("refreshDailySoloInfo", c =>
             {
-                string slot = c.Opt("solo_group_id") ?? string.Empty;
-                CloseDailySolo(slot);
-                if (c.Opt("score") != null)
+                string slot = c.Opt("solo_group_id");
+                if (slot != null)
+                {
+                    CloseDailySolo(slot);
+                }
+                if (slot != null && c.Opt("score") != null)
                 {
                     JsonObject solo = Obj(c.me.Game, "DailySolo");
                     solo["slot"] = slot;
