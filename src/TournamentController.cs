@@ -1356,7 +1356,8 @@ public class TournamentController : MonoSingleton<TournamentController> {
         GameConfig.TryGetValue("EnergyCostPerMatch", ref consumedAmount);
         EnergyManager.instance.UseEnergy(consumedAmount);
 
-        DobbleInBattle.instance.ReTryDobbleInBattle();
+        UIManager.instance.GetUIComponent<UIBase>("UISceneTournament").Show();
+        uiSceneTournament.uiLayoutPVPRecordPage.gameObject.SetActive(true);
         UIDuelGameResultMenu.instance.DestryDialog();
 
         StartRevengebattle(_curDefenderAiPlayerInfo);
