@@ -19,6 +19,8 @@ namespace PlayFab.Internal
         static readonly string[] BattleBoxIds = { "Bx_Battle_Small", "Bx_Battle_Big", "Bx_Battle_Giant" };
         static readonly int[] BattleBoxMinutes = { 60, 180, 480 };
         static readonly string[] RivalNames = { "Spotty", "Matcher", "Quickeye", "Sharpeye", "Lucky" };
+        static readonly int[] DefenderWinCap = { 5, 6, 7, 7, 7, 7 };
+        static readonly int[] DefenderLossCap = { 3, 4, 5, 5, 5, 5 };
         const int BattleBoxSlots = 4;
         const int HistoryMax = 15;
 
@@ -78,7 +80,9 @@ namespace PlayFab.Internal
 
             Register("aiPVPStartBattle", c => { Arena(c.me)["battleStart"] = PlayFabServer.Now; return null; });
 
-            // The client settles the match; the server stores it for both players and pays what it names.
+            // The client settles the match; the server stores it for both players and pays what it names. The defender's
+            // duel points it settles itself (the client names none): its arena's cap won or lost (a tie on scores goes to the
+            // higher duel points), as the result dialog shows.
             Register("aiPVPUploadBattleResult", c =>
             {
                 JsonObject arena = Arena(c.me);
@@ -89,6 +93,13 @@ namespace PlayFab.Internal
                 PlayerRecord rival = PlayFabServer.Find(defender["playerId"].ToString());
                 JsonObject playerReward = c.Json("playerReward").AsObject();
                 JsonObject opponentReward = c.Json("opponentReward").AsObject();
+                int defended = I(defender["score"]).CompareTo(I(attacker["score"]));
+                if (defended == 0)
+                {
+                    defended = I(defender["duelPoint"]).CompareTo(I(attacker["duelPoint"]));
+                }
+                int cap = (defended > 0 ? DefenderWinCap : DefenderLossCap)[ArenaOf(rival) - 1];
+                opponentReward["DuelPoint"] = defended > 0 ? cap : defended < 0 ? -Math.Min(cap, Stat(rival, "DuelPoint")) : 0;
                 ArenaPay(c.me, playerReward);
                 if (rival != c.me)
                 {
