@@ -213,7 +213,7 @@ public static class Taps
             foreach (MethodInfo m in t.GetMethods(Members | BindingFlags.DeclaredOnly))
             {
                 ParameterInfo[] ps = m.GetParameters();
-                if (m.Name != name || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional && !IsEventData(p.ParameterType)))
+                if (m.Name != name && !m.Name.EndsWith("." + name) || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional && !IsEventData(p.ParameterType)))
                 {
                     continue;
                 }
