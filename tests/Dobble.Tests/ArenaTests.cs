@@ -194,6 +194,19 @@ public class ArenaTests : GameTest
         Assert.Equal(ChallengeType.Defend, TournamentController.instance.challengeType);
     }
 
+    [Fact]
+    public void TheResultDialogsRematchFightsAgainThenShowsTheRecordPage()
+    {
+        StartPlayer();
+        OpenArena();
+        Fight("UILayoutPVPMainPage._btnFight", false);
+
+        Fight("UIDialogDuelResult._btnRematch", false);
+        Assert.Equal("Defend", (string)Record()["Game"]["Arena"]["attacks"]["1"]["battleType"]);
+        Tap("UIDialogDuelResult._btnOk");
+        Assert.True(RunUntil(() => Find<UILayoutPVPRecordPage>() != null, 30f), "no arena page after the rematch; " + Taps.Where());
+    }
+
     R Send<I, P, R>(P param) where I : INetGameAPI<P, R, NetError> where P : NetParameter where R : NetResult
     {
         var call = NetworkManager.instance.SendMessage<I, P, R>(param);
@@ -203,11 +216,12 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void ADrawOnScoresGoesToTheHigherDuelPointsInTheSettlementAndTheDialog()
+    public void ADrawOnScoresGoesToTheHigherDuelPointsInTheSettlementTheDialogAndTheDefendersRecord()
     {
         StartPlayer();
         OpenArena();
         Rival.duelPoint = 200;
+        string rival = Rival.userId;
         Tap("UILayoutPVPMainPage._btnFight");
         WaitForMatch();
         BattleManager.Instance.AiStop = true;
@@ -218,6 +232,10 @@ public class ArenaTests : GameTest
         Assert.Equal(PVPFomula.GetArenaDuelPointReward(0, 200, UIDialogDuelResult.EResult.Lose), (int)rewards["DuelPoint"]);
         Assert.Equal(PVPFomula.GetArenaGoldReward(1, UIDialogDuelResult.EResult.Lose), (int)rewards["SC"]);
         Assert.Equal(LocalizationManager.Get("LOC_DEFEAT"), Text(result, "_txtResultTitle"));
+        // The defender (new, 0 duel points on the server) gains what the dialog shows, on its record and its defense.
+        Assert.Equal("+5", Text(result, "_txtRivalDPReward"));
+        Assert.Equal(5, Stat(Record(rival), "DuelPoint"));
+        Assert.Equal(5, (int)Record(rival)["Game"]["Arena"]["defenses"]["0"]["rewards"]["DuelPoint"]);
     }
 
     [Fact]
