@@ -11,7 +11,7 @@
 //   gui Text            clicks the OnGUI button or toggle showing that text (the debug panels: gui Cheat for QA)
 //   type Type.Field text  types the text into the active component's InputField and ends the editing, as the keyboard's Done
 //   welvinor NAME [FRIEND..]  signs that user in on the WelviNor stand-in (made the first time), friends there with the
-//                       users named; facebook ID NAME makes Facebook's sign-in accept that user
+//                       users named
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Linq;
@@ -61,12 +61,6 @@ public static class Taps
             {
                 WelviNor.Service.WelviNorService.Befriend(words[1], friend);
             }
-            return;
-        }
-        if (words[0] == "facebook")
-        {
-            Facebook.Unity.FB.TestLogIn(words[1], string.Join(" ", words.Skip(2)));
-            Facebook.Unity.FB.LogOut();
             return;
         }
         if (words[0] == "type")
