@@ -135,6 +135,7 @@ public class TournamentController : MonoSingleton<TournamentController> {
             UserProfileManager.instance.UpdateExperience(_userDataTemplate.experience);
             UserProfileManager.instance.UpdateGold(_userDataTemplate.gold);
             UserProfileManager.instance.UpdatePVPStar(_userDataTemplate.pvpStar);
+            UserProfileManager.instance.Save();
         }
     }
 

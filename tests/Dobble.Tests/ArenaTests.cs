@@ -158,6 +158,22 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
+    public void ARestartAfterAWonMatchKeepsItsExperienceAndGold()
+    {
+        StartPlayer();
+        OpenArena();
+        int gold = Gold(Record());
+        Fight("UILayoutPVPMainPage._btnFight");
+        Assert.Equal(LocalizationManager.Get("LOC_VICTORY"), Text(Find<UIDialogDuelResult>(), "_txtResultTitle"));
+
+        Restart();
+        Assert.Equal(20, UserProfile.current.gameInfo.experience);
+        Assert.Equal(gold + 50, UserProfile.current.gameInfo.gold);
+        Assert.Equal(20, Stat(Record(), "Experience"));
+        Assert.Equal(gold + 50, Gold(Record()));
+    }
+
+    [Fact]
     public void ARevengeFromTheRecordPageFightsTheAttackerAgain()
     {
         StartPlayer();
