@@ -112,6 +112,7 @@ public class LoginManager : MonoSingleton<LoginManager>
     public void Logout()
     {
         Reset();
+        DailyMissonController.instance.Reset();
 
         var crossPromoObject = GameObject.Find("CrossPromo");
         NordadexDigital.CrossPromo.Plugin.View.CrossPromoView.Instance.CrossPromoLogic.Dispose();
