@@ -157,6 +157,34 @@ public class ArenaTests : GameTest
         Assert.Equal(0, UserProfile.current.gameInfo.pvpStar);
     }
 
+    // With a dobble of the level tricks unlock at, the player matches until a trick symbol comes on the shared card.
+    [Fact]
+    public void ATrickSymbolStaysOnTheSharedCardForItsDurationAndATapCollectsIt()
+    {
+        StartPlayer();
+        DobbleTests.Equip("Dobble_2", null, 3);
+        OpenArena();
+        Tap("UILayoutPVPMainPage._btnFight");
+        WaitForMatch();
+        CardController cards = BattleManager.Instance.cardController;
+        for (int i = 0; i < 100 && !Ids(cards.symbolListB).Contains(TrickManagerPVP.TRICK_SYMBOL_ID); i++)
+        {
+            if (cards.cardStateController.CheckIdle() && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
+            {
+                Tap("Symbol@Symbol" + Ids(cards.symbolListA).First(Ids(cards.symbolListB).Contains) + ".OnPointerDown");
+            }
+            Run(0.3f);
+        }
+        Assert.True(Ids(cards.symbolListB).Contains(TrickManagerPVP.TRICK_SYMBOL_ID), "no trick symbol came");
+
+        // the arena's battle data keeps it there 5 s
+        Run(4f);
+        Assert.Contains(TrickManagerPVP.TRICK_SYMBOL_ID, Ids(cards.symbolListB));
+        Tap("Symbol@Symbol" + TrickManagerPVP.TRICK_SYMBOL_ID + ".OnPointerDown");
+        Assert.Equal(1, BattleManager.Instance.trickManagerPVP.CollectTrickSymbolNum);
+        Assert.DoesNotContain(TrickManagerPVP.TRICK_SYMBOL_ID, Ids(cards.symbolListB));
+    }
+
     [Fact]
     public void ARestartAfterAWonMatchKeepsItsExperienceAndGold()
     {

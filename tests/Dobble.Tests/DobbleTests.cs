@@ -9,11 +9,11 @@ using Xunit;
 public class DobbleTests : GameTest
 {
     // The player owns a dobble and a power (as their cards unlock them) and equips both, as the card info dialogs do.
-    static void Equip(string dobbleId, string powerId)
+    internal static void Equip(string dobbleId, string powerId, int level = 1)
     {
         GameInfo game = UserProfile.current.gameInfo;
         DobbleDataManager data = DobbleDataManager.instance;
-        game.dobbleInfos[dobbleId] = new DobbleInfo(dobbleId, 1);
+        game.dobbleInfos[dobbleId] = new DobbleInfo(dobbleId, level);
         DobbleInBattleSet set = new DobbleInBattleSet { dobbleID = dobbleId };
         set.skillIdSlotDic[data.GetCharacterProperty(dobbleId).powerUpID] = -1;
         if (powerId != null)
