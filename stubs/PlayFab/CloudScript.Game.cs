@@ -70,7 +70,12 @@ namespace PlayFab.Internal
                     mission["isGotReward"] = true;
                 }
                 c.me.UserData["DailyMissionStatus"] = status.ToJsonString();
-                return new JsonObject { ["mail"] = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_DAILY_MISSION_REWARD", rewards), ["status"] = status.DeepClone() };
+                // Currencies and items are granted at once, as the client adds them; a box comes opened: a mail holds its contents.
+                var boxes = rewards.Where(r => PlayFabServer.Data["DropTables"][r.Key] != null).ToList();
+                GrantAll(c.me, rewards.Except(boxes));
+                JsonObject mail = boxes.Count == 0 ? null
+                    : SendMail(c.me, (int)MailKind.Reward, "system", "LOC_DAILY_MISSION_REWARD", boxes.SelectMany(b => Enumerable.Range(0, b.Value).SelectMany(n => Roll(b.Key))));
+                return new JsonObject { ["mail"] = mail, ["status"] = status.DeepClone() };
             });
 
             // Shop and items

@@ -98,6 +98,40 @@ public class EventTests : GameTest
     }
 
     [Fact]
+    public void TheThirdProgressRewardsBoxArrivesOpenedWithItsCardsOnTheRecord()
+    {
+        StartNewGuest();
+        foreach (string id in Missions.missions.Keys.ToList())
+        {
+            MissionTemplateInfo mission = DailyMissionConfig.GetMissionTemplate(id);
+            DailyMissonController.instance.UpdateMission(mission.missionType, DailyMissonController.ECompareType.None, 0, "-1", mission.paraX);
+        }
+        Tap("UISceneMainMenu.OnClickDailyMission");
+        Run(0.5f);
+        int gold = Game.gold;
+        for (int i = 1; i <= 2; i++)
+        {
+            Tap("InputListener@ProgressReward" + i + ".OnPointerClick");
+            Assert.True(RunUntil(() => Missions.rewardRecord == i, 5f), Taps.Where());
+            Assert.Null(Find<UISceneOpenBox>());
+        }
+        Assert.Equal(gold + 100, Game.gold);
+
+        Tap("InputListener@ProgressReward3.OnPointerClick");
+        Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 5f), "no box opened; " + Taps.Where());
+        Assert.Equal(UISceneOpenBox.EBoxType.MissionBox, Find<UISceneOpenBox>().BoxType);
+        // the bronze box holds 100 gold and two rolls of two cards
+        Assert.True(RunUntil(() => Game.gold == gold + 200, 5f), Taps.Where());
+        Assert.Equal(4, Game.inventoryItems.Values.Where(i => i.id.Contains("Card_")).Sum(i => i.count));
+        EditRecord(me =>
+        {
+            Assert.Equal(gold + 200, (int)me["VirtualCurrency"]["SC"]);
+            Assert.Equal(4, me["Inventory"].AsArray().Where(i => ((string)i["ItemId"]).Contains("Card_")).Sum(i => (int)i["RemainingUses"]));
+            Assert.DoesNotContain(me["Inventory"].AsArray(), i => (string)i["ItemId"] == "Bx_Shop_Bronze");
+        });
+    }
+
+    [Fact]
     public void TheTaskMessageSlidesInTheGoldRushsMessagesThenTheMissionsOnes()
     {
         StartNewGuest();
