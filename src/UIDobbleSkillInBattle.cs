@@ -266,7 +266,12 @@ public class UIDobbleSkillInBattle : MonoBehaviour
             case UsingSkillId.TRICK_PUNCHER:
                 TrickManagerPVP myTrick = isAi ? battleManager.trickManagerPVPOpponent : battleManager.trickManagerPVP;
                 TrickManagerPVP oppoTrick = isAi ? battleManager.trickManagerPVP : battleManager.trickManagerPVPOpponent;
-                paras = new DobbleSkillBuffParasTrickMaster { myTrick = myTrick, oppoTrick = oppoTrick };
+                //both sides' trick managers come with the first dobble that plays tricks; a side's runs (has its collector) only if its own dobble does
+                paras = new DobbleSkillBuffParasTrickMaster
+                {
+                    myTrick = myTrick != null && myTrick._dobbleTrickCollector != null ? myTrick : null,
+                    oppoTrick = oppoTrick != null && oppoTrick._dobbleTrickCollector != null ? oppoTrick : null
+                };
                 break;
             default:
                 paras = new DobbleSkillBuffParas();
