@@ -23,6 +23,7 @@ public static class DobbleParts
         UIDobbleInBattle ui = dobbleInBattle.uidobbleInBattle;
         Set(ui, "dobbleInBattle", dobbleInBattle);
         Set(ui, "dobbleSkillPrefab", Prefab("Prefabs/DobbleSkill"));
+        Set(ui, "bossSkillPrefab", Prefab("Prefabs/BossSkill"));
         Set(ui, "aiDobbleSkill", Prefab("Prefabs/AiDobbleSkill"));
         Set(ui, "furyBarPrefab", Prefab("Prefabs/FuryProfessorBar"));
         ((Component)Get(ui, "gambleText")).gameObject.AddComponent<CanvasGroup>();
