@@ -144,6 +144,30 @@ public class DobbleTests : GameTest
         Assert.Equal(ESkillState.COOLING, skill.CurrSkillState);
     }
 
+    // The second chapter's first level has a boss with the trick kinds the first level's lacks (color filter, scale):
+    // its icon shows, and a trick of either kind covers the cards while it runs and ends after the level's trick length.
+    [Fact]
+    public void TheSecondChaptersBossCastsTheColorFilterOrScaleTrickWithItsIconShowing()
+    {
+        StartNewGuest();
+        Equip("Dobble_1", null);
+        UserProfile.current.gameInfo.pveProgressInfos[1010].locked = false;
+        Tap("UISceneMainMenu.OnClickStory");
+        Tap("UIControlChapterItem@2._button");
+        Run(1f); // the page selects the latest open level
+        Tap("UIControlFooter._btnFight");
+        TrickManager tricks = BattleManager.Instance.trickManager;
+        Assert.True(RunUntil(() => tricks.trickState == TrickManager.ETrickSystemState.BLOCKING, 20f), Taps.Where());
+        Assert.NotNull(Find<UIBossSkillInBattle>());
+        Assert.NotNull(tricks.GetComponent<TrickColorFilter>());
+        Assert.NotNull(tricks.GetComponent<TrickScale>());
+
+        Assert.True(RunUntil(() => tricks.trickState == TrickManager.ETrickSystemState.RUNING, 30f), "no trick started");
+        Assert.True(tricks.backgroundCover.activeSelf);
+        Assert.True(RunUntil(() => tricks.trickState != TrickManager.ETrickSystemState.RUNING, 6f), "the trick did not end");
+        Assert.False(tricks.backgroundCover.activeSelf);
+    }
+
     [Fact]
     public void ASkillIgnoresTapsWhileItCoolsAndCoolsAgainAfterItsCast()
     {
