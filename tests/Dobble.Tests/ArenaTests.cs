@@ -1,5 +1,6 @@
 // The arena (issue 8): a match against the AI opponent through the arena page with its keys and star box, a revenge
-// from the record page, and the rules the settlement rests on (duel points, draws, rewards, the AI's speed, skips).
+// from the record page, the battle boxes (issue 17: the fourth win, a slot's unlock), and the rules the settlement rests
+// on (duel points, draws, rewards, the AI's speed, skips).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -236,6 +237,23 @@ public class ArenaTests : GameTest
         Assert.Equal("Defend", (string)revenge["battleType"]);
         Assert.Equal(rivalId, (string)revenge["defender"]["playerId"]);
         Assert.Equal(ChallengeType.Defend, TournamentController.instance.challengeType);
+    }
+
+    [Fact]
+    public void TheFourthWinBringsTheBoxTheLoopStartsFromAndItsResultDialogCloses()
+    {
+        StartPlayer();
+        OpenArena();
+        Fight("UILayoutPVPMainPage._btnFight");
+        for (int i = 0; i < 3; i++)
+        {
+            Fight("UIDialogDuelResult._btnRematch");
+        }
+
+        // Three battle boxes, then the loop: the fourth slot holds the box the game's data loops from.
+        Assert.Equal(GameConfig.GetValue<int>("arena_battle_box_loop_from"), (int)Record()["Game"]["Arena"]["battleBoxes"]["4"]["boxIndex"]);
+        Tap("UIDialogDuelResult._btnOk");
+        Assert.True(RunUntil(() => Find<UIDialogDuelResult>() == null, 5f), "the result dialog stays; " + Taps.Where());
     }
 
     [Fact]
