@@ -1,6 +1,6 @@
 // What the arena's prefabs hold besides their root components, as the prefab files would: the arena page's pages and
 // dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images, text outlines,
-// the result dialog's slots and the key reward boxes.
+// the result dialog's slots, the key reward boxes, and the box info dialogs' texts.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,6 +84,18 @@ public static class ArenaParts
             topRewards.gameObject.AddComponent<VerticalLayoutGroup>();
         }
 
+        // The box info dialogs' texts: one box a dialog (a battle box, an arena's star box).
+        UIDialogArenaEarnBoxInfo earnBoxInfo = Resources.Load<GameObject>("UIDialogArenaEarnBoxInfo").GetComponent<UIDialogArenaEarnBoxInfo>();
+        foreach (string name in new[] { "_txtTitleNameList", "_txtGoldNumList", "_txtCardNumList" })
+        {
+            Fill(earnBoxInfo, name, 1);
+        }
+        UIDialogArenaBoxInfo arenaBoxInfo = Resources.Load<GameObject>("UIDialogArenaBoxInfo").GetComponent<UIDialogArenaBoxInfo>();
+        foreach (string name in new[] { "_txtTitleNameList", "_txtGoldNumList", "_txtCardNumList", "_txtGemNumList" })
+        {
+            Fill(arenaBoxInfo, name, 1);
+        }
+
         UIControlTopRewardCell topReward = Resources.Load<GameObject>("UIControlTopRewardCell").GetComponent<UIControlTopRewardCell>();
         if (topReward._rtfReward.GetComponent<Image>() == null)
         {
@@ -120,7 +132,7 @@ public static class ArenaParts
         List<UIControlEarnBoxCell> slots = (List<UIControlEarnBoxCell>)Get(scene.uiLayoutPVPBoxEarn, "uiEarnBoxs");
         while (slots.Count < 4)
         {
-            slots.Add(New("Slot " + (slots.Count + 1), scene.uiLayoutPVPBoxEarn.transform).AddComponent<UIControlEarnBoxCell>());
+            slots.Add(New("Slot" + (slots.Count + 1), scene.uiLayoutPVPBoxEarn.transform).AddComponent<UIControlEarnBoxCell>());
         }
     }
 

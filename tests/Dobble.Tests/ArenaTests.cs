@@ -257,6 +257,26 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
+    public void ALockedBattleBoxIsUnlockedFromItsSlotsDialog()
+    {
+        StartPlayer();
+        OpenArena();
+        Fight("UILayoutPVPMainPage._btnFight");
+        Restart();
+        OpenArena();
+        JsonNode earned = Record()["Game"]["Arena"]["battleBoxes"]["1"];
+        Assert.False((bool)earned["isOpenning"]);
+
+        Tap("UIControlEarnBoxCell@Slot1.OnClickBox");
+        Tap("UIDialogArenaEarnBoxInfo._btnUnlock");
+        Assert.True(RunUntil(() => (bool)Record()["Game"]["Arena"]["battleBoxes"]["1"]["isOpenning"], 5f), "not unlocked; " + Taps.Where());
+        // Its time starts: the box's own.
+        float minutes = ((long)Record()["Game"]["Arena"]["battleBoxes"]["1"]["openTime"] - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 60000f;
+        float cd = PVPDataManager.instance.GetArenaBattleBoxTemplate((int)earned["boxIndex"]).cd;
+        Assert.InRange(minutes, cd - 1, cd);
+    }
+
+    [Fact]
     public void TheResultDialogsRematchFightsAgainThenShowsTheRecordPage()
     {
         StartPlayer();
