@@ -1,6 +1,6 @@
 // What the arena's prefabs hold besides their root components, as the prefab files would: the arena page's pages and
 // dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images, text outlines,
-// the result dialog's slots, the key reward boxes, and the box info dialogs' texts.
+// the result dialog's slots, the key reward boxes, the box info dialogs' texts and the fight tip's button labels.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,6 +32,15 @@ public static class ArenaParts
         if (levelUpLight.GetComponent<ParticleSystem>() == null)
         {
             levelUpLight.AddComponent<ParticleSystem>();
+        }
+
+        foreach (string name in new[] { "_btnYes", "_btnCancel" })
+        {
+            Button button = (Button)Get(scene.uiDialogPVPMessage, name);
+            if (button.GetComponentInChildren<Text>(true) == null)
+            {
+                New("Text", button.transform).AddComponent<Text>();
+            }
         }
 
         UIDialogDuelResult result = Resources.Load<GameObject>("UIDialogDuelResult").GetComponent<UIDialogDuelResult>();

@@ -51,8 +51,8 @@ public class UIDialogPVPMessage : UIBase
         _txtContent.text = content;
         optionYes = optionYes == null ? LocalizationManager.Get("LOC_CONTINUE") : optionYes;
         optionNo = optionNo == null ? LocalizationManager.Get("LOC_CANCEL") : optionNo;
-        _btnYes.GetComponentInChildren<Text>().text = optionYes;
-        _btnCancel.GetComponentInChildren<Text>().text = optionNo;
+        _btnYes.GetComponentInChildren<Text>(true).text = optionYes;
+        _btnCancel.GetComponentInChildren<Text>(true).text = optionNo;
 
         gameObject.SetActive(true);
     }
@@ -63,7 +63,7 @@ public class UIDialogPVPMessage : UIBase
         _txtTitle.text = title;
         _txtContent.text = content;
         optionYes = optionYes == null ? LocalizationManager.Get("LOC_CONTINUE") : optionYes;
-        _btnYes.GetComponentInChildren<Text>().text = optionYes;
+        _btnYes.GetComponentInChildren<Text>(true).text = optionYes;
         _btnYes.gameObject.SetActive(true);
         _btnCancel.gameObject.SetActive(false);
 
