@@ -81,8 +81,8 @@ namespace PlayFab.Internal
             Register("aiPVPStartBattle", c => { Arena(c.me)["battleStart"] = PlayFabServer.Now; return null; });
 
             // The client settles the match; the server stores it for both players and pays what it names. The defender's
-            // duel points it settles itself (the client names none): its arena's cap won or lost (a tie on scores goes to the
-            // higher duel points), as the result dialog shows.
+            // duel points it settles itself (the client names none) from the defender's duel points the client uploaded: its
+            // arena's cap won or lost (a tie on scores goes to the higher duel points), as the result dialog shows.
             Register("aiPVPUploadBattleResult", c =>
             {
                 JsonObject arena = Arena(c.me);
@@ -98,8 +98,8 @@ namespace PlayFab.Internal
                 {
                     defended = I(defender["duelPoint"]).CompareTo(I(attacker["duelPoint"]));
                 }
-                int cap = (defended > 0 ? DefenderWinCap : DefenderLossCap)[ArenaOf(rival) - 1];
-                opponentReward["DuelPoint"] = defended > 0 ? cap : defended < 0 ? -Math.Min(cap, Stat(rival, "DuelPoint")) : 0;
+                int cap = (defended > 0 ? DefenderWinCap : DefenderLossCap)[ArenaOf(I(defender["duelPoint"])) - 1];
+                opponentReward["DuelPoint"] = defended > 0 ? cap : defended < 0 ? -Math.Min(cap, I(defender["duelPoint"])) : 0;
                 ArenaPay(c.me, playerReward);
                 if (rival != c.me)
                 {
@@ -235,7 +235,11 @@ namespace PlayFab.Internal
 
         static int ArenaOf(PlayerRecord p)
         {
-            int duelPoint = Stat(p, "DuelPoint");
+            return ArenaOf(Stat(p, "DuelPoint"));
+        }
+
+        static int ArenaOf(int duelPoint)
+        {
             int arena = 1;
             while (arena < ArenaMinDuelPoint.Length && duelPoint >= ArenaMinDuelPoint[arena])
             {

@@ -231,12 +231,16 @@ public class ArenaTests : GameTest
         Assert.Equal(rivalId, cell.pvpBattleResultInfo.attackerInfo.userId);
         ((IPointerClickHandler)cell).OnPointerClick(new PointerEventData(null));
 
-        Fight("UIControlTournamentBattleCell._btnFight", false);
+        UIDialogDuelResult result = Fight("UIControlTournamentBattleCell._btnFight");
 
         JsonNode revenge = Record(me)["Game"]["Arena"]["attacks"]["0"];
         Assert.Equal("Defend", (string)revenge["battleType"]);
         Assert.Equal(rivalId, (string)revenge["defender"]["playerId"]);
         Assert.Equal(ChallengeType.Defend, TournamentController.instance.challengeType);
+        // The defender loses what the dialog shows, settled from the duel points the revenge uploaded (the record's 0).
+        int lost = int.Parse(Text(result, "_txtRivalDPReward"));
+        Assert.Equal(lost, (int)Record(rivalId)["Game"]["Arena"]["defenses"]["0"]["rewards"]["DuelPoint"]);
+        Assert.Equal(29 + lost, Stat(Record(rivalId), "DuelPoint"));
     }
 
     [Fact]
