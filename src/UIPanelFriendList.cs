@@ -545,6 +545,7 @@ public class UIPanelFriendList : UIBase
             UIHintController.instance.SetHint(UIHintController.EFriendHint.FriendGift, isGiftHint);
 
             MonoSingleton<EnergyManager>.instance.AddRewardEnergy(1);
+            UserProfileManager.instance.Save();
             string sequenceID = "receive_energy_" + UserProfile.current.account.id + "_" + System.DateTime.Now.Hour + System.DateTime.Now.Minute + System.DateTime.Now.Second + System.DateTime.Now.Millisecond;
             MonoSingleton<AnalyticsLogger>.instance.LogGetUseDrop(
                 player_id: "player",

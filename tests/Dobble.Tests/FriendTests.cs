@@ -373,7 +373,7 @@ public class FriendTests : GameTest
     }
 
     [Fact]
-    public void GetAllCollectsEveryGiftWaiting()
+    public void GetAllCollectsEveryGiftWaitingAndItsEnergyIsKeptAfterARestart()
     {
         TutorialProgressRecorder.UpdateProgress(1, true);
         string[] ids = TwoFriends();
@@ -391,6 +391,10 @@ public class FriendTests : GameTest
         Assert.Equal(0, (int)Record()["Game"]["Gifts"]["send"]["count"]);
         Assert.Equal(energy + 1, UserProfile.current.gameInfo.energy);
         Assert.Equal(1, (int)Record(ids[0])["Game"]["Gifts"]["send"]["count"]);
+
+        BackOn(SECOND_DEVICE);
+        Assert.Equal(energy + 1, UserProfile.current.gameInfo.energy);
+        Assert.Equal(energy + 1, (int)Record()["VirtualCurrency"]["AP"]);
     }
 
     [Fact]
