@@ -1,6 +1,8 @@
 // What the friend screen's and the account choice's prefabs hold besides their root components, as the prefab files
 // would: the friend screen's three tabs (friends, search, messages) with their buttons and panels, the search and
-// message panels hidden at first; the three texts (name, gems, gold) of each side of the local-versus-cloud choice.
+// message panels hidden at first; the steps of the Facebook invitation's progress bar below the friend list (0 to 5
+// invited friends); the three texts (name, gems, gold) of each side of the local-versus-cloud choice.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Fields;
@@ -26,6 +28,15 @@ public static class FriendParts
                 Set(entry, "tabBtn", button.AddComponent<Button>());
                 tabs.friendTabEntrys.Add(entry);
             }
+        }
+
+        UIComponentInviteReward invite = ((Component)Get(scene, "_panelFriendList")).GetComponentInChildren<UIComponentInviteReward>(true);
+        List<RectTransform> steps = (List<RectTransform>)Get(invite, "_rtfProgressSizes");
+        while (steps.Count < 6)
+        {
+            GameObject step = new GameObject("Progress " + steps.Count);
+            step.transform.SetParent(invite.transform, false);
+            steps.Add((RectTransform)step.transform);
         }
 
         LoginSelectBox choice = Resources.Load<GameObject>("Prefabs/LoginSelectBox").GetComponent<LoginSelectBox>();
