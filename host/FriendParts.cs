@@ -1,7 +1,8 @@
 // What the friend screen's and the account choice's prefabs hold besides their root components, as the prefab files
 // would: the friend screen's three tabs (friends, search, messages) with their buttons and panels, the search and
 // message panels hidden at first; the steps of the Facebook invitation's progress bar below the friend list (0 to 5
-// invited friends); the three texts (name, gems, gold) of each side of the local-versus-cloud choice.
+// invited friends); the invitation reward dialog's icons and three reward slots (icon, count); the three texts (name,
+// gems, gold) of each side of the local-versus-cloud choice.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,6 +38,24 @@ public static class FriendParts
             GameObject step = new GameObject("Progress " + steps.Count);
             step.transform.SetParent(invite.transform, false);
             steps.Add((RectTransform)step.transform);
+        }
+
+        UIDialogFacebookInvitationReward reward = Resources.Load<GameObject>("UIDialogFacebookInvitationReward").GetComponent<UIDialogFacebookInvitationReward>();
+        if (Get(reward, "_itemIcons") == null)
+        {
+            Set(reward, "_itemIcons", ScriptableObject.CreateInstance<SpriteSet>());
+        }
+        List<UIDialogFacebookInvitationReward.UIItem> items = (List<UIDialogFacebookInvitationReward.UIItem>)Get(reward, "_uiItems");
+        while (items.Count < 3)
+        {
+            UIDialogFacebookInvitationReward.UIItem item = new UIDialogFacebookInvitationReward.UIItem();
+            item.item = new GameObject("Reward " + items.Count);
+            item.item.transform.SetParent(reward.transform, false);
+            item.icon = item.item.AddComponent<Image>();
+            GameObject count = new GameObject("Count");
+            count.transform.SetParent(item.item.transform, false);
+            item.count = count.AddComponent<Text>();
+            items.Add(item);
         }
 
         LoginSelectBox choice = Resources.Load<GameObject>("Prefabs/LoginSelectBox").GetComponent<LoginSelectBox>();

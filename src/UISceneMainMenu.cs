@@ -415,6 +415,11 @@ public class UISceneMainMenu : UIBase
             PlayerPrefs.SetString("ShopActivityDisplayForFirstLogin", "true");
         }
 
+        if (MonoSingleton<LoginManager>.instance.facebookInviteRewardItems.Count > 0)
+        {
+            UIDialogFacebookInvitationReward.Show(MonoSingleton<LoginManager>.instance.facebookInviteRewardItems, MonoSingleton<LoginManager>.instance.facebookInviteOpenRewardBoxInfos);
+        }
+
         StartCoroutine(TriggerAddUserNameTutorial());
 
 		//warm up friend list

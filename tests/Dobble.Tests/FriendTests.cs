@@ -527,6 +527,12 @@ public class FriendTests : GameTest
         WaitForMainMenu();
         Assert.True((bool)Record(a)["Game"]["FacebookInvites"][0]["gotReward"]);
         Assert.Equal(1, UserProfile.current.gameInfo.facebookInvitationSuccessCount);
+
+        // the reward, a box opened at login, in the invitation reward dialog; its OK shows what the box held
+        Assert.True(RunUntil(() => Find<UIDialogFacebookInvitationReward>() != null, 5f), Taps.Where());
+        Assert.Equal("1", ((Text)Taps.Find(typeof(Text), "Count")).text);
+        Tap("UIDialogFacebookInvitationReward._btnOk");
+        Assert.True(RunUntil(() => Find<UISceneOpenBox>() != null, 5f), Taps.Where());
     }
 
     [Fact]
