@@ -320,8 +320,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_random = new System.Random(12345);
-        internal static void Reset() { s_random = new System.Random(12345); }
+        static System.Random s_random = new System.Random();
+        internal static void Reset() { s_random = new System.Random(); }
         public static void InitState(int seed) { s_random = new System.Random(seed); }
         public static float value { get { return (float)s_random.NextDouble(); } }
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }

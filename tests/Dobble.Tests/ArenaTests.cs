@@ -103,6 +103,8 @@ public class ArenaTests : GameTest
     [Fact]
     public void AMatchAgainstTheAiIsSettledShownSavedAndItsKeysAndStarsOpenBoxes()
     {
+        // a deal whose matches make combos of three, which win keys
+        Random.InitState(12345);
         StartPlayer();
         OpenArena();
         AiPVPPlayerInfo rival = Rival;
