@@ -102,7 +102,8 @@ namespace PlayFab.Internal
             {
                 var rewards = new List<KeyValuePair<string, int>>();
                 JsonArray invites = Arr(c.me.Game, "FacebookInvites");
-                foreach (JsonNode invite in invites.Where(i => !(bool)i["gotReward"] && PlayFabServer.FindBy(o => o.FacebookId == i["facebookId"].ToString()) != null))
+                // an invited friend brings the reward once they reach level 3
+                foreach (JsonNode invite in invites.Where(i => !(bool)i["gotReward"] && PlayFabServer.FindBy(o => o.FacebookId == i["facebookId"].ToString() && Stat(o, "Level") >= 3) != null))
                 {
                     invite["gotReward"] = true;
                     rewards.AddRange(Counts(Rewards("FacebookInvite")));

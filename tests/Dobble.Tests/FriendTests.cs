@@ -521,7 +521,14 @@ public class FriendTests : GameTest
         LinkFacebookAs("fb-ben", "Ben");
         Assert.Equal(a, Record()["UserData"]["InviterId"].ToString());
         Assert.Equal("fb-ben", Record(a)["Game"]["FacebookInvites"][0]["facebookId"].ToString());
+        string b = UserProfile.current.account.id;
 
+        // the reward comes once the invited friend reaches level 3
+        StartOnDevice(null);
+        Tap("UISceneLogin._btnGuest");
+        WaitForMainMenu();
+        Assert.False((bool)Record(a)["Game"]["FacebookInvites"][0]["gotReward"]);
+        EditRecord(b, me => me["Statistics"]["Level"] = 3);
         StartOnDevice(null);
         Tap("UISceneLogin._btnGuest");
         WaitForMainMenu();
