@@ -17,6 +17,19 @@ public class UIControlPlayerInfo : UIBase
     {
         base.OnEnable();
         RefreshPlayerInfo();
+        EventDispatcher.Instance.RegistEventListener("GoldChanged", RefreshPlayerInfo);
+        EventDispatcher.Instance.RegistEventListener("GemChanged", RefreshPlayerInfo);
+        EventDispatcher.Instance.RegistEventListener("EnergyChanged", RefreshPlayerInfo);
+        EventDispatcher.Instance.RegistEventListener("PlayerIconOrNameChanged", RefreshPlayerInfo);
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        EventDispatcher.Instance.RemoveEventListener("GoldChanged", RefreshPlayerInfo);
+        EventDispatcher.Instance.RemoveEventListener("GemChanged", RefreshPlayerInfo);
+        EventDispatcher.Instance.RemoveEventListener("EnergyChanged", RefreshPlayerInfo);
+        EventDispatcher.Instance.RemoveEventListener("PlayerIconOrNameChanged", RefreshPlayerInfo);
     }
 
     protected override void Init(object userData)
@@ -24,7 +37,7 @@ public class UIControlPlayerInfo : UIBase
         RefreshPlayerInfo();
     }
 
-    public void RefreshPlayerInfo()
+    public void RefreshPlayerInfo(EventBase eb = null)
     {
         GameInfo gameInfo = UserProfile.current.gameInfo;
         _txtName.text = UserProfile.current.userInfo.nickname;

@@ -19,6 +19,11 @@ public class UIFlyingItem : MonoBehaviour
     {
         _txtNum.text = "+" + num;
         transform.position = from;
-        LeanTween.move(gameObject, to, time).setEase(LeanTweenType.easeInOutCubic).setOnComplete(() => Destroy(gameObject));
+        // landed: the player bar's counter counts it, showing the profile's value
+        LeanTween.move(gameObject, to, time).setEase(LeanTweenType.easeInOutCubic).setOnComplete(() =>
+        {
+            MonoSingleton<UIManager>.instance.GetUIComponent<UIControlPlayerInfo>("UIFixedPlayerInfo").RefreshPlayerInfo();
+            Destroy(gameObject);
+        });
     }
 }

@@ -41,7 +41,7 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
     public int gold
     {
         get { return UserProfile.current.gameInfo.gold; }
-        set { UserProfile.current.gameInfo.gold = value; }
+        set { UpdateGold(value); }
     }
 
     public void Initialize(string serverId)
@@ -109,9 +109,9 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
         {
             switch (TypeOf(item))
             {
-                case ItemType.Gold: gameInfo.gold = item.count; break;
-                case ItemType.Gem: gameInfo.gem = item.count; break;
-                case ItemType.Energy: gameInfo.energy = item.count; break;
+                case ItemType.Gold: UpdateGold(item.count); break;
+                case ItemType.Gem: UpdateGem(item.count); break;
+                case ItemType.Energy: UpdateEnergy(item.count); break;
                 case ItemType.OnlineEnergy: gameInfo.onlineEnergy = item.count; break;
                 case ItemType.Experience: UpdateExperience(item.count); break;
                 case ItemType.DuelPoint: UpdateDuelPoint(item.count); break;
@@ -140,9 +140,9 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
         GameInfo gameInfo = UserProfile.current.gameInfo;
         switch (TypeOf(item))
         {
-            case ItemType.Gold: gameInfo.gold += item.count; break;
-            case ItemType.Gem: gameInfo.gem += item.count; break;
-            case ItemType.Energy: gameInfo.energy += item.count; break;
+            case ItemType.Gold: ModifyGold(item.count); break;
+            case ItemType.Gem: ModifyGem(item.count); break;
+            case ItemType.Energy: ModifyEnergy(item.count); break;
             case ItemType.OnlineEnergy: gameInfo.onlineEnergy += item.count; break;
             case ItemType.Experience: UpdateExperience(gameInfo.experience + item.count); break;
             case ItemType.DuelPoint: UpdateDuelPoint(gameInfo.duelpoint + item.count); break;
@@ -200,17 +200,17 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
 
     public void ModifyGem(int delta)
     {
-        UserProfile.current.gameInfo.gem += delta;
+        UpdateGem(UserProfile.current.gameInfo.gem + delta);
     }
 
     public void ModifyGold(int delta)
     {
-        UserProfile.current.gameInfo.gold += delta;
+        UpdateGold(UserProfile.current.gameInfo.gold + delta);
     }
 
     public void ModifyEnergy(int delta)
     {
-        UserProfile.current.gameInfo.energy += delta;
+        UpdateEnergy(UserProfile.current.gameInfo.energy + delta);
     }
 
     public void ModifyDuelPoint(int delta)
@@ -218,19 +218,23 @@ public class UserProfileManager : MonoSingleton<UserProfileManager>
         UpdateDuelPoint(UserProfile.current.gameInfo.duelpoint + delta);
     }
 
+    // Each currency's change is told to the screens that show it (the player bar, the key boxes' counters).
     public void UpdateGem(int value)
     {
         UserProfile.current.gameInfo.gem = value;
+        EventDispatcher.Instance.DispatchEvent("GemChanged", value);
     }
 
     public void UpdateGold(int value)
     {
         UserProfile.current.gameInfo.gold = value;
+        EventDispatcher.Instance.DispatchEvent("GoldChanged", value);
     }
 
     public void UpdateEnergy(int value)
     {
         UserProfile.current.gameInfo.energy = value;
+        EventDispatcher.Instance.DispatchEvent("EnergyChanged", value);
     }
 
     public void UpdatePVPStar(int value)

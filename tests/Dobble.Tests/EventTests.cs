@@ -250,6 +250,7 @@ public class EventTests : GameTest
         int gold = Game.gold;
         ClaimLoginReward(1);
         Assert.Equal(gold + 100, Game.gold);
+        Assert.Equal(string.Format("{0:n0}", gold + 100), Field<Text>(Find<UIControlPlayerInfo>(), "_txtGold").text);
 
         Restart();
         Run(1);

@@ -299,6 +299,7 @@ public class FriendTests : GameTest
         Tap("UIDialogEditPlayerInfo._btnValidate");
         Assert.True(RunUntil(() => Find<UIDialogEditPlayerInfo>() == null, 5f));
         Assert.Equal("Alice", UserProfile.current.userInfo.nickname);
+        Assert.Equal("Alice", Text(Find<UIControlPlayerInfo>(), "_txtName"));
         Assert.Equal("Alice", Record()["DisplayName"].ToString());
         Assert.Equal("Alice", Record()["Username"].ToString());
         Assert.Equal("Alice", Record()["UserData"]["NickName"].ToString());
