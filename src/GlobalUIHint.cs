@@ -15,9 +15,14 @@ public class GlobalUIHint : MonoSingleton<GlobalUIHint>
     public Sprite curImageHint;
     private float _hideTime;
 
+    // The text hints' own display, shown while a hint lasts.
+    [SerializeField]
+    private GlobalTextHint _textHint;
+
     private void Awake()
     {
         isInit = true;
+        _textHint.gameObject.SetActive(false);
     }
 
     private void Update()
@@ -38,6 +43,17 @@ public class GlobalUIHint : MonoSingleton<GlobalUIHint>
         curTextHint = text;
         curImageHint = null;
         _hideTime = Time.unscaledTime + fadeIn + show_time + fadeOut;
+        // a new hint takes the place of the one shown (its tweens end)
+        _textHint.gameObject.SetActive(false);
+        _textHint.gameObject.SetActive(true);
+        if (fontSize > 0)
+        {
+            _textHint.ShowTextHint(text, fadeIn, show_time, fadeOut, color, fontSize);
+        }
+        else
+        {
+            _textHint.ShowTextHint(text, fadeIn, show_time, fadeOut);
+        }
     }
 
     public void ShowImageHint(Sprite sprite, Vector2 size, float duration, float fadeIn, float fadeOut, bool inBattle)
@@ -45,6 +61,7 @@ public class GlobalUIHint : MonoSingleton<GlobalUIHint>
         curTextHint = null;
         curImageHint = sprite;
         _hideTime = Time.unscaledTime + fadeIn + duration + fadeOut;
+        _textHint.gameObject.SetActive(false);
     }
 
     public void ShowComboHint(EComboHintType type, Sprite sprite, EHintTextPos pos, float fadeIn, float stay, float fadeOut, int comboLeft, bool inBattle)
@@ -56,5 +73,6 @@ public class GlobalUIHint : MonoSingleton<GlobalUIHint>
     {
         curTextHint = null;
         curImageHint = null;
+        _textHint.gameObject.SetActive(false);
     }
 }

@@ -253,7 +253,10 @@ public class ShopTests : GameTest
         Run(0.1f);
         Tap("DialogBuyBox._btnBuy");
         Assert.Equal(LocalizationManager.Get("LOC_NOTENOUGHGEM"), GlobalUIHint.instance.curTextHint);
+        Assert.Equal(LocalizationManager.Get("LOC_NOTENOUGHGEM"), Text(Find<GlobalTextHint>(), "hint"));
         Assert.NotNull(Find<DialogBuyBox>());
+        Run(2);
+        Assert.Null(Find<GlobalTextHint>());
 
         Game.gold = 100;
         Tap("DialogBuyBox._btnCancel");
