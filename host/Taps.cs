@@ -1,7 +1,8 @@
 // The host's input, shared with the tests. A line is one of:
 //   Type.Member [args]  on the active component of that type: a handler method is called with the args, as a button's
 //                       wiring would call it; a Button (or Toggle) field is clicked so its listeners run. The tap waits
-//                       (running frames, up to 30 game seconds) for the component and button to be there and clickable.
+//                       (running frames, up to 30 game seconds) for the component and button to be there and clickable,
+//                       and fails under an open dialog (see Cover).
 //                       Type@Name.Member picks the component on the object of that name (Symbol@Symbol12.OnPointerDown)
 //                       or showing that text in a Text field (UIControlCardForCollection@LOC_DOBBLE_2.OnPointerClick);
 //                       a pointer handler gets the event data the event system would pass.
@@ -102,17 +103,23 @@ public static class Taps
 
         Component target = null;
         Selectable button = null;
+        UIBase cover = null;
         FieldInfo field = FindField(type, member);
-        // as a player's tap: once the target has started and the button is shown, clickable and wired
+        // as a player's tap: once the target has started, the button is shown, clickable and wired, and no dialog covers it
         Engine.RunUntil(() =>
         {
             target = Find(type, objectName);
             button = target != null && field != null ? field.GetValue(target) as Selectable : null;
-            return target != null && Started(target) && (field == null || Clickable(button));
+            cover = target != null ? Cover(target) : null;
+            return target != null && Started(target) && (field == null || Clickable(button)) && cover == null;
         }, maxWait);
         if (target == null)
         {
             throw new InvalidOperationException("no active " + type.Name);
+        }
+        if (cover != null)
+        {
+            throw new InvalidOperationException(type.Name + "." + member + " is under the open dialog " + cover.GetType().Name);
         }
         if (field != null)
         {
@@ -139,6 +146,36 @@ public static class Taps
     static bool Clickable(Selectable button)
     {
         return button != null && button.isActiveAndEnabled && button.IsInteractable() && (!(button is Button) || ((Button)button).onClick.listenerCount > 0);
+    }
+
+    // The open dialog drawn over the target, which a finger can't reach through (null: none). Only the UIManager's screens
+    // take part: a target on one of them is covered by its dialogs (the pause forms that are no scene) and the dialogs its
+    // screens hold (the arena's level-up); its scenes, the pages they hold and its fixed forms (the player bar, the task
+    // message) cover nothing. A screen is drawn over another by its canvas's order, then its place in the hierarchy.
+    static UIBase Cover(Component target)
+    {
+        GameObject root = UIManager.HasCreatedInstance ? UIManager.instance.uiManagerRoot : null;
+        if (root == null || !target.transform.IsChildOf(root.transform) || target.GetComponentInParent<UIBase>() == null)
+        {
+            return null;
+        }
+        return UnityEngine.Object.FindObjectsOfType<UIBase>().LastOrDefault(ui => ui.isActiveAndEnabled
+            && (ui.FormID != null ? ui.isPauseForm && !ui.isScene : ui.GetType().Name.Contains("Dialog"))
+            && ui.transform.IsChildOf(root.transform) && !target.transform.IsChildOf(ui.transform) && !ui.transform.IsChildOf(target.transform)
+            && Depth(ui.transform).Zip(Depth(target.transform), (a, b) => a.CompareTo(b)).FirstOrDefault(c => c != 0) > 0);
+    }
+
+    // Where a component is drawn: its canvas's sorting order, then the sibling indices from the root down.
+    static System.Collections.Generic.List<int> Depth(Transform t)
+    {
+        Canvas canvas = t.GetComponentInParent<Canvas>();
+        System.Collections.Generic.List<int> depth = new System.Collections.Generic.List<int>();
+        for (; t != null; t = t.parent)
+        {
+            depth.Insert(0, t.GetSiblingIndex());
+        }
+        depth.Insert(0, canvas != null ? canvas.sortingOrder : 0);
+        return depth;
     }
 
     // The active component of a type, the newest when there are several.

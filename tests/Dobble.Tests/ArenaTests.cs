@@ -100,6 +100,19 @@ public class ArenaTests : GameTest
         Assert.True(RunUntil(() => Find<UILayoutPVPMainPage>() != null && TournamentController.isFinishGetAIInfo, 30f), "not back in the arena; " + Taps.Where());
     }
 
+    // A dobble or power that the boxes brought is announced over the page: the player closes its dialogs first.
+    void CloseUnlocked()
+    {
+        while (RunUntil(() => Find<UIDialogNewUnlocked>() != null, 2f))
+        {
+            Tap("UIDialogNewUnlocked.btnOk");
+            if (RunUntil(() => Find<UIDialogPreview>() != null, 1f))
+            {
+                Tap("UIDialogPreview._btnGotIt");
+            }
+        }
+    }
+
     [Fact]
     public void AMatchAgainstTheAiIsSettledShownSavedAndItsKeysAndStarsOpenBoxes()
     {
@@ -148,6 +161,7 @@ public class ArenaTests : GameTest
         Assert.Equal(gold, Gold(Record()));
         Tap("UIDialogBoxOpening._btnOK");
         BackToArena();
+        CloseUnlocked();
 
         // The match's stars fill the star box: it opens, spends them and brings its contents.
         Assert.Equal(3, UserProfile.current.gameInfo.pvpStar);

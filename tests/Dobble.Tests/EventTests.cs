@@ -246,7 +246,7 @@ public class EventTests : GameTest
     [Fact]
     public void TheLoginRewardOpensOnANewDayAndPaysOnce()
     {
-        StartNewGuest();
+        StartNewGuest(false);
         int gold = Game.gold;
         ClaimLoginReward(1);
         Assert.Equal(gold + 100, Game.gold);
@@ -520,6 +520,8 @@ public class EventTests : GameTest
         Assert.False(IsOpen("UISceneEvent"));
 
         DailySoloPlayerAt(Monday.AddHours(15));
+        // the days the clock runs through have their login reward taken: none opens over the menu (the server, on today's time, would refuse it)
+        Game.loginRewardInfo.nextGetRewardTimestamp = long.MaxValue;
         // Slots turn at 16:00 UTC; the weekend's runs from Saturday's to Monday's.
         var slots = new[] { new { hours = 15.9, slot = 6 }, new { hours = 16.1, slot = 1 }, new { hours = 4 * 24 + 15.9, slot = 4 }, new { hours = 4 * 24 + 16.1, slot = 5 }, new { hours = 5 * 24 + 16.1, slot = 6 }, new { hours = 6 * 24 + 12.0, slot = 6 } };
         foreach (var at in slots)

@@ -34,6 +34,7 @@ public class FriendTests : GameTest
         Tap("UISceneLogin._btnGuest");
         Tap("MessageBox._btnOption1");
         WaitForMainMenu();
+        ClaimTheDaysLoginReward();
         return new[] { UserProfile.current.account.id, UserProfile.current.userInfo.nickname };
     }
 
@@ -278,11 +279,6 @@ public class FriendTests : GameTest
         {
             NewGuestOn(device);
         }
-        Assert.True(RunUntil(() => Find<UIDialogLoginReward>() != null, 5f));
-        Run(1);
-        Tap("UIDialogLoginReward.btnGetReward");
-        Run(3);
-        Tap("UIDialogLoginReward.btnOk");
         EditRecord(UserProfile.current.account.id, me => me["Statistics"]["DuelPoint"] = 100);
         StartOnDevice(device);
         WaitForMainMenu();
@@ -455,6 +451,7 @@ public class FriendTests : GameTest
         string b = WelviNorPlayerOn(SECOND_DEVICE, "bob");
         WelviNor.Service.WelviNorService.Befriend("anna", "bob");
         string a = WelviNorPlayerOn(null, "anna");
+        ClaimTheDaysLoginReward();
         OpenFriends();
         Assert.Equal(b, Cell().friendInfo.internalId);
         Assert.Equal(EFriendSource.PlayReal, Cell().friendInfo.EfriendSouce);

@@ -97,15 +97,27 @@ public abstract class GameTest : IDisposable
         Assert.True(RunUntil(() => Engine.activeScene == "MainScenes" && Find<UISceneMainMenu>() != null), "the main menu did not open; " + Taps.Where());
     }
 
-    // A new player on a new device: LoginScene, the guest button, its warning's OK, then the main menu. The first
-    // tutorial, which a new player starts in (PveTests plays it), counts as done on the device so the main menu stays.
-    protected void StartNewGuest()
+    // A new player on a new device: LoginScene, the guest button, its warning's OK, then the main menu and the day's
+    // login reward over it, claimed unless told not. The first tutorial, which a new player starts in (PveTests plays it),
+    // counts as done on the device so the main menu stays.
+    protected void StartNewGuest(bool claimLoginReward = true)
     {
         TutorialProgressRecorder.UpdateProgress(1, true);
         StartGame();
         Tap("UISceneLogin._btnGuest");
         Tap("MessageBox._btnOption1");
         WaitForMainMenu();
+        if (claimLoginReward)
+        {
+            ClaimTheDaysLoginReward();
+        }
+    }
+
+    // The login reward that opens over a new player's main menu: a player claims it to reach the menu under it.
+    protected void ClaimTheDaysLoginReward()
+    {
+        Tap("UIDialogLoginReward.btnGetReward");
+        Tap("UIDialogLoginReward.btnOk");
     }
 
     // The program started on another device (null: the first) that shares this data folder's server, to its login screen.

@@ -280,7 +280,7 @@ public class PveTests : GameTest
     [Fact]
     public void EnergyComesBackOneARechargeTimeUpToTheMaximum()
     {
-        StartNewGuest();
+        StartNewGuest(false);
         int rate = GameConfig.GetValue<int>("EnergyRechargeRate");
         Game.energy = 3;
         Game.lastEnergyRechargeTime = TimeManager.instance.serverStampSeconds - 2 * rate - 10;

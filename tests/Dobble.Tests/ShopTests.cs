@@ -138,6 +138,8 @@ public class ShopTests : GameTest
         Tap("UIControlCardSale._buyBtn");
         Tap("DialogBuyCard._btnBuyAll");
         Assert.True(RunUntil(() => Cards("DobbleCard_2") == 20 && Find<UIDialogNewUnlocked>() != null, 10f), "no cards came");
+        Tap("UIDialogNewUnlocked.btnOk");
+        Tap("UIDialogPreview._btnGotIt");
         Tap("UISceneShop._btnBack");
         Tap("UISceneMainMenu.OnClickCollections");
         UIControlCardForCollection tile = Object.FindObjectsOfType<UIControlCardForCollection>().Single(c => c.isActiveAndEnabled && c._dobbleProperty.id == "Dobble_2");
