@@ -69,6 +69,8 @@ namespace UnityEngine
             Scheduler.RunInvokes();
             RunPhase("LateUpdate");
             if (onFrame != null) onFrame();
+            // as in Unity, the objects destroyed in the frame are gone before WaitForEndOfFrame code resumes
+            Runtime.ProcessDestroys();
             Scheduler.Resume(true);
             Runtime.ProcessDestroys();
             if (s_pendingScene != null) LoadPending();

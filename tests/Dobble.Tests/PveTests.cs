@@ -236,6 +236,27 @@ public class PveTests : GameTest
     }
 
     [Fact]
+    public void TheBattleAfterAWonStepLevelPlaysToItsResult()
+    {
+        StartNewGuest();
+        BattleData step = PVEDataManager.instance.chapterList[0][1];
+        // two pairs and combos, and a deal whose last match leaves symbols in the battle's pool
+        step.percentHave2Matchable = 1f;
+        step.percentRefillForDuplication = 1f;
+        Random.InitState(12345);
+        Progress(1002).locked = false;
+        Progress(1003).locked = false;
+        OpenFirstChapter();
+        FightLevel(2);
+        PlayBattle();
+        LeaveResult();
+
+        FightLevel(3);
+        PlayBattle();
+        Assert.IsType<UIDialogPVEWinNew>(LeaveResult());
+    }
+
+    [Fact]
     public void StarsFollowTheScoreTheBestRecordStaysAndARepeatWinGivesTheFarmReward()
     {
         StartNewGuest();
