@@ -24,9 +24,21 @@ namespace PlayFab.Internal
             Register("getMailAttachments", c => PickMails(c.me, c.Json("email_tokens").AsArray().Select(k => k.ToString())));
 
             // Rewards
-            Register("getPVEMissionRewards", c => new JsonObject
+            Register("getPVEMissionRewards", c =>
             {
-                ["mail"] = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_PVE_MISSION_REWARD " + c.Arg("pveCompleteChapterId") + " " + c.Arg("pveMissionId"), Counts(Rewards("PVEMission"))),
+                // the level's server rewards (PVEReward.xml's IsServerReward rows): the first win pays First, a later one Farm
+                JsonArray won = Arr(c.me.Game, "PVEMissionRewards");
+                bool first = !won.Any(id => id.ToString() == c.Arg("pveMissionId"));
+                if (first)
+                {
+                    won.Add(c.Arg("pveMissionId"));
+                }
+                JsonNode level = Rewards("PVEMission")[c.Arg("pveMissionId")];
+                var items = level == null ? new List<KeyValuePair<string, int>>() : Counts((JsonObject)level[first ? "First" : "Farm"]).Where(r => r.Value > 0).ToList();
+                return new JsonObject
+                {
+                    ["mail"] = items.Count == 0 ? null : SendMail(c.me, (int)MailKind.Reward, "system", "LOC_PVE_MISSION_REWARD " + c.Arg("pveCompleteChapterId") + " " + c.Arg("pveMissionId"), items),
+                };
             });
             Register("getPveVideoReward", c => { PlayFabServer.Grant(c.me, "SC", int.Parse(c.Arg("gold"))); return new JsonObject { ["currentGold"] = PlayFabServer.Balance(c.me, "SC") }; });
             Register("getGachaVideoReward", c => { PlayFabServer.Grant(c.me, "SC", int.Parse(c.Arg("gold"))); return new JsonObject { ["currentGold"] = PlayFabServer.Balance(c.me, "SC") }; });

@@ -19,11 +19,17 @@ public class PveTests : GameTest
         return Game.pveProgressInfos[missionId];
     }
 
+    // The player's server record.
+    JsonNode Record()
+    {
+        JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, "PlayFabServer.json")));
+        return state["Players"][UserProfile.current.account.id];
+    }
+
     // The server's copy of the player's progress of a level ("chapter_level").
     JsonNode ServerProgress(string key)
     {
-        JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, "PlayFabServer.json")));
-        return state["Players"][UserProfile.current.account.id]["Game"]["PVEProgress"][key];
+        return Record()["Game"]["PVEProgress"][key];
     }
 
     // Taps the story's next arrow until it closes.
@@ -195,15 +201,15 @@ public class PveTests : GameTest
         ReadStory();
         Assert.True(RunUntil(() => Find<UIControlLevelPage>() != null, 10f), Taps.Where());
 
-        // 100 gold for the first clear (PVEReward) and the server's mission mail (50)
-        Assert.Equal(150, win.rewards["SC"]);
+        // 100 gold for the first clear (PVEReward)
+        Assert.Equal(100, win.rewards["SC"]);
         Assert.True(Progress(1001).starRecord >= 1);
         Assert.False(Progress(1002).locked);
         Assert.False((bool)ServerProgress("1_2")["locked"]);
 
         Restart();
         Assert.False(Progress(1002).locked);
-        Assert.Equal(gold + 150, Game.gold);
+        Assert.Equal(gold + 100, Game.gold);
     }
 
     [Fact]
@@ -257,6 +263,21 @@ public class PveTests : GameTest
     }
 
     [Fact]
+    public void ALevelsFirstWinBringsItsServerReward()
+    {
+        StartNewGuest();
+        Progress(1003).locked = false;
+        int gems = Game.gem;
+        OpenFirstChapter();
+
+        FightLevel(3);
+        PlayBattle();
+        Assert.Equal(5, ((UIDialogPVEWinNew)LeaveResult()).rewards["HC"]); // PVEReward's server reward of level 3
+        Assert.Equal(gems + 5, Game.gem);
+        Assert.Equal(gems + 5, (int)Record()["VirtualCurrency"]["HC"]);
+    }
+
+    [Fact]
     public void StarsFollowTheScoreTheBestRecordStaysAndARepeatWinGivesTheFarmReward()
     {
         StartNewGuest();
@@ -269,7 +290,7 @@ public class PveTests : GameTest
         UIDialogPVEWinNew first = (UIDialogPVEWinNew)LeaveResult();
         Assert.Equal(data.GetStar(best), Progress(1001).starRecord);
         Assert.Equal(best, Progress(1001).score);
-        Assert.Equal(100 + 50, first.rewards["SC"]);
+        Assert.Equal(100, first.rewards["SC"]);
 
         FightLevel(1);
         PlayBattle(data.oneStarScore);
@@ -277,7 +298,7 @@ public class PveTests : GameTest
         UIDialogPVEWinNew repeat = (UIDialogPVEWinNew)LeaveResult();
         Assert.Equal(data.GetStar(best), Progress(1001).starRecord);
         Assert.Equal(best, Progress(1001).score);
-        Assert.Equal(20 + 50, repeat.rewards["SC"]);
+        Assert.Equal(20, repeat.rewards["SC"]);
     }
 
     [Fact]
