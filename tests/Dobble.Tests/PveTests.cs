@@ -142,6 +142,27 @@ public class PveTests : GameTest
     }
 
     [Fact]
+    public void TheTutorialsGoldAndProgressReachTheRecordBeforeTheLoginReward()
+    {
+        StartGame();
+        Tap("UISceneLogin._btnGuest");
+        Tap("MessageBox._btnOption1");
+        Assert.True(RunUntil(() => TutorialManager.instance.IsInTutorial && BattleManager.Instance.gameState == BattleManager.EGameState.INGAME, 10f));
+        int gold = Game.gold;
+        PlayBattle();
+        Tap("UIDialogPVEWinNew.btnContinue");
+        Tap("UIDialogNewUnlocked.btnOk");
+        Tap("UIDialogPreview._btnGotIt");
+        Tap("UIDialogLoginReward.btnGetReward");
+        Tap("UIDialogLoginReward.btnOk");
+        Tap("UISceneMainMenu.OnClickStory");
+
+        Assert.Equal(gold + 50 + 100, Game.gold); // the tutorial level's 50 and the first day's 100
+        Assert.Equal(Game.gold, (int)Record()["VirtualCurrency"]["SC"]);
+        Assert.True((bool)Record()["Game"]["TutorialProgress"]["1"]);
+    }
+
+    [Fact]
     public void SkippingTheTutorialEndsItForGoodWithTheFirstDobble()
     {
         StartGame();
