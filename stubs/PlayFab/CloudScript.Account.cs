@@ -19,13 +19,14 @@ namespace PlayFab.Internal
                     throw PlayFabServer.Error("InvalidParams", "The tutorial reward was already given");
                 }
                 c.me.Game["TutorialSkipped"] = true;
-                JsonObject mail = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_SKIP_TUTORIAL", Counts(Rewards("SkipTutorial")));
+                var rewards = Counts(Rewards("SkipTutorial")).ToList();
+                JsonObject mail = SendMail(c.me, (int)MailKind.Reward, "system", "LOC_SKIP_TUTORIAL", rewards);
                 string nick;
                 c.me.UserData.TryGetValue("NickName", out nick);
                 return new JsonObject
                 {
                     ["mailUniqueKey"] = mail["uniqueKey"].ToString(), ["nickName"] = nick ?? c.me.DisplayName ?? string.Empty,
-                    ["nowCurrentPlayerHC"] = PlayFabServer.Balance(c.me, "HC"), ["nowCurrentPlayerExp"] = Stat(c.me, "Experience"), ["nowCurrentPlayerStar"] = Stat(c.me, "DobbleStar"),
+                    ["nowCurrentPlayerHC"] = PlayFabServer.Balance(c.me, "HC") + rewards.Where(r => r.Key == "HC").Sum(r => r.Value), ["nowCurrentPlayerExp"] = Stat(c.me, "Experience"), ["nowCurrentPlayerStar"] = Stat(c.me, "DobbleStar"),
                 };
             });
             Register("addTutorialGem", c =>
