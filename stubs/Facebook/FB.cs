@@ -111,7 +111,7 @@ namespace Facebook.Unity
             List<Invitation> requests = AppRequests();
             foreach (string friend in picked)
             {
-                requests.Add(new Invitation { id = Guid.NewGuid().ToString("N"), from = s_testUserId, fromName = s_testUserName, to = friend, created = DateTime.UtcNow.ToString("o") });
+                requests.Add(new Invitation { id = Guid.NewGuid().ToString("N"), from = s_testUserId, fromName = s_testUserName, to = friend, created = DateTimeOffset.FromUnixTimeMilliseconds(UnityEngine.Engine.now).UtcDateTime.ToString("o") });
             }
             SaveAppRequests(requests);
             if (callback != null) callback(new FacebookResult { To = picked, RawResult = "{}" });

@@ -82,7 +82,7 @@ namespace PlayFab.Internal
             Register("updateNotificationStatus", c =>
             {
                 JsonObject status = Obj(PlayFabServer.Find(c.Arg("playfabId")).Game, "NotificationStatus");
-                string day = System.DateTime.UtcNow.ToString("M_d");
+                string day = System.DateTimeOffset.FromUnixTimeMilliseconds(PlayFabServer.Now).UtcDateTime.ToString("M_d");
                 JsonObject count = Obj(status, "NotificationCount");
                 count[day] = I(count[day]) + 1;
                 foreach (string old in count.Select(pair => pair.Key).Where(k => k != day).ToList())

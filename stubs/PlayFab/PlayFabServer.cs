@@ -113,7 +113,7 @@ namespace PlayFab.Internal
 
         public static long Now
         {
-            get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+            get { return UnityEngine.Engine.now; }
         }
 
         // Sessions

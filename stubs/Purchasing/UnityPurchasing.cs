@@ -233,7 +233,7 @@ namespace UnityEngine.Purchasing
                 {
                     { "orderId", orderId },
                     { "productId", product.definition.storeSpecificId },
-                    { "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+                    { "purchaseTime", UnityEngine.Engine.now },
                     { "purchaseState", 0 },
                     { "purchaseToken", "test-token-" + s_orderCount }
                 }, s_Json);

@@ -20,6 +20,22 @@ namespace UnityEngine
         static AsyncOperation s_pendingOp;
 
         public static string activeScene { get { return s_activeScene; } }
+
+        // The device's clock (milliseconds since 1970, UTC), which the stand-ins stamp with: it runs with the frames' time
+        // from the later of the machine's clock and where the data folder's last run left it, so it never goes back.
+        public static long now { get { return s_clockStart + (long)(Time.unscaledTime * 1000); } }
+        static long s_clockStart;
+        static string ClockPath { get { return Path.Combine(dataPath, "Clock.txt"); } }
+
+        static Engine()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => SaveClock();
+        }
+
+        static void SaveClock()
+        {
+            if (s_clockStart > 0 && Directory.Exists(dataPath)) File.WriteAllText(ClockPath, now.ToString());
+        }
         internal static bool isLoading { get { return s_pendingScene != null; } }
 
         static string DefaultDataPath()
@@ -32,6 +48,7 @@ namespace UnityEngine
 
         public static void Reset(string dataFolder = null)
         {
+            SaveClock();
             Runtime.Clear();
             Scheduler.Clear();
             Time.Reset();
@@ -42,6 +59,7 @@ namespace UnityEngine
             s_pendingScene = null;
             s_pendingOp = null;
             dataPath = dataFolder ?? DefaultDataPath();
+            s_clockStart = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), File.Exists(ClockPath) ? long.Parse(File.ReadAllText(ClockPath)) : 0);
             PlayerPrefs.Load();
             if (onReset != null) onReset();
         }

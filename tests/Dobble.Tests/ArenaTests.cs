@@ -291,7 +291,7 @@ public class ArenaTests : GameTest
         Tap("UIDialogArenaEarnBoxInfo._btnUnlock");
         Assert.True(RunUntil(() => (bool)Record()["Game"]["Arena"]["battleBoxes"]["1"]["isOpenning"], 5f), "not unlocked; " + Taps.Where());
         // Its time starts: the box's own.
-        float minutes = ((long)Record()["Game"]["Arena"]["battleBoxes"]["1"]["openTime"] - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 60000f;
+        float minutes = ((long)Record()["Game"]["Arena"]["battleBoxes"]["1"]["openTime"] - Engine.now) / 60000f;
         float cd = PVPDataManager.instance.GetArenaBattleBoxTemplate((int)earned["boxIndex"]).cd;
         Assert.InRange(minutes, cd - 1, cd);
     }
