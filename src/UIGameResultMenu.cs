@@ -128,7 +128,6 @@ public class UIGameResultMenu : UIBase
 			if (dialogObj != null)
 			{
 				MonoSingleton<UIManager>.instance.CloseTop();
-				MonoSingleton<UIManager>.instance.GetUIComponent<UIBase>("UISceneLevelPage").Hide();
 			}
 			MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.EScreenType.DIALOG_PVE_LOSE, AnalyticsLogger.EScreenType.BATTLE_SCENE, 
 				AnalyticsLogger.ENavActionType.CLICK_BUTTON, AnalyticsLogger.EScreenContextType.NA, AnalyticsLogger.EScreenSubScreen.NA);
@@ -158,6 +157,8 @@ public class UIGameResultMenu : UIBase
 
 			if(isNotTutorial)
 			{
+				// a level's page stays hidden under the battle; a tutorial's level was entered from the main menu
+				MonoSingleton<UIManager>.instance.GetUIComponent<UIBase>("UISceneLevelPage").Hide();
 				// reduce level energy
 				MonoSingleton<EnergyManager>.instance.UseEnergy(BattleManager.Instance.battleData.cost);
 			}

@@ -141,13 +141,19 @@ public class PveTests : GameTest
         Assert.True(Game.dobbleInfos.ContainsKey("Dobble_1"), "the first dobble is not kept");
     }
 
-    [Fact]
-    public void TheTutorialsGoldAndProgressReachTheRecordBeforeTheLoginReward()
+    // A new guest from the login into the first tutorial's battle.
+    void StartTheTutorialBattle()
     {
         StartGame();
         Tap("UISceneLogin._btnGuest");
         Tap("MessageBox._btnOption1");
-        Assert.True(RunUntil(() => TutorialManager.instance.IsInTutorial && BattleManager.Instance.gameState == BattleManager.EGameState.INGAME, 10f));
+        Assert.True(RunUntil(() => TutorialManager.instance.IsInTutorial && BattleManager.Instance.gameState == BattleManager.EGameState.INGAME, 10f), Taps.Where());
+    }
+
+    [Fact]
+    public void TheTutorialsGoldAndProgressReachTheRecordBeforeTheLoginReward()
+    {
+        StartTheTutorialBattle();
         int gold = Game.gold;
         PlayBattle();
         Tap("UIDialogPVEWinNew.btnContinue");
@@ -160,6 +166,22 @@ public class PveTests : GameTest
         Assert.Equal(gold + 50 + 100, Game.gold); // the tutorial level's 50 and the first day's 100
         Assert.Equal(Game.gold, (int)Record()["VirtualCurrency"]["SC"]);
         Assert.True((bool)Record()["Game"]["TutorialProgress"]["1"]);
+    }
+
+    [Fact]
+    public void ANewPlayerWhoLosesTheTutorialRetriesItAndWins()
+    {
+        StartTheTutorialBattle();
+        PlayBattle(0);
+        Tap("UIDialogPVELoseNew.btnRetry");
+        Assert.True(RunUntil(() => BattleManager.Instance.gameState == BattleManager.EGameState.INGAME, 10f), Taps.Where());
+        PlayBattle();
+        Tap("UIDialogPVEWinNew.btnContinue");
+        Tap("UIDialogNewUnlocked.btnOk");
+        Tap("UIDialogPreview._btnGotIt");
+
+        Assert.True(RunUntil(() => !TutorialManager.instance.IsInTutorial && Find<UISceneMainMenu>() != null, 10f), Taps.Where());
+        Assert.True(TutorialProgressRecorder.IsTutorialCompleted(1));
     }
 
     [Fact]
