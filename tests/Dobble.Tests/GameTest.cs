@@ -99,10 +99,14 @@ public abstract class GameTest : IDisposable
 
     // A new player on a new device: LoginScene, the guest button, its warning's OK, then the main menu and the day's
     // login reward over it, claimed unless told not. The first tutorial, which a new player starts in (PveTests plays it),
-    // counts as done on the device so the main menu stays.
+    // counts as done on the device so the main menu stays, and so do those a level-1 player meets in the arena (12 and
+    // 17 come at levels 2 and 3; ArenaTests plays 12).
     protected void StartNewGuest(bool claimLoginReward = true)
     {
-        TutorialProgressRecorder.UpdateProgress(1, true);
+        foreach (int tutorial in new[] { 1, 5, 9, 10, 11 })
+        {
+            TutorialProgressRecorder.UpdateProgress(tutorial, true);
+        }
         StartGame();
         Tap("UISceneLogin._btnGuest");
         Tap("MessageBox._btnOption1");

@@ -185,7 +185,7 @@ public class PveTests : GameTest
     }
 
     [Fact]
-    public void SkippingTheTutorialEndsItForGoodWithTheFirstDobble()
+    public void SkippingTheTutorialEndsThemAllForGoodWithTheFirstDobble()
     {
         StartGame();
         Tap("UISceneLogin._btnGuest");
@@ -204,6 +204,7 @@ public class PveTests : GameTest
         Restart();
         Run(2);
         Assert.False(TutorialManager.instance.IsInTutorial);
+        Assert.All(new[] { 5, 9, 10, 11, 12, 17 }, id => Assert.True(TutorialProgressRecorder.IsTutorialCompleted(id)));
     }
 
     [Fact]
