@@ -1,6 +1,7 @@
 // What the arena's prefabs hold besides their root components, as the prefab files would: the arena page's pages and
 // dialogs that start hidden, the star box's states, the battle-box slots, the unlocked dobbles' images, text outlines,
-// the result dialog's slots, the key reward boxes, the box info dialogs' texts and the fight tip's button labels.
+// the result dialog's slots, the key reward boxes and their help's pages, the box info dialogs' texts and the fight tip's
+// button labels.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -92,6 +93,9 @@ public static class ArenaParts
         {
             topRewards.gameObject.AddComponent<VerticalLayoutGroup>();
         }
+
+        // The key rewards' help: a text a page, one a help picture (TournamentController gives four).
+        Fill(Resources.Load<GameObject>("UIDialogKeyRewardHelp").GetComponent<UIDialogKeyRewardHelp>(), "_goTextList", 4);
 
         // The box info dialogs' texts: one box a dialog (a battle box, an arena's star box).
         UIDialogArenaEarnBoxInfo earnBoxInfo = Resources.Load<GameObject>("UIDialogArenaEarnBoxInfo").GetComponent<UIDialogArenaEarnBoxInfo>();

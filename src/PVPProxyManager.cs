@@ -332,6 +332,11 @@ public class PVPProxyManager : MonoSingleton<PVPProxyManager>
         param.isFinished = isFinished;
         var async = NetworkManager.instance.SendMessage<IUploadKeyTutorialStatusAPI, UploadKeyTutorialStatusParameter, UploadKeyTutorialStatusResult>(param);
         yield return async;
+        if (!async.hasError)
+        {
+            // the client's copy of the server's flag, which the login reads
+            RewardSystemController.instance.isFinishKeyRewardTutorial = isFinished;
+        }
         if (!async.hasError && onFinish != null)
         {
             onFinish();

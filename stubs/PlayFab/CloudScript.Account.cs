@@ -155,6 +155,7 @@ namespace PlayFab.Internal
                     state[key] = Copy(p.Game[key]);
                 }
             }
+            state["KeyRewardTutorial"] = p.Game["Arena"]?["keyTutorial"]?.GetValue<bool>() ?? false;
             return state;
         }
 

@@ -309,6 +309,45 @@ public class ArenaTests : GameTest
         Assert.True(RunUntil(() => Find<UILayoutPVPRecordPage>() != null, 30f), "no arena page after the rematch; " + Taps.Where());
     }
 
+    [Fact]
+    public void TheLevelTwoTutorialPlayedOnOpensTheKeyNoticeWhoseGemsComeOnce()
+    {
+        StartPlayer();
+        OpenArena();
+        UserProfile.current.gameInfo.experience = 50; // level 2
+        UserProfileManager.instance.Save();
+        Restart();
+        OpenArena();
+        Assert.True(RunUntil(() => TutorialManager.instance.IsInTutorial, 5f), "no tutorial; " + Taps.Where());
+        Assert.Equal(LocalizationManager.Get("LOC_TUTORIAL_12_LEVEL"), Text(TutorialManager.instance, "_txtContent"));
+        Fight("UILayoutPVPMainPage._btnFight", false);
+        Tap("UIDialogDuelResult._btnOk");
+        Assert.True(RunUntil(() => TutorialProgressRecorder.IsTutorialCompleted(12), 30f), "tutorial 12 not completed; " + Taps.Where());
+
+        // Tutorials 9 (done for a new guest) and 12 done: the next visit brings the key notice and its gems, once.
+        Tap("UILayoutPVPMainPage.OnClickReturn");
+        OpenArena();
+        int gems = UserProfile.current.gameInfo.gem;
+        Tap("UIDialogPVPMessage._btnYes");
+        Tap("UIDialogGetReward._btnClose");
+        Assert.True(RunUntil(() => UserProfile.current.gameInfo.gem == gems + 100, 5f), "no notice gems; " + Taps.Where());
+        Assert.True((bool)Record()["Game"]["Arena"]["keyTutorial"]);
+        foreach (string tap in new[] { "OnPointerClick", "OnPointerClick", "OnPointerClick", "_btnClose" })
+        {
+            Tap("UIDialogKeyRewardHelp." + tap);
+        }
+
+        Tap("UILayoutPVPMainPage.OnClickReturn");
+        OpenArena();
+        Run(1);
+        Assert.Null(Find<UIDialogPVPMessage>());
+        Restart();
+        OpenArena();
+        Run(1);
+        Assert.Null(Find<UIDialogPVPMessage>());
+        Assert.Equal(gems + 100, UserProfile.current.gameInfo.gem);
+    }
+
     R Send<I, P, R>(P param) where I : INetGameAPI<P, R, NetError> where P : NetParameter where R : NetResult
     {
         var call = NetworkManager.instance.SendMessage<I, P, R>(param);

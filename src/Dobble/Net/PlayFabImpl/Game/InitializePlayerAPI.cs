@@ -73,6 +73,7 @@ namespace Dobble.Net.PlayFabImpl.Game
             result.notificationStatusInfo = Has(data, "NotificationStatus") ? DataModelHelper.ToNotificationStatusInfo(null, data["NotificationStatus"]) : new NotificationStatusInfo();
             result.hasGetFacebookReward = Has(data, "SocialRewards") && Has(data["SocialRewards"], "Facebook");
             result.hasGetPlayRealReward = Has(data, "SocialRewards") && Has(data["SocialRewards"], "PlayReal");
+            result.isFinishKeyRewardTutorial = (bool)data["KeyRewardTutorial"];
             if (Has(data, "TutorialProgress"))
             {
                 result.tutorialProgressInfo = (Dictionary<string, object>)HSMiniJSON.Json.Deserialize(data["TutorialProgress"].ToJson());
