@@ -239,7 +239,10 @@ public class DobbleTests : GameTest
         StartGame();
         foreach (string tap in new[] { "UISceneLogin._btnGuest", "MessageBox._btnOption1", "TutorialManager._btnSkipTutorial",
             "UIDialogGetReward._btnClose", "UIDialogNewUnlocked.btnOk", "UIDialogPreview._btnGotIt",
-            "UIDialogLoginReward.btnGetReward", "UIDialogLoginReward.btnOk", "UIDialogPlayerLevelup._btnOpen", "UISceneOpenBox.OnOKBtnClick",
+            "UIDialogLoginReward.btnGetReward", "UIDialogLoginReward.btnOk",
+            "UIDialogPVPMessage._btnYes", "UIDialogGetReward._btnClose", "UIDialogKeyRewardHelp.OnPointerClick",
+            "UIDialogKeyRewardHelp.OnPointerClick", "UIDialogKeyRewardHelp.OnPointerClick", "UIDialogKeyRewardHelp._btnClose",
+            "UIDialogPlayerLevelup._btnOpen", "UISceneOpenBox.OnOKBtnClick",
             "UILayoutPVPMainPage.OnClickReturn",
             "UISceneMainMenu.OnClickShop", "UIControlCardSale@Goldfinger._buyBtn", "DialogBuyCard._btnBuyAll",
             "UIDialogNewUnlocked.btnOk", "UISceneShop._btnBack", "UISceneMainMenu.OnClickCollections",
