@@ -182,11 +182,4 @@ public static class ArenaParts
         Set(owner, field, go.AddComponent<T>());
         Object.DestroyImmediate(old.gameObject);
     }
-
-    static GameObject New(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
 }

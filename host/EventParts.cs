@@ -64,13 +64,6 @@ public static class EventParts
         Set(Root("UISceneEventGoldRush", typeof(UISceneEventGoldRush)), "_taskCellPrefab", Resources.Load<GameObject>("UIControlGoldRushTaskCell"));
     }
 
-    static GameObject New(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     static Component Root(string prefab, System.Type type)
     {
         return Resources.Load<GameObject>(prefab).GetComponent(type);

@@ -1,5 +1,6 @@
-// The parts' reflection helpers: a serialized field of a component (its own or a base class's), read or set by name.
+// The parts' helpers: a serialized field of a component (its own or a base class's), read or set by name; a new child object.
 using System.Reflection;
+using UnityEngine;
 
 public static class Fields
 {
@@ -24,5 +25,12 @@ public static class Fields
     public static void Set(object target, string name, object value)
     {
         Field(target, name).SetValue(target, value);
+    }
+
+    public static GameObject New(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
     }
 }

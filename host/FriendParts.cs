@@ -35,9 +35,7 @@ public static class FriendParts
         List<RectTransform> steps = (List<RectTransform>)Get(invite, "_rtfProgressSizes");
         while (steps.Count < 6)
         {
-            GameObject step = new GameObject("Progress " + steps.Count);
-            step.transform.SetParent(invite.transform, false);
-            steps.Add((RectTransform)step.transform);
+            steps.Add((RectTransform)New("Progress " + steps.Count, invite.transform).transform);
         }
 
         UIDialogFacebookInvitationReward reward = Resources.Load<GameObject>("UIDialogFacebookInvitationReward").GetComponent<UIDialogFacebookInvitationReward>();
@@ -49,12 +47,9 @@ public static class FriendParts
         while (items.Count < 3)
         {
             UIDialogFacebookInvitationReward.UIItem item = new UIDialogFacebookInvitationReward.UIItem();
-            item.item = new GameObject("Reward " + items.Count);
-            item.item.transform.SetParent(reward.transform, false);
+            item.item = New("Reward " + items.Count, reward.transform);
             item.icon = item.item.AddComponent<Image>();
-            GameObject count = new GameObject("Count");
-            count.transform.SetParent(item.item.transform, false);
-            item.count = count.AddComponent<Text>();
+            item.count = New("Count", item.item.transform).AddComponent<Text>();
             items.Add(item);
         }
 

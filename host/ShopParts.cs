@@ -84,13 +84,6 @@ public static class ShopParts
         }
     }
 
-    static GameObject New(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     static void Add<T>(Component owner) where T : Component
     {
         if (owner.GetComponent<T>() == null)
