@@ -49,7 +49,9 @@ public static class Taps
         if (words[0] == "show" && words[1] == "cards")
         {
             // the battle's two cards as the game prints them: their symbol ids (a symbol on both is the match)
-            foreach (GameObject card in BattleManager.Instance.cardController.cardList.Take(2))
+            // (a classic battle's, when it plays one)
+            System.Collections.Generic.List<GameObject> cards = BattleManager.Instance.cardController != null ? BattleManager.Instance.cardController.cardList : BattleManager.Instance.cardControllerClassic.cardList;
+            foreach (GameObject card in cards.Take(2))
             {
                 Console.WriteLine(card.GetComponent<Card>().ToString());
             }

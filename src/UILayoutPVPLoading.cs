@@ -190,6 +190,12 @@ public class UILayoutPVPLoading : UIBase
 			_txtPlayerName.text = UserProfile.current.userInfo.nickname;
 		}
 		
+		_imgPlayerDobble.gameObject.SetActive(info != null);
+		_imgPlayerArena.gameObject.SetActive(info != null);
+		if (info == null)
+		{
+			return;
+		}
 		DobbleCharacterProperty dobbleProperty = DobbleDataManager.instance.dobbleCharacterDictionary[info.id];
 		
 		string dobbleType = dobbleProperty.icon;

@@ -82,11 +82,14 @@ public class ArenaTests : GameTest
         WaitForMatch();
         while (play && BattleManager.Instance.currentGameModeEntity.gameModeState == DobbleGameMode.EGameModeState.PLAYING)
         {
+            // a combo match's cards, or a classic match's
             CardController cards = BattleManager.Instance.cardController;
-            if (cards.cardStateController.CheckIdle() && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
+            CardControllerClassic classic = BattleManager.Instance.cardControllerClassic;
+            CardStateController state = cards != null ? cards.cardStateController : classic.cardStateController;
+            if (state.CheckIdle() && GlobleStateController.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
             {
-                List<int> bottom = Ids(cards.symbolListB);
-                Tap("Symbol@Symbol" + Ids(cards.symbolListA).First(bottom.Contains) + ".OnPointerDown");
+                List<int> bottom = Ids(cards != null ? cards.symbolListB : classic.cardList[1].GetComponent<Card>().symbolList);
+                Tap("Symbol@Symbol" + Ids(cards != null ? cards.symbolListA : classic.cardList[0].GetComponent<Card>().symbolList).First(bottom.Contains) + ".OnPointerDown");
             }
             Run(0.3f);
         }
@@ -172,6 +175,25 @@ public class ArenaTests : GameTest
         Assert.Equal(1, (int)after["Game"]["Arena"]["starBox"]["box_num"]);
         Assert.True(Gold(after) > gold);
         Assert.Equal(0, UserProfile.current.gameInfo.pvpStar);
+    }
+
+    // Classic, picked from the page's mode list: the player's dobbles sit out (the loading shows none), and the match
+    // settles as a combo match.
+    [Fact]
+    public void AClassicMatchPickedFromTheModeListPlaysToItsResult()
+    {
+        StartPlayer();
+        OpenArena();
+        Run(2);
+        Tap("UILayoutPVPMainPage._dropdownSelectMode 1");
+        UIDialogDuelResult result = Fight("UILayoutPVPMainPage._btnFight");
+
+        JsonNode attack = Record()["Game"]["Arena"]["attacks"]["0"];
+        Assert.Equal("5201", (string)attack["modeId"]);
+        Assert.True((int)attack["attacker"]["score"] > 0, "the player never scored");
+        Assert.Equal((int)attack["attacker"]["score"], int.Parse(Text(result, "_txtPlayerScore")));
+        Assert.Equal((int)attack["rewards"]["DuelPoint"], int.Parse(Text(result, "_txtDuelPointReward")));
+        Assert.NotNull(Record()["Game"]["Arena"]["battleBoxes"]["1"]);
     }
 
     // With a dobble of the level tricks unlock at, the player matches until a trick symbol comes on the shared card.
