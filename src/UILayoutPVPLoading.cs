@@ -190,10 +190,10 @@ public class UILayoutPVPLoading : UIBase
 			_txtPlayerName.text = UserProfile.current.userInfo.nickname;
 		}
 		
-		_imgPlayerDobble.gameObject.SetActive(info != null);
-		_imgPlayerArena.gameObject.SetActive(info != null);
 		if (info == null)
 		{
+			_imgPlayerDobble.gameObject.SetActive(false);
+			_imgPlayerArena.gameObject.SetActive(false);
 			return;
 		}
 		DobbleCharacterProperty dobbleProperty = DobbleDataManager.instance.dobbleCharacterDictionary[info.id];
