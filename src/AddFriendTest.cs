@@ -335,7 +335,7 @@ public class AddFriendTest : MonoBehaviour
 
         yield return StartCoroutine(async);
 
-        if(async.hasError && async.error.code != ErrorCode.AccountNotFound)
+        if(async.hasError)
         {
             Debug.Log(string.Format("<color=red>FindUserWithUserId failed with error: {0}</color>", async.error.message));
             yield break;
@@ -382,7 +382,7 @@ public class AddFriendTest : MonoBehaviour
         yield return StartCoroutine(async);
 
         
-        if(async.hasError && async.error.code != ErrorCode.AccountNotFound)
+        if(async.hasError)
         {
             Debug.Log(async.error.code);
 
