@@ -33,7 +33,7 @@ public class AiPower
         {
             _waitTimer = _battleInfo.dobble_skill_wait_time;
         }
-        _waitTimer -= Time.deltaTime;
+        _waitTimer = Mathf.Max(0f, _waitTimer - Time.deltaTime);
         if (_waitTimer > 0f || _updateInfo == null || _updateInfo.oppoCardData == null)
         {
             return;
