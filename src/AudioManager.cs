@@ -490,7 +490,7 @@ public class AudioManager : MonoBehaviour
 	# region Unity Methods.
 	void Awake()
 	{
-		if (sInstance == null)
+		if (sInstance == null || sInstance == this)
 		{
 			sInstance = this;
 			DontDestroyOnLoad(this);
