@@ -28,7 +28,7 @@ public class AutoShake : MonoBehaviour
         }
         if (_wait > 0f)
         {
-            _wait -= Time.deltaTime;
+            _wait = Mathf.Max(0f, _wait - Time.deltaTime);
             return;
         }
         _phase += Time.deltaTime * speed;
