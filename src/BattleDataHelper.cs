@@ -1,10 +1,12 @@
+using System.Globalization;
+
 public static class BattleDataHelper
 {
     public static int ToInt32(string value)
     {
         int nValue = -1;
 
-        int.TryParse(value, out nValue);
+        if (!int.TryParse(value, out nValue)) nValue = -1;
 
         return nValue;
     }
@@ -25,7 +27,7 @@ public static class BattleDataHelper
     {
         float fValue = -1;
 
-        float.TryParse(value, out fValue);
+        if (!float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fValue)) fValue = -1;
 
         return fValue;
     }
@@ -50,7 +52,7 @@ public static class BattleDataHelper
         {
             int nValue = -1;
 
-            int.TryParse(strArray[i], out nValue);
+            if (!int.TryParse(strArray[i], out nValue)) nValue = -1;
 
             nArray[i] = nValue;
         }
@@ -73,7 +75,7 @@ public static class BattleDataHelper
         {
             float fValue = -1;
 
-            float.TryParse(strArray[i], out fValue);
+            if (!float.TryParse(strArray[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fValue)) fValue = -1;
 
             fArray[i] = fValue;
         }
