@@ -180,7 +180,7 @@ public class CardControllerAiPVP_1 : CardControllerAiPVP
 			anotherSelectNum--;
 
 			//2.1 Second switch by SelectNum
-			for (int k = 0; k < needSymbolsNum; needSymbolsNum++, k++)
+			while (needSymbolsNum > 0)
 			{
 				if (selectNum > anotherSelectNum && selectNum > 0)
 				{	//One more symbol generator selects first
@@ -208,6 +208,7 @@ public class CardControllerAiPVP_1 : CardControllerAiPVP
 				{
 					int randomId = bottomCard.GenerateSymbolIDFromRandomPool(bottomCard.cardRandomPool, true);
 					idList.Add(randomId);
+					needSymbolsNum--;
 				}
 			}
 		}
