@@ -133,7 +133,6 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 
 	private void GenerateMissions()
 	{
-		isFinished = false;
 		DateTime dateTime = default(DateTime);
 		DateTime dateTime2 = TimeUtility.ToDateTimeUTC(TimeManager.instance.serverStampSeconds);
 		int value = 16;
@@ -157,6 +156,7 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 			if (missions.TryGetValue(arenaByDuelPoint, out missions2))
 			{
 				generateMissions = missions2;
+				isFinished = false;
 				_DMStatusInfos = new DailyMissionsStatus();
 				_DMStatusInfos.arenaID = PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint);
 				_DMStatusInfos.dayID = dayID;
@@ -183,7 +183,7 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 			dobbleUsedList = new List<string>();
 		}
 		UploadDobbleUsedRecord();
-		for (int j = 0; j < generateMissions.Count; j++)
+		for (int j = 0; generateMissions != null && j < generateMissions.Count; j++)
 		{
 			MissionTemplateInfo missionTemplate = DailyMissionConfig.GetMissionTemplate(generateMissions[j]);
 			MonoSingleton<AnalyticsLogger>.instance.LogDailyQuestAvalible((j + 1).ToString(), missionTemplate.id, missionTemplate.missionType.ToString(), missionTemplate.paraX.ToString(), missionTemplate.paraY, GetRemainTime(), TotalDays.ToString(), PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint));
