@@ -124,7 +124,10 @@ public class DialogBuyBox : UIBase
 
         RewardBoxTemplateInfo realBoxInfo = null;
         int myArena = PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint);
-        tempMatchDict.TryGetValue(myArena, out matchBoxInfo);
+        if (!tempMatchDict.TryGetValue(myArena, out matchBoxInfo) || matchBoxInfo == null)
+        {
+            return;
+        }
         GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(matchBoxInfo.boxId, out realBoxInfo);
         if (realBoxInfo == null)
         {
