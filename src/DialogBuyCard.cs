@@ -116,6 +116,8 @@ public class DialogBuyCard : UIBase
         _currentPriceIndex = currentPriceIndex;
         _priceList = priceList;
         _tempPlayerGold = UserProfile.current.gameInfo.gold;
+        _accumulateCardNum = 0;
+        _accumulatePriceNum = 0;
 
         _allPrice = 0;
         for (int i = _currentPriceIndex; i < _priceList.Count; i++)
