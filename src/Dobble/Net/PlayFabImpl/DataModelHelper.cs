@@ -370,7 +370,8 @@ namespace Dobble.Net.PlayFabImpl
 
                 if (combo.Keys.Contains("ThemeId"))
                 {
-                    themeid = Convert.ToInt16(combo["ThemeId"].ToString());
+                    short parsedTheme;
+                    if (Int16.TryParse(combo["ThemeId"].ToString(), out parsedTheme)) themeid = parsedTheme;
                 }
             }
 
