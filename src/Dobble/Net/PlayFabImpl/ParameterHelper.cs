@@ -214,7 +214,7 @@ namespace Dobble.Net.PlayFabImpl
                 }
             }
 
-            if(param.level != null ||
+            if(param.level != null || param.tutorialProgress != null ||
                 param.experience != null ||
                 (param.progresses != null && param.progresses.Count > 0)) {
                 JsonData playerAttribute = new JsonData();
