@@ -106,7 +106,7 @@ public class DobbleCharacterSet
         str += "I can " + description.ToString() + breakLine;
 
         str += "I own skill: ";
-        for(int i=0;i<ownSkillID.Count;i++)
+        for(int i=0;ownSkillID != null && i<ownSkillID.Count;i++)
             str += ownSkillID[i].ToString() + breakLine;
         if (isActivated)
             str += "I am activated" + breakLine;
