@@ -438,7 +438,7 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
                 if (dobblePowerDictionaryForCollection.TryGetValue(powerConfig.id,out _powerPro))
                 {
                     _powerPro.isActivated = true;
-                    _powerPro.isEquiped = currSkillPro.isEquiped;
+                    _powerPro.isEquiped = currSkillPro != null && currSkillPro.isEquiped;
                     _powerPro.level = powerConfig.level;
                 }
             }
@@ -509,7 +509,7 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
         float _value = -1f;
         if (value != string.Empty)
         {
-            _value = float.Parse(value);//change "0.0f" to float
+            _value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);//change "0.0f" to float
         }
         return _value;
     }
