@@ -107,13 +107,13 @@ public class DobbleSkill
 
     public virtual void ResetSkill()
     {
-        this.cooldownCounter = this.SkillProperty.cooldown;
+        this.cooldownCounter = this.SkillProperty.skillCastType == ESkillCastType.ENERGY_CHARGE ? this.SkillProperty.castCooldown : this.SkillProperty.cooldown;
         this.blockCounter = this.SkillProperty.block;
         this.castDurationCounter = this.SkillProperty.castDuration;
         this.castNumberCounter = this.SkillProperty.castNumber;
-        this.isEnergyPower = this.SkillProperty.castCooldown > 0 ? true : false;
+        this.isEnergyPower = this.SkillProperty.skillCastType == ESkillCastType.ENERGY_CHARGE ? true : false;
         this.castEnergyCounter = 0;
-        this.castCooldownCounter = this.SkillProperty.cooldown;
+        this.castCooldownCounter = this.SkillProperty.castCooldown;
     }
 
 	public virtual void UpdateSkill()
