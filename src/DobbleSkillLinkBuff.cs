@@ -54,7 +54,10 @@ public class DobbleSkillLinkBuff : DobbleSkillBuff
             }
         }
 
-        ActivityLinkSkill();
+        if(_buffParas != null)
+        {
+            ActivityLinkSkill();
+        }
     }
 
     public override void SilenceBuff()
