@@ -124,6 +124,14 @@ public class DobbleSkillLuckSymbolBuff : DobbleSkillBuff
             if(luckySymbols[i] == null)
             {
                 luckySymbols.RemoveAt(i);
+                if(i < index)
+                {
+                    index--;
+                }
+                else if(i == index)
+                {
+                    index = -1;
+                }
                 if(i < buffDurationList.Count)
                 {
                     buffDurationList.RemoveAt(i);
@@ -133,7 +141,7 @@ public class DobbleSkillLuckSymbolBuff : DobbleSkillBuff
             }
         }
 
-        if(luckySymbols.Count != 0 && luckySymbols[index] != null)
+        if(index >= 0 && index < luckySymbols.Count && luckySymbols[index] != null)
         {
             luckySymbols[index].isLucky = false;
             luckySymbols.RemoveAt(index);
