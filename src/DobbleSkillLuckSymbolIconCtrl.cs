@@ -142,7 +142,7 @@ public class DobbleSkillLuckSymbolIconCtrl : MonoBehaviour
         LeanTween.rotateLocal(gameObject, eliminate_rotate, 0.5f).setOnComplete(Init);
         _timer = 0;
         _isEliminating = true;
-        _isScaling = false;
+        isScaling = false;
         _eliminateStartColor = _icon.color;
     }
 
