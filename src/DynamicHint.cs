@@ -301,6 +301,8 @@ public class DynamicEndGameHint
 
     private void SetDefaultResult()
     {
+        judgementResult.isPreferEquipDobble = false;
+        judgementResult.isPreferEquipPower = false;
         judgementResult.isPreferEquip = false;
         judgementResult.isPreferEquipHas = false;
         judgementResult.isPreferLevel = false;
@@ -420,6 +422,7 @@ public class UIDynamicHint : MonoBehaviour
 
     private void SetBtn()
     {
+        _btnGo.onClick.RemoveAllListeners();
         if ((!dynamicEndGameHint.judgementResult.isPreferEquip && dynamicEndGameHint.judgementResult.isPreferEquipHas) || (!dynamicEndGameHint.judgementResult.isPreferLevel && dynamicEndGameHint.judgementResult.isPreferLevelHas))
         {
             if (!dynamicEndGameHint.judgementResult.isPreferEquipDobble)
