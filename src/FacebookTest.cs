@@ -351,7 +351,7 @@ public class FacebookTest : MonoBehaviour
         });
         yield return StartCoroutine(op);
 
-        if (op.hasError && op.error.code != ErrorCode.AccountNotFound)
+        if (op.hasError)
         {
             Debug.Log(string.Format("<color=red>FindUserWithUserId failed with error: {0}</color>", op.error.message));
             yield break;
@@ -387,7 +387,7 @@ public class FacebookTest : MonoBehaviour
         });
         yield return StartCoroutine(op);
 
-        if (op.hasError && op.error.code != ErrorCode.AccountNotFound)
+        if (op.hasError)
         {
             Debug.Log(op.error.code);
             Debug.Log(string.Format("<color=red>FindUserWithNickName failed with error: {0}</color>", op.error.message));
