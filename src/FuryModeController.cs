@@ -231,7 +231,8 @@ public class FuryModeController : MonoBehaviour
 
         SetFuryType();
 
-        furyModeInstance.StartFuryModeType();
+        if (furyModeInstance != null)
+            furyModeInstance.StartFuryModeType();
         SetUIBar();
 
         Symbol.onSymbolEliminate += FuryModeAddCharge;
