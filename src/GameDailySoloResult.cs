@@ -30,7 +30,7 @@ public class GameDailySoloResult : GameResult
         {
             if (!hasReachedReward)
             {
-                return LOC_DAILYSOLO_WIN;
+                return gameScoreResult.totalScore > scoreToBeat ? LOC_DAILYSOLO_WIN : LOC_DAILYSOLO_LOSE;
             }
             else
             {
