@@ -87,8 +87,8 @@ public class GoldRushEventDataManager
                         eventInfos[strId] = eventTemplateInfo;
                     }
 
-                    var beginTime = System.DateTime.Parse(eventEle.Attributes["BeginTime"].Value);
-                    var endTime = System.DateTime.Parse(eventEle.Attributes["EndTime"].Value);
+                    var beginTime = System.DateTime.Parse(eventEle.Attributes["BeginTime"].Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
+                    var endTime = System.DateTime.Parse(eventEle.Attributes["EndTime"].Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
                     bool isEnabled = bool.Parse(eventEle.Attributes["Enabled"].Value.ToLower());
                     eventTemplateInfo.beginTime = TimeUtility.UTCToStamp(beginTime);
                     eventTemplateInfo.endTime = TimeUtility.UTCToStamp(endTime);
