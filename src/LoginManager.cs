@@ -1618,6 +1618,7 @@ public class LoginManager : MonoSingleton<LoginManager>
             yield return StartCoroutine(result);
             if (result.hasError) {
                 Debugger.Log(string.Format("<color=red>GetNordadexReward failed with error {0}</color>", result.error.message));
+                task.Success();
                 yield break;
             }
             Debugger.Log(string.Format("<color=red>GetNordadexReward success</color>"));
@@ -1645,6 +1646,7 @@ public class LoginManager : MonoSingleton<LoginManager>
             if (gsrAsync.hasError)
             {
                 Debugger.Log(string.Format("<color=red>Get link play real reward failed with {0}.</color>", gsrAsync.error.message));
+                task.Success();
                 yield break;
             }
 
@@ -1663,6 +1665,7 @@ public class LoginManager : MonoSingleton<LoginManager>
             if (gmaResult.hasError)
             {
                 Debugger.Log(string.Format("<color=red>Get mail attachments failed with error: {0}</color>", gmaResult.error.message));
+                task.Success();
                 yield break;
             }
         }
@@ -1896,6 +1899,7 @@ public class LoginManager : MonoSingleton<LoginManager>
                 {
                     LoadingManager.instance.HideLoading();
                     Debug.Log(string.Format("<color=red>SkipTutorialAction failed with error: {0}</color>", skipTutorialResult.error.message));
+                    task.Success();
                     yield break;
                 }
 
@@ -2353,6 +2357,7 @@ public class LoginManager : MonoSingleton<LoginManager>
                     if (consumeRecharageResult.hasError)
                     {
                         Debugger.Log(string.Format("Consume item failed. with error {0}", consumeRecharageResult.error.message));
+                        task.Success();
                         yield break;
                     }
                     toUpdateInventorys.Add(new List<InventoryItem> { consumeRecharageResult.result.item });
@@ -2380,13 +2385,13 @@ public class LoginManager : MonoSingleton<LoginManager>
                     {
                         Debug.Log(string.Format("<color=green>Reopen box success!</color>"));
                         count++;
+                        toUpdateItems.Add(result.result.items);
+                        toUpdateInventorys.Add(result.result.inventoryItems);
                     }
                     if( count == item.Value.count)
                     {
                         toBeDeleteInventory.Add(item.Key);
                     }
-                    toUpdateItems.Add(result.result.items);
-                    toUpdateInventorys.Add(result.result.inventoryItems);
                 }
             }
 
