@@ -72,6 +72,7 @@ public class NormalCardAiPVP : NormalCard
                 {
                     duplicateSymbolArrayIndex = Random.Range(0, referCardRandomPool.Count);
                     symbolTempID = referCardRandomPool[duplicateSymbolArrayIndex];
+                    shouldMatched = false;
 
                     for (int j = 0; j < duplicateAvatorList.Count; ++j)
                     {
@@ -93,7 +94,7 @@ public class NormalCardAiPVP : NormalCard
             //如果要求从Pool中移除，在这里Remove。
             if (shouldRemoveFromPool)
             {
-                referCardRandomPool.RemoveAt(duplicateSymbolArrayIndex);
+                referCardRandomPool.Remove(symbolTempID);
             }
 
 
@@ -382,6 +383,7 @@ public class NormalCardAiPVP : NormalCard
                     {
                         duplicateSymbolArrayIndex = Random.Range(0, referCardRandomPool.Count);
                         symbolTempID = referCardRandomPool[duplicateSymbolArrayIndex];
+                        shouldMatched = false;
                     }
                 }
                 else
@@ -406,6 +408,7 @@ public class NormalCardAiPVP : NormalCard
                     {
                         duplicateSymbolArrayIndex = Random.Range(0, referCardRandomPool.Count);
                         symbolTempID = referCardRandomPool[duplicateSymbolArrayIndex];
+                        shouldMatched_2 = false;
                     }
 
                 }
