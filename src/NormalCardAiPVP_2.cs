@@ -593,7 +593,7 @@ public class NormalCardAiPVP_2 : NormalCardAiPVP_1
                 if (randomPercent <= 0.5f)
                 {
                     // change to stable generate probility
-                    isDupTop = SymbolFreshCalculator.IsDuplicatedTargetSymbol(battleData.percentDuplicateWhenSwitch);
+                    isDupTop = SymbolFreshCalculator.IsDuplicatedTargetSymbol(battleData.percentDuplicateWhenSwitch) && duplicateAvatorList.Count > 0;
                     if (isDupTop && duplicateAvatorList.Count > 0)
                     {
                         generatePos = UnityEngine.Random.Range(0, duplicateAvatorList.Count);
@@ -618,7 +618,7 @@ public class NormalCardAiPVP_2 : NormalCardAiPVP_1
                 }
                 else
                 {
-                    isDupBottom = SymbolFreshCalculator.IsDuplicatedTargetSymbol(battleData.percentDuplicateWhenSwitch);
+                    isDupBottom = SymbolFreshCalculator.IsDuplicatedTargetSymbol(battleData.percentDuplicateWhenSwitch) && opponentDuplicateAvatorList.Count > 0;
                     if (isDupBottom && opponentDuplicateAvatorList.Count > 0)
                     {
                         generatePos = UnityEngine.Random.Range(0, opponentDuplicateAvatorList.Count);
