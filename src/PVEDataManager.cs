@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// Xml data loader.
 public class PVEDataManager
@@ -1052,7 +1053,7 @@ public class PVEDataManager
         float floatValue = -1;
         if (value != string.Empty)
         {
-            floatValue = float.Parse(value);
+            floatValue = float.Parse(value, CultureInfo.InvariantCulture);
         }
         return floatValue;
     }
@@ -1131,7 +1132,7 @@ public class PVEDataManager
             }
             else
             {
-                floatValues[k] = float.Parse(value.Substring(separatorIndexArr[k] + 1, separatorIndexArr[k + 1] - separatorIndexArr[k] - 1));
+                floatValues[k] = float.Parse(value.Substring(separatorIndexArr[k] + 1, separatorIndexArr[k + 1] - separatorIndexArr[k] - 1), CultureInfo.InvariantCulture);
             }
         }
         return floatValues;
