@@ -58,7 +58,7 @@ public class PVPDataRecorder
 
     public static void ClearKey(string key)
     {
-        recordBattleDic.Clear();
+        recordBattleDic.Remove(key);
         var accID = UserProfile.current.account.id;
         if (PlayerPrefs.HasKey(FILE_BATTLE_RECORD))
         {
