@@ -194,6 +194,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         {
             Debug.Log(string.Format("<color=red>get mail list failed!</color>"));
             LoadingManager.instance.HideLoading();
+            _isGetRewardMailFinish = true;
             yield break;
 		}
         Debug.Log(string.Format("<color=green>get mail list success!</color>"));
@@ -460,6 +461,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         if (epbResult.hasError)
         {
             Debug.Log(string.Format("<color=red>finish battle failed!</color>"));
+            LoadingManager.instance.HideLoading();
             yield break;
         }
         Debug.Log(string.Format("<color=green>finish challenge success!</color>"));
@@ -637,6 +639,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         if (bbResult.hasError)
         {
             Debug.Log(string.Format("<color=red>finish bot battle failed!</color>"));
+            LoadingManager.instance.HideLoading();
             yield break;
         }
         Debug.Log(string.Format("<color=green>finish bot battle success!</color>"));
@@ -981,6 +984,7 @@ public class PVPManager : MonoSingleton<PVPManager>
                 if (gmaResult.hasError)
                 {
                     Debug.Log(string.Format("<color=red>get reward failed!</color>"));
+                    LoadingManager.instance.HideLoading();
                 }
                 else
                 {
@@ -1137,6 +1141,7 @@ public class PVPManager : MonoSingleton<PVPManager>
 		if (async.hasError)
 		{
 			Debug.Log(string.Format("<color=red> End PVP Tutorial Battle with error: {0}</color>", async.error.message));
+			LoadingManager.instance.HideLoading();
 			yield break;
 		}
 
