@@ -108,7 +108,9 @@ public class RewardSystemController : MonoSingleton<RewardSystemController>
             {
                 MonoSingleton<EnergyManager>.instance.BuyUnlimitedEnergy(unlimitedTime);
             }
-            MonoSingleton<PVPProxyManager>.instance.StartCoroutine(MonoSingleton<PVPProxyManager>.instance.GetKeyBoxReward(true, rewardItems, (List<ItemInfo> items, List<InventoryItem> inventoryItems) =>
+            List<ItemInfo> tempRewards = new List<ItemInfo>(rewardItems);
+            rewardItems.Clear();
+            MonoSingleton<PVPProxyManager>.instance.StartCoroutine(MonoSingleton<PVPProxyManager>.instance.GetKeyBoxReward(true, tempRewards, (List<ItemInfo> items, List<InventoryItem> inventoryItems) =>
             {              
                 StartCoroutine(StartUpdateUserProfile(items, inventoryItems));
                 MonoSingleton<LoadingManager>.instance.HideLoading();
