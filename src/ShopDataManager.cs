@@ -5,6 +5,7 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Collections;
 using System.Diagnostics;
+using System.Globalization;
 using UnityEngine;
 
 using Debug = UnityEngine.Debug;
@@ -163,6 +164,11 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
             0,
             false);
         yield return StartCoroutine(catalogResult);
+        if (catalogResult.hasError || catalogResult.result == null)
+        {
+            Debugger.Log("ShopDataManager::LoadCatalogItemsFromServer failed");
+            yield break;
+        }
 
         
         GemCatalogItemDic.Clear();
@@ -422,6 +428,9 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
 
     private void UpdateShopItemWithActivityData()
     {
+        _currentBoxActivityItem = null;
+        _currentGemActivityItem = null;
+        _currentGoldActivityItem = null;
         if (BoxActivityList.Count > 0) 
         {
             for (int i = 0; i < BoxActivityList.Count; i++) 
@@ -925,7 +934,7 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
         List<float> res = new List<float>();
         for(int i = 0; i < node.Attributes.Count; ++i)
         {
-            float res0 = float.Parse(node.Attributes[i].Value);
+            float res0 = float.Parse(node.Attributes[i].Value, CultureInfo.InvariantCulture);
             res.Add(res0);
         }   
         return res;
@@ -1110,7 +1119,7 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
     {
         float nValue = -1;
         if(value != string.Empty)
-            nValue = float.Parse(value);
+            nValue = float.Parse(value, CultureInfo.InvariantCulture);
         return nValue;
     }
 
