@@ -82,7 +82,14 @@ public class StoryController
                 outroDataList = storyDataManager.GetStoryDataListByID(outroID);
                 if (outroDataList == null)
                 {
-                    EndOutroStory();
+                    if (IntroStoryState == EStoryState.enable_play)
+                    {
+                        OutroStoryState = EStoryState.no_story;
+                    }
+                    else
+                    {
+                        EndOutroStory();
+                    }
                 }
                 else
                 {
