@@ -111,7 +111,7 @@ public class SymbolCalculateUtil
                         {
                         	SymbolCountList.Add(Asymbol);
                         }
-                        if (Asymbol.symbolID == Aofinsymbol.symbolID)
+                        if (Asymbol.symbolID == Aofinsymbol.symbolID && !SymbolCountList.Contains(Aofinsymbol))
                         {
                             SymbolCountList.Add(Aofinsymbol);
                         }
