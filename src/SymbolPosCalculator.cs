@@ -213,7 +213,7 @@ public class SymbolPosCalculator : MonoBehaviour
 		List<Vector2> list = new List<Vector2>();
 		foreach (Vector2 item in targetList)
 		{
-			int b = (list.Count <= 0) ? 0 : (list.Count - 1);
+			int b = list.Count + 1;
 			int num = UnityEngine.Random.Range(0, b);
 			Debug.Log("index=" + num);
 			list.Insert(num, item);
