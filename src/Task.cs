@@ -35,7 +35,7 @@ public class Task
     {
         if (fun == null) { throw new ArgumentNullException("Task::Task()"); }
 		_fun = fun;
-		_name = fun.Target.ToString ();
+		_name = fun.Target != null ? fun.Target.ToString () : fun.Method.Name;
     }
 
 
