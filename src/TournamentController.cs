@@ -547,8 +547,8 @@ public class TournamentController : MonoSingleton<TournamentController> {
             string symbolSelect = randomSelector.RandomSelect();
             themeData = PVPDataManager.instance.pvpThemes.Find((s) => { return s.symbolName == symbolSelect; });
         }
-        Debugger.Log("[Tournament]Rand Symbol:" + themeData.symbolName);
         if (themeData != null) {
+            Debugger.Log("[Tournament]Rand Symbol:" + themeData.symbolName);
             _curThemeData                           = themeData;
 
             curBattleData.symbolTheme               = themeData.symbolName;
