@@ -27,6 +27,7 @@ public class TrickManagerPVP : TrickManager
 
     private float _delayDisplayCollectorTime = 3f;
     private const float _ghostShowTime = 0.8f;
+    private Trick _pendingTrick = null;
 
     public static int TRICK_SYMBOL_ID = -100;
     public static int TRICK_LIMIT_MIN_LEVEL = 5;
@@ -189,6 +190,11 @@ public class TrickManagerPVP : TrickManager
     protected override void CastTrick()
     {
         trickState = ETrickSystemState.RUNING;
+        if (candidateTrickList.Count > 0)
+        {
+            _pendingTrick = candidateTrickList[UnityEngine.Random.Range(0, candidateTrickList.Count)];
+            _currentTrickProperty = _pendingTrick.TrickProperty;
+        }
         if(_isPlayerTrick)
         BattleManager.Instance.aiController.TrickAiMulti(_currentTrickProperty.aiTimeMulti);
         //reset the running time
@@ -217,8 +223,7 @@ public class TrickManagerPVP : TrickManager
         yield return new WaitForSeconds(_ghostShowTime);
         if (candidateTrickList.Count > 0)
         {
-            int random = UnityEngine.Random.Range(0, candidateTrickList.Count);
-            currentTrick = candidateTrickList[random];
+            currentTrick = _pendingTrick;
             _currentTrickProperty = currentTrick.TrickProperty;
             currentTrick.InitTrick(this);
         }
