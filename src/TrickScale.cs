@@ -80,7 +80,8 @@ public class TrickScale : Trick
         {
             bool delegatedYet = BattleManager.Instance.cardController.symbolListA[i]
                 && !BattleManager.Instance.cardController.symbolListA[i].GetComponent<Animator>().GetBool("scaleDown");
-            if (BattleManager.Instance.cardController.symbolListA[i] && delegatedYet)
+            if (BattleManager.Instance.cardController.symbolListA[i] && delegatedYet
+                && (symbolScaledProbability >= 1f || UnityEngine.Random.value < symbolScaledProbability))
             {
                 if (BattleManager.Instance.cardController.symbolListA[i].transform.position.x < 0)
                 {
@@ -102,7 +103,8 @@ public class TrickScale : Trick
         {
             bool delegatedYet = BattleManager.Instance.cardController.symbolListB[i]
                 && !BattleManager.Instance.cardController.symbolListB[i].GetComponent<Animator>().GetBool("scaleDown");
-            if (BattleManager.Instance.cardController.symbolListB[i] && delegatedYet)
+            if (BattleManager.Instance.cardController.symbolListB[i] && delegatedYet
+                && (symbolScaledProbability >= 1f || UnityEngine.Random.value < symbolScaledProbability))
             {
                 if (BattleManager.Instance.cardController.symbolListB[i].transform.position.x >= 0)
                 {
@@ -148,7 +150,8 @@ public class TrickScale : Trick
         {
             bool delegatedYet = BattleManager.Instance.cardController.symbolListB[i]
                 && !BattleManager.Instance.cardController.symbolListB[i].GetComponent<Animator>().GetBool("scaleDown");
-            if (BattleManager.Instance.cardController.symbolListB[i] && delegatedYet)
+            if (BattleManager.Instance.cardController.symbolListB[i] && delegatedYet
+                && (symbolScaledProbability >= 1f || UnityEngine.Random.value < symbolScaledProbability))
             {
                 if (BattleManager.Instance.cardController.symbolListB[i].transform.position.x >= 0)
                 {
