@@ -180,6 +180,29 @@ public class TutorialActions
                     Debug.LogError("Failed to find " + currParameter + ".");
                     return;
                 }
+                else
+                {
+                    //设置最后一段的字段
+                    FieldInfo lastFieldInfo = currObject.GetType().GetField(currParameter, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+
+                    if (lastFieldInfo != null)
+                    {
+                        lastFieldInfo.SetValue(currObject, System.Convert.ChangeType(parameters[3], lastFieldInfo.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                        return;
+                    }
+
+                    //设置最后一段的属性
+                    PropertyInfo lastPropertyInfo = currObject.GetType().GetProperty(currParameter, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+
+                    if (lastPropertyInfo != null)
+                    {
+                        lastPropertyInfo.SetValue(currObject, System.Convert.ChangeType(parameters[3], lastPropertyInfo.PropertyType, System.Globalization.CultureInfo.InvariantCulture), null);
+                        return;
+                    }
+
+                    Debug.LogError("Failed to find " + currParameter + ".");
+                    return;
+                }
             }
         }
         else
@@ -1461,6 +1484,17 @@ public class TutorialActions
 
         yield return MonoSingleton<TutorialManager>.instance.StartCoroutine(GetSkipReward());
 
+        if (skipTutorialResult.hasError)
+        {
+            isRewardBack = true;
+            if (TournamentController.isFinishGetPVPBattleResult && TournamentController.isFinishGetAIInfo)
+            {
+                MonoSingleton<LoadingManager>.instance.HideBlock();
+                MonoSingleton<LoadingManager>.instance.HideLoading();
+            }
+            yield break;
+        }
+
         MonoSingleton<TournamentController>.instance.uiSceneTournament.uiLayoutPVPMainPage.RefreshBoxProcess(skipTutorialResult.result.nowCurrentPlayerStar);
 
         UserProfile.current.gameInfo.pvpStar = skipTutorialResult.result.nowCurrentPlayerStar;
@@ -1554,6 +1588,8 @@ public class TutorialActions
         if (async.hasError)
         {
             Debugger.Log(string.Format("<color=red>GetNordadexReward failed with error {0}</color>", async.error.message));
+            HideMask();
+            givingNordadexDobbleFinished = true;
             yield break;
         }
 
