@@ -31,6 +31,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
     private bool _isStopped;
     private int _stepIndex;
     private int _stepCount;
+    private Coroutine _showMaskRoutine;
 
     public bool IsInTutorial
     {
@@ -232,7 +233,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         mask.sizeDelta = new Vector2(width, height);
         if (bool.Parse(flag))
         {
-            StartCoroutine(DelayedShowMask(mask, delay));
+            _showMaskRoutine = StartCoroutine(DelayedShowMask(mask, delay));
         }
     }
 
@@ -253,6 +254,11 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 
     public void HideMask()
     {
+        if (_showMaskRoutine != null)
+        {
+            StopCoroutine(_showMaskRoutine);
+            _showMaskRoutine = null;
+        }
         _canvasGroup.gameObject.SetActive(false);
         _mask.gameObject.SetActive(false);
         _circleMask.gameObject.SetActive(false);
