@@ -105,7 +105,7 @@ public class UIControlChapterPage : UIBase
         _previousChapterItem = _currentChapterItem;
         _currentChapterItem = item;
 
-        UIControlLevelPage._currentChapterIndex = _currentChapterItem._chapterIndex;
+        _currentChapterIndex = _currentChapterItem._chapterIndex;
 
         if (_previousChapterItem != null)
         {
