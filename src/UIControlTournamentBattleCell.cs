@@ -419,7 +419,9 @@ public class UIControlTournamentBattleCell : MonoBehaviour, IPointerClickHandler
     private void OnClickProfile(object obj, PointerEventData eventdata)
     {
         UIDialogProfile uiProfile = (UIDialogProfile)MonoSingleton<UIManager>.instance.Open(DIALOG_PLAYER_PROFILE);
-        uiProfile.InitbyID(pvpBattleResultInfo.attackerInfo.userId);
+        uiProfile.InitbyID(pvpBattleResultInfo.attackerInfo.userId == UserProfile.current.account.id
+            ? pvpBattleResultInfo.defenderInfo.userId
+            : pvpBattleResultInfo.attackerInfo.userId);
     }
 
     public void SetFightBtnEnable(bool isEnable)
