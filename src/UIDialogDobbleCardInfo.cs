@@ -721,6 +721,9 @@ public class UIDialogDobbleCardInfo : UIBase
         if (result.hasError)
         {
             Debug.Log(string.Format("<color=red>power level up failed!</color>"));
+            UserProfileManager.instance.gold += _currentSkillProperty.levelUpGold;
+            UserProfileManager.instance.Save();
+            _btnLevelUp.onClick.AddListener(OnLevelUpClick);
             MonoSingleton<LoadingManager>.instance.HideLoading();
             yield break;
         }
