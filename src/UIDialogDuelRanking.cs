@@ -91,6 +91,7 @@ public class UIDialogDuelRanking : MonoBehaviour
         AddRankDataByNum(ERankingPageType.Silver,RankManager.INITNUM);
         AddRankDataByNum(ERankingPageType.Gold,RankManager.INITNUM);
         AddRankDataByNum(ERankingPageType.World,RankManager.INITNUM);
+        AddRankDataByNum(ERankingPageType.Friend,RankManager.INITNUM);
         
         RefreshRankList(_currWorldRankList, currPageLoad);
         RefreshOwnInfo();
