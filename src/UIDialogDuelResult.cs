@@ -824,6 +824,7 @@ public class UIDialogDuelResult : UIBase, IPointerClickHandler
                         _txtBoxFull.gameObject.SetActive(false);
                         _rtfRewardList[i].transform.FindChild("Image").GetComponent<Image>().material = null;
                     }
+                    activeList.Add(i);
                 }
             }
             else if (i == 3)
