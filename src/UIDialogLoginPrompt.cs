@@ -84,6 +84,12 @@ public class UIDialogLoginPrompt : MonoBehaviour
 		RefreshSocialRewardInfo();
 	}
 
+	void OnDisable()
+	{
+		if(MonoSingleton<LinkAccountManager>.instance.onGetSocialRewardFinish == OnGetSocialRewardFinish)
+			MonoSingleton<LinkAccountManager>.instance.onGetSocialRewardFinish = null;
+	}
+
 	void OnClickLater()
 	{
 		AudioManager.Instance.PlaySFX("SFX_Back", 1f, false);
