@@ -791,7 +791,8 @@ public class UIDialogPVEWinNew : UIBase, IPointerClickHandler
     {
         foreach (Transform dropzone in dropZones)
         {
-            if (dropzone.FindChild("Reward/Loft/UpperLayer/ItemIcon").GetComponent<Image>().sprite.name == "common_icon_monery")
+            Transform itemIcon = dropzone.FindChild("Reward/Loft/UpperLayer/ItemIcon");
+            if (itemIcon != null && itemIcon.GetComponent<Image>().sprite.name == "common_icon_monery")
             {
                 Text quantity = dropzone.FindChild("Reward/Loft/UpperLayer/Quantity").GetComponent<Text>();
                 quantity.text = ((int)(int.Parse(quantity.text) * multiplier)).ToString();
