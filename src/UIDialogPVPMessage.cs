@@ -53,6 +53,7 @@ public class UIDialogPVPMessage : UIBase
         optionNo = optionNo == null ? LocalizationManager.Get("LOC_CANCEL") : optionNo;
         _btnYes.GetComponentInChildren<Text>(true).text = optionYes;
         _btnCancel.GetComponentInChildren<Text>(true).text = optionNo;
+        _btnCancel.gameObject.SetActive(true);
 
         gameObject.SetActive(true);
     }
