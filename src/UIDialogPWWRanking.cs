@@ -19,6 +19,7 @@ public class UIDialogPWWRanking : MonoBehaviour {
 
 	private void OnEnable()
 	{
+		ClearAll ();
 		StartCoroutine (InitProcess ());
 	}
 
