@@ -315,6 +315,9 @@ public class UIDialogPowerCardInfo : UIBase
         if (result.hasError)
         {
             Debugger.Log(string.Format("<color=red>power level up failed!</color>"));
+            UserProfileManager.instance.gold += _currentSkillProperty.levelUpGold;
+            UserProfileManager.instance.Save();
+            _btnLevelUp.onClick.AddListener(OnLevelUpClick);
             MonoSingleton<LoadingManager>.instance.HideLoading();
             yield break;
         }
