@@ -116,6 +116,7 @@ public class UIDialogPreview : UIBase
 
         if (string.IsNullOrEmpty(filename))
         {
+            _btnClose.interactable = _btnBack.interactable = _btnGotIt.interactable = true;
             yield break;
         }
 
@@ -160,6 +161,10 @@ public class UIDialogPreview : UIBase
                     _goPromotion.transform.localPosition = new Vector3(0, -835, 0);
                 }
             }
+        }
+        else
+        {
+            _btnClose.interactable = _btnBack.interactable = _btnGotIt.interactable = true;
         }
     }
 
