@@ -80,6 +80,10 @@ public class UIGamePlayControl : MonoBehaviour
         {
             uiPanelAiPVP.transform.localScale = new Vector3(-1f, 1f, 1f);
         }
+        else
+        {
+            uiPanelAiPVP.transform.localScale = Vector3.one;
+        }
     }
 
     public void FinishGameUIConfig()
