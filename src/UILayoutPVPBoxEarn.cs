@@ -250,9 +250,12 @@ public class UILayoutPVPBoxEarn : MonoBehaviour
 			TutorialConditions.IsTutorialArenaBoxUnlockStarted = true;
 		}
         
-		MonoSingleton<TournamentController>.instance.curBoxEarnStatusInfo = status;
-        _boxStatusInfoDic = status;
-		SetBoxStatusIndex(curSlot, status[curSlot]);
+		if (status != null && status.ContainsKey(curSlot))
+		{
+			MonoSingleton<TournamentController>.instance.curBoxEarnStatusInfo = status;
+			_boxStatusInfoDic = status;
+			SetBoxStatusIndex(curSlot, status[curSlot]);
+		}
 		
 		MonoSingleton<UIManager>.instance.TopScreenType = AnalyticsLogger.EScreenType.ARENA;
 		Destroy(_curBoxInfoDialog.gameObject);
@@ -283,6 +286,10 @@ public class UILayoutPVPBoxEarn : MonoBehaviour
 		
 		PVPProxyManager.instance.onFinishGetBattleBoxReward -= OnFinishGetBattleBox;
 		MonoSingleton<LoadingManager>.instance.HideLoading ();
+		if (status == null || mail == null || !status.ContainsKey(curSlot))
+		{
+			return;
+		}
 		
 		MonoSingleton<TournamentController>.instance.curBoxEarnStatusInfo = status;
 		_boxStatusInfoDic = status;
@@ -360,6 +367,10 @@ public class UILayoutPVPBoxEarn : MonoBehaviour
 	{
 		PVPProxyManager.instance.onFinishSpeedUpBattleBox -= OnFinishAccelerate;
 		MonoSingleton<LoadingManager>.instance.HideLoading ();
+		if (status == null)
+		{
+			return;
+		}
 		
 		MonoSingleton<TournamentController>.instance.curBoxEarnStatusInfo = status;
 		_boxStatusInfoDic = status;
