@@ -392,7 +392,8 @@ public class UIManager : MonoSingleton<UIManager>
 
     public void Close(string ID)
     {
-        UIManager.instance.Close(UIManager.instance.GetUIFormInfo(ID).UIForm);
+        UIFormInfo info = UIManager.instance.GetUIFormInfo(ID);
+        UIManager.instance.Close(info != null ? info.UIForm : null);
     }
 
     public void CloseTop()
@@ -475,6 +476,7 @@ public class UIManager : MonoSingleton<UIManager>
                 {
                     if (templateInfo.isManaged)
                     {
+                        m_manageFormInfos.Remove(info);
                         m_manageFormInfos.AddFirst(info);
                     }
 
