@@ -124,9 +124,10 @@ public class UIManagerForBattle : MonoBehaviour {
 	}
 
 	private IEnumerator StartPVEFinisheBattleProcess( GameResult result, BattleData battledata ) {
-		PVEProgressInfo pveProgressInfo = UserProfile.current.gameInfo.pveProgressInfos[battledata.missionId];
+		PVEProgressInfo pveProgressInfo = null;
+		UserProfile.current.gameInfo.pveProgressInfos.TryGetValue(battledata.missionId, out pveProgressInfo);
 
-		bool isFirstTimeWin = result.isWin && pveProgressInfo.starRecord == 0;
+		bool isFirstTimeWin = result.isWin && (pveProgressInfo == null || pveProgressInfo.starRecord == 0);
 		Dictionary<string,int> rewards = new Dictionary<string,int>();
 		EventDispatcher.Instance.RegistEventListener( "DobbleUnlocked", this.OnLorvelinUnlocked );
 		EventDispatcher.Instance.RegistEventListener( "PowerUnlocked", this.OnPowerUnlocked );
