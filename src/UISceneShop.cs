@@ -429,6 +429,13 @@ public class UISceneShop : UIBase
 		List<ShopCardItem> listAvailableCard = MonoSingleton<ShopDataManager>.instance.shopCardBoxData.listAvailableCard;
 		if (listAvailableCard.Count > 0)
 		{
+			if (!_goCardContainer.activeSelf)
+			{
+				_goCardContainer.SetActive(true);
+				_cardBaseHeight = 800;
+				RemoveAllGO();
+				GenerateShopContent();
+			}
 			for (int i = 0; i < listAvailableCard.Count; i++)
 			{
 				ShopCardItem itemData = listAvailableCard[i];
