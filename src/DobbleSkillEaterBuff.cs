@@ -10,7 +10,7 @@ public class DobbleSkillEaterBuff : DobbleSkillBuff
     public override void InitDobbleSkillBuff(DobbleInBattle dobbleInBattle, DobbleSkill dobbleSkill)
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
-        eatCount = (int)System.Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        eatCount = (int)System.Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void SetBuffParas(DobbleSkillBuffParas buffParas)
