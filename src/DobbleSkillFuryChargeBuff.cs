@@ -12,7 +12,7 @@ public class DobbleSkillFuryChargeBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        chargeMagnitude = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        chargeMagnitude = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void CastBuff()
