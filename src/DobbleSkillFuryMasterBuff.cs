@@ -11,7 +11,7 @@ public class DobbleSkillFuryMasterBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        factor = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        factor = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void CastBuff()
