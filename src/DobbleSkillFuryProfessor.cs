@@ -23,7 +23,7 @@ public class DobbleSkillFuryProfessor : DobbleSkill
     {
         base.InitSkill(dobbleInBattle);
 
-        furyScoreFactor = System.Convert.ToSingle(SkillProperty.powerParameters[0]);
+        furyScoreFactor = System.Convert.ToSingle(SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void UpdateSkill()
