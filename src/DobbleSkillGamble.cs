@@ -29,9 +29,9 @@ public class DobbleSkillGamble : DobbleSkill
         base.InitSkill(dobbleInBattle);
         dobbleInBattle.gambleLightCtrl.gameObject.SetActive(true);
 
-        additionFactor = System.Convert.ToSingle(SkillProperty.powerParameters[0]);
-        decreaseFactor = System.Convert.ToSingle(SkillProperty.powerParameters[1]);
-        additionProbability = System.Convert.ToSingle(SkillProperty.powerParameters[2]);
+        additionFactor = System.Convert.ToSingle(SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
+        decreaseFactor = System.Convert.ToSingle(SkillProperty.powerParameters[1], System.Globalization.CultureInfo.InvariantCulture);
+        additionProbability = System.Convert.ToSingle(SkillProperty.powerParameters[2], System.Globalization.CultureInfo.InvariantCulture);
 
     }
 
