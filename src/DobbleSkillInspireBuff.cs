@@ -14,7 +14,7 @@ public class DobbleSkillInspireBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        probability = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        probability = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void CastBuff()
