@@ -15,7 +15,7 @@ public class DobbleSkillLuckFeelingBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        comboRefillChanceAddOn = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        comboRefillChanceAddOn = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void SetBuffParas(DobbleSkillBuffParas buffParas)
