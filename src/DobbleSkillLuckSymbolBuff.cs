@@ -15,7 +15,7 @@ public class DobbleSkillLuckSymbolBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        luckFactor = (int)Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        luckFactor = (int)Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void SetBuffParas(DobbleSkillBuffParas buffParas)
