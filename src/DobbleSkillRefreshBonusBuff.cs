@@ -7,7 +7,7 @@ public class DobbleSkillRefreshBonusBuff : DobbleSkillBuff
     public override void InitDobbleSkillBuff(DobbleInBattle dobbleInBattle, DobbleSkill dobbleSkill)
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
-        this.bonus = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        this.bonus = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void CastBuff()
