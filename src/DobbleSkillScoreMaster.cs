@@ -14,7 +14,7 @@ public class DobbleSkillScoreMaster : DobbleSkill
     {
         base.InitSkill(dobbleInBattle);
 
-        factor = Convert.ToSingle(SkillProperty.powerParameters[0]);
+        factor = Convert.ToSingle(SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     protected override void CastSkill()
