@@ -12,7 +12,7 @@ public class DobbleSkillTimeExtenBuff : DobbleSkillBuff
     public override void InitDobbleSkillBuff(DobbleInBattle dobbleInBattle, DobbleSkill dobbleSkill)
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
-        this.extendedTime = System.Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        this.extendedTime = System.Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
         startSetDisable = false;
     }
 
