@@ -17,7 +17,7 @@ public class DobbleSkillTrickIntervalChangeBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        mul = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        mul = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void CastBuff()
