@@ -18,7 +18,7 @@ public class DobbleSkillTrickLengthChangeBuff : DobbleSkillBuff
     {
         base.InitDobbleSkillBuff(dobbleInBattle, dobbleSkill);
 
-        mul = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0]);
+        mul = Convert.ToSingle(dobbleSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override void SetBuffParas(DobbleSkillBuffParas buffParas)
