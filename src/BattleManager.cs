@@ -310,7 +310,7 @@ public class BattleManager : MonoBehaviour
             {
                 if(skill.CurrSkillType == DobbleSkill.ESkillType.PASSIVE && skill.SkillProperty.id == 2002)
                 {
-                    trackCollectionInfo.timeBonusDuration = Convert.ToSingle(skill.SkillProperty.powerParameters[0]);
+                    trackCollectionInfo.timeBonusDuration = Convert.ToSingle(skill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
                     trackCollectionInfo.comeback_duration += trackCollectionInfo.timeBonusDuration;
                 }
             }
@@ -480,7 +480,7 @@ public class BattleManager : MonoBehaviour
                     {
                         if(dobbleInBattle.oppoDobbleInBattleList[0].equipedSkill[i].SkillProperty.id == 2002)
                         {
-                            trackCollectionInfo.aiGameplayTime += Convert.ToSingle(dobbleInBattle.oppoDobbleInBattleList[0].equipedSkill[i].SkillProperty.powerParameters[0]);
+                            trackCollectionInfo.aiGameplayTime += Convert.ToSingle(dobbleInBattle.oppoDobbleInBattleList[0].equipedSkill[i].SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -514,7 +514,7 @@ public class BattleManager : MonoBehaviour
             {
                 if (dobbleInBattle.dobbleInBattleList[0].equipedSkill[i].SkillProperty.id == 2002)
                 {
-                    trackCollectionInfo.playerGameplayTime += Convert.ToSingle(dobbleInBattle.dobbleInBattleList[0].equipedSkill[i].SkillProperty.powerParameters[0]);
+                    trackCollectionInfo.playerGameplayTime += Convert.ToSingle(dobbleInBattle.dobbleInBattleList[0].equipedSkill[i].SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
