@@ -1486,7 +1486,7 @@ public class PVPDataManager
     private float ToSingle(string value)
     {
         float outValue = -1;
-        float.TryParse(value, out outValue);
+        float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out outValue);
         return outValue;
     }
 
@@ -1523,7 +1523,7 @@ public class PVPDataManager
         for (int i = 0; i < arr.Length; ++i)
         {
             float num = -1;
-            float.TryParse(arr[i], out num);
+            float.TryParse(arr[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num);
             outValue[i] = num;
         }
         return outValue;
