@@ -116,7 +116,7 @@ public class TutorialActions
 
         if (targetGO != null)
         {
-            targetGO.transform.localPosition = new Vector3(float.Parse(parameters[1]), float.Parse(parameters[2]), float.Parse(parameters[3]));
+            targetGO.transform.localPosition = new Vector3(float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[3], System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -128,7 +128,7 @@ public class TutorialActions
 
         if (targetGO != null)
         {
-            targetGO.transform.position = new Vector3(float.Parse(parameters[1]), float.Parse(parameters[2]), float.Parse(parameters[3]));
+            targetGO.transform.position = new Vector3(float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[3], System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -257,9 +257,9 @@ public class TutorialActions
     //挖空高亮Mask上的符号 [外框宽] [外框高] [延迟]
     public static void SetupMaskOnHint(string[] parameters)
     {
-        float widthOffset = float.Parse(parameters[0]);
-        float heightOffset = float.Parse(parameters[1]);
-        float delay = float.Parse(parameters[2]);
+        float widthOffset = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
+        float heightOffset = float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
+        float delay = float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture);
 
         Symbol hintSymbol = GetHintSymbol();
         MonoSingleton<TutorialManager>.instance.SetupMask(hintSymbol.gameObject.transform.position.x * 100, hintSymbol.gameObject.transform.position.y * 100, widthOffset, heightOffset, delay, "true");
@@ -268,9 +268,9 @@ public class TutorialActions
     //挖空高亮CircleMask上的符号 [外框宽] [外框高] [延迟]
     public static void SetupCircleMaskOnHint(string[] parameters)
     {
-        float widthOffset = float.Parse(parameters[0]);
-        float heightOffset = float.Parse(parameters[1]);
-        float delay = float.Parse(parameters[2]);
+        float widthOffset = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
+        float heightOffset = float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
+        float delay = float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture);
 
         Symbol hintSymbol = GetHintSymbol();
         MonoSingleton<TutorialManager>.instance.SetupCircleMask(hintSymbol.gameObject.transform.position.x * 100, hintSymbol.gameObject.transform.position.y * 100, widthOffset, heightOffset, delay, "true");
@@ -279,9 +279,9 @@ public class TutorialActions
     //挖空高亮Mask上的Trick符号 [外框宽] [外框高] [延迟]
     public static void SetupMaskOnTrickSymbol(string[] parameters)
     {
-        float widthOffset = float.Parse(parameters[0]);
-        float heightOffset = float.Parse(parameters[1]);
-        float delay = float.Parse(parameters[2]);
+        float widthOffset = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
+        float heightOffset = float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
+        float delay = float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture);
 
         GameObject trickGO = GetTrickGO();
         MonoSingleton<TutorialManager>.instance.SetupMask(trickGO.transform.position.x * 100, trickGO.transform.position.y * 100, widthOffset, heightOffset, delay, "true");
@@ -296,7 +296,7 @@ public class TutorialActions
     // 高亮区域
     public static void ShowMaskWithDelay(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowMask(float.Parse(parameters[0])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowMask(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedShowMask(float delay)
@@ -316,7 +316,7 @@ public class TutorialActions
     //取消高亮区域
     public static void HideMaskWithDelay(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideMask(float.Parse(parameters[0])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideMask(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedHideMask(float delay)
@@ -332,26 +332,26 @@ public class TutorialActions
     {
         if (parameters.Length == 4)
         {
-            MonoSingleton<TutorialManager>.instance.SetupMask(System.Convert.ToSingle(parameters[0]), System.Convert.ToSingle(parameters[1]),
-                                                          System.Convert.ToSingle(parameters[2]), System.Convert.ToSingle(parameters[3]), 1f, "true");
+            MonoSingleton<TutorialManager>.instance.SetupMask(System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                          System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), 1f, "true");
         }
         else if (parameters.Length == 5)
         {
-            MonoSingleton<TutorialManager>.instance.SetupMask(System.Convert.ToSingle(parameters[0]), System.Convert.ToSingle(parameters[1]),
-                                                              System.Convert.ToSingle(parameters[2]), System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]), "true");
+            MonoSingleton<TutorialManager>.instance.SetupMask(System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                              System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture), "true");
         }
         else if(parameters.Length == 6)
         {
-            MonoSingleton<TutorialManager>.instance.SetupMask(System.Convert.ToSingle(parameters[0]), System.Convert.ToSingle(parameters[1]),
-                                                              System.Convert.ToSingle(parameters[2]), System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]), System.Convert.ToString(parameters[5]));             
+            MonoSingleton<TutorialManager>.instance.SetupMask(System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                              System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToString(parameters[5]));             
         }
     }
 
     //设置CircleMask区域位置起点和宽高[起点位置x] [起点位置y] [宽] [高]
     public static void SetupCircleMask(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.SetupCircleMask(System.Convert.ToSingle(parameters[0]), System.Convert.ToSingle(parameters[1]),
-            System.Convert.ToSingle(parameters[2]), System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]), "true");
+        MonoSingleton<TutorialManager>.instance.SetupCircleMask(System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture),
+            System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture), "true");
     }
 
     //设置对话气泡的右侧文字的UI图片 [Sprite名称] [左边距(x)] [上边距(y)] [右边距(z)] [下边距(w)]
@@ -360,8 +360,8 @@ public class TutorialActions
         if (parameters.Length != 5) return;
 
         string sprite = parameters[0];
-        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1]), System.Convert.ToSingle(parameters[2]),
-                                    System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]));
+        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture),
+                                    System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture));
 
         MonoSingleton<TutorialManager>.instance.SetForeground(sprite);
         MonoSingleton<TutorialManager>.instance.SetForegroundRect(rect);
@@ -373,9 +373,9 @@ public class TutorialActions
         if (parameters.Length != 6) return;
 
         string sprite = parameters[0];
-        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1]), System.Convert.ToSingle(parameters[2]),
-                                   System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]));
-        float delay = System.Convert.ToSingle(parameters[5]);
+        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture),
+                                   System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture));
+        float delay = System.Convert.ToSingle(parameters[5], System.Globalization.CultureInfo.InvariantCulture);
 
         MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedSetForeground(sprite, rect, delay));
     }
@@ -395,8 +395,8 @@ public class TutorialActions
         if (parameters.Length != 5) return;
 
         string content = LocalizationManager.Get(parameters[0]);
-        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1]), System.Convert.ToSingle(parameters[2]),
-                                    System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]));
+        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture),
+                                    System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture));
 
         MonoSingleton<TutorialManager>.instance.SetContent(content);
         MonoSingleton<TutorialManager>.instance.SetContentRect(rect);
@@ -408,9 +408,9 @@ public class TutorialActions
         if (parameters.Length != 6) return;
 
         string content = LocalizationManager.Get(parameters[0]);
-        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1]), System.Convert.ToSingle(parameters[2]),
-                                   System.Convert.ToSingle(parameters[3]), System.Convert.ToSingle(parameters[4]));
-        float delay = System.Convert.ToSingle(parameters[5]);
+        Vector4 rect = new Vector4(System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture),
+                                   System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parameters[4], System.Globalization.CultureInfo.InvariantCulture));
+        float delay = System.Convert.ToSingle(parameters[5], System.Globalization.CultureInfo.InvariantCulture);
 
         MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedSetContent(content, rect, delay));
     }
@@ -588,11 +588,11 @@ public class TutorialActions
     {
         if(!BattleManager.Instance.battleData.isClassic)
         {
-            BattleManager.Instance.cardController.thinkingTime = float.Parse(parameters[0]);
+            BattleManager.Instance.cardController.thinkingTime = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
         }
         else
         {
-            BattleManager.Instance.cardControllerClassic.thinkingTime = float.Parse(parameters[0]);
+            BattleManager.Instance.cardControllerClassic.thinkingTime = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -606,7 +606,7 @@ public class TutorialActions
     //显示左侧特效，左边距[目标X] [目标Y] [方向] , 其中方向：1->左，2->右，3->上，4->下
     public static void ShowArrow(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.ShowArrow(new Vector3(float.Parse(parameters[0]), float.Parse(parameters[1]), 0), float.Parse(parameters[2]));
+        MonoSingleton<TutorialManager>.instance.ShowArrow(new Vector3(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture), 0), float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture));
     }
 
     //隐藏左侧特效
@@ -618,7 +618,7 @@ public class TutorialActions
     //显示左侧特效，左边距[目标X] [目标Y] [方向] [延迟] , 其中方向：1->左，2->右，3->上，4->下
     public static void ShowArrowWithDelay(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowArrow(new Vector3(float.Parse(parameters[0]), float.Parse(parameters[1]), 0), float.Parse(parameters[2]), float.Parse(parameters[3])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowArrow(new Vector3(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture), 0), float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[3], System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedShowArrow(Vector3 position, float direction, float delay)
@@ -632,7 +632,7 @@ public class TutorialActions
     //隐藏左侧特效，左边距[延迟]
     public static void HideArrowWithDelay(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideArrow(float.Parse(parameters[0])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideArrow(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedHideArrow(float delay)
@@ -646,7 +646,7 @@ public class TutorialActions
     //显示手势[目标X] [目标Y] [可点击]
     public static void ShowDobbleHand(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.ShowHand(new Vector3(float.Parse(parameters[0]), float.Parse(parameters[1]), 0), bool.Parse(parameters[2]));
+        MonoSingleton<TutorialManager>.instance.ShowHand(new Vector3(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture), 0), bool.Parse(parameters[2]));
     }
     // 隐藏手势
     public static void HideDobbleHand()
@@ -721,7 +721,7 @@ public class TutorialActions
     //方技监听器 [duration] [interval]
     public static void StartDobbleSkillMonitor(string[] parameters)
     {
-        dobbleSkillMonitorHandler = MonoSingleton<TutorialManager>.instance.StartCoroutine(DobbleSkillMonitor(float.Parse(parameters[0]), float.Parse(parameters[1])));
+        dobbleSkillMonitorHandler = MonoSingleton<TutorialManager>.instance.StartCoroutine(DobbleSkillMonitor(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DobbleSkillMonitor(float duration, float interval)
@@ -889,7 +889,7 @@ public class TutorialActions
     // 進入時間流速
     public static void SetTimeScale(string[] parameters)
     {
-        Time.timeScale = float.Parse(parameters[0]);
+        Time.timeScale = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     // 設定自動鎖定目標為指定玩家（教學用）
@@ -1242,7 +1242,7 @@ public class TutorialActions
     //改变对战方技速度
     public static void SetSkillSpeed(string[] parameters)
     {
-        MonoSingleton<DobbleInBattle>.instance.SetSkillChargeSpeed(float.Parse(parameters[0]));
+        MonoSingleton<DobbleInBattle>.instance.SetSkillChargeSpeed(float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture));
     }
 
     //立刻施放方技
@@ -1355,10 +1355,10 @@ public class TutorialActions
         {
             float f255 = 255f;
 
-            float r = System.Convert.ToSingle(parameters[0]) / f255;
-            float g = System.Convert.ToSingle(parameters[1]) / f255;
-            float b = System.Convert.ToSingle(parameters[2]) / f255;
-            float a = System.Convert.ToSingle(parameters[3]) / f255;
+            float r = System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture) / f255;
+            float g = System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture) / f255;
+            float b = System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture) / f255;
+            float a = System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture) / f255;
             UIGamePlayControl.Instance.uiPanelAiPVP.SetOppoCardBgColor(new Color(r, g, b, a));
         }
     }
@@ -1369,10 +1369,10 @@ public class TutorialActions
         {
             float f255 = 255f;
 
-            float r = System.Convert.ToSingle(parameters[0]) / f255;
-            float g = System.Convert.ToSingle(parameters[1]) / f255;
-            float b = System.Convert.ToSingle(parameters[2]) / f255;
-            float a = System.Convert.ToSingle(parameters[3]) / f255;
+            float r = System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture) / f255;
+            float g = System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture) / f255;
+            float b = System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture) / f255;
+            float a = System.Convert.ToSingle(parameters[3], System.Globalization.CultureInfo.InvariantCulture) / f255;
             UIGamePlayControl.Instance.uiPanelAiPVP.SetMyCardBgColor(new Color(r, g, b, a));
         }
     }
@@ -1381,8 +1381,8 @@ public class TutorialActions
     {
         if (UIGamePlayControl.Instance.uiPanelAiPVP.gameObject.activeInHierarchy == true)
         {
-            float x = System.Convert.ToSingle(parameters[0]);
-            float y = System.Convert.ToSingle(parameters[1]);
+            float x = System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
+            float y = System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 
             UIGamePlayControl.Instance.uiPanelAiPVP.ChangeOppoCardBgSize(new Vector3(x,y,1f));
         }
@@ -1392,8 +1392,8 @@ public class TutorialActions
     {
         if (UIGamePlayControl.Instance.uiPanelAiPVP.gameObject.activeInHierarchy == true)
         {
-            float x = System.Convert.ToSingle(parameters[0]);
-            float y = System.Convert.ToSingle(parameters[1]);
+            float x = System.Convert.ToSingle(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
+            float y = System.Convert.ToSingle(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 
             UIGamePlayControl.Instance.uiPanelAiPVP.ChangeMyCardBgSize(new Vector3(x, y, 1f));
         }
@@ -1402,7 +1402,7 @@ public class TutorialActions
 
     public static void SetTutorialProgress(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.tutorialProgressBar.InitBar(int.Parse(parameters[0]), int.Parse(parameters[1]), System.Convert.ToSingle(parameters[2]));
+        MonoSingleton<TutorialManager>.instance.tutorialProgressBar.InitBar(int.Parse(parameters[0]), int.Parse(parameters[1]), System.Convert.ToSingle(parameters[2], System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public static void PlayTutorialGo()
