@@ -80,6 +80,7 @@ public class NormalCard : Card {
 				else {
 					newidx = UnityEngine.Random.Range (0, referCardRandomPool.Count);
 					iconID = referCardRandomPool [newidx];
+					isMatched = false;
 					for( int i= 0 ; i < duplicateAvatorList.Count; ++i)
 					{
 						if(duplicateAvatorList[i].symbolType == iconID)
