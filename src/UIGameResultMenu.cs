@@ -646,7 +646,7 @@ public class UIGameResultMenu : UIBase
 			AnalyticsLogger.ENavActionType.CLICK_BUTTON, AnalyticsLogger.EScreenContextType.NA, AnalyticsLogger.EScreenSubScreen.NA);
 		
 		// for first tutorial completion triggering
-		if(isWin || UserProfile.current.gameInfo.pveProgressInfos[BattleManager.Instance.battleData.missionId].starRecord > 0)
+		if(isWin || (UserProfile.current.gameInfo.pveProgressInfos.ContainsKey(BattleManager.Instance.battleData.missionId) && UserProfile.current.gameInfo.pveProgressInfos[BattleManager.Instance.battleData.missionId].starRecord > 0))
 		{
 			MonoSingleton<TutorialManager>.instance.OnTrigger(typeof(PVELevelCompletedTutorialTrigger), BattleManager.Instance.battleData.missionId);
 		}
