@@ -1469,7 +1469,7 @@ public class PVPDataManager
     private int ToInt32(string value)
     {
         int outValue = -1;
-        int.TryParse(value, out outValue);
+        if (!int.TryParse(value, out outValue)) outValue = -1;
         return outValue;
     }
 
@@ -1506,7 +1506,7 @@ public class PVPDataManager
         for (int i = 0; i < arr.Length; ++i)
         {
             int num = -1;
-            int.TryParse(arr[i], out num);
+            if (!int.TryParse(arr[i], out num)) num = -1;
             outValue[i] = num;
         }
         return outValue;
