@@ -1486,7 +1486,7 @@ public class PVPDataManager
     private float ToSingle(string value)
     {
         float outValue = -1;
-        float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out outValue);
+        if (!float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out outValue)) outValue = -1;
         return outValue;
     }
 
@@ -1523,7 +1523,7 @@ public class PVPDataManager
         for (int i = 0; i < arr.Length; ++i)
         {
             float num = -1;
-            float.TryParse(arr[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num);
+            if (!float.TryParse(arr[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num)) num = -1;
             outValue[i] = num;
         }
         return outValue;
