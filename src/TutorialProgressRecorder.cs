@@ -79,9 +79,6 @@ public static class TutorialProgressRecorder
     public static void SyncProgress()
     {
         SyncDataParameter param = new SyncDataParameter();
-        // the sync carries the tutorial progress with the player's attributes
-        param.level = UserProfile.current.gameInfo.level;
-        param.experience = UserProfile.current.gameInfo.experience;
         param.tutorialProgress = Progress();
         NetworkManager.instance.StartCoroutine(NetworkManager.instance.SendMessage<ISyncDataAPI, SyncDataParameter, SyncDataResult>(param));
     }
