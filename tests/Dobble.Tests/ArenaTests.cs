@@ -127,6 +127,8 @@ public class ArenaTests : GameTest
         Assert.Equal(rival.nickName, Text(Find<UIControlPVPPlayerInfo>(), "_txtName"));
 
         UIDialogDuelResult result = Fight("UILayoutPVPMainPage._btnFight");
+        List<RectTransform> rewards = (List<RectTransform>)typeof(UIDialogDuelResult).GetField("_rtfRewardList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(result);
+        Assert.True(RunUntil(() => rewards[1].gameObject.activeSelf, 10f), "the won battle box is not shown");
 
         int aiScore = UIManagerForBattle.Instance.uiGamePlayControl.uiPanelAiPVP.OpponentScore;
         Assert.True(aiScore > 0, "the AI never scored");

@@ -119,6 +119,27 @@ public class DobbleTests : GameTest
         Assert.True(expected > Enumerable.Range(0, 3).Sum(i => data.scoreParaBase + i * data.scoreParaIncrease));
     }
 
+    // A device whose locale writes decimal commas reads the data files' decimal points as the files mean them.
+    [Fact]
+    public void TheDataIsReadAsItIsWrittenOnADeviceWithDecimalCommas()
+    {
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            StartNewGuest();
+            Assert.Equal(0.2f, PVEDataManager.instance.chapterList[0][0].percentDuplicateWhenSwitch);
+            Equip("Dobble_1", "Power_3");
+            Fight();
+            Assert.True(RunUntil(() => BattleManager.Instance.scoreManager.ScoreMasterBonusFactor != 1f, 2f), "the power did not cast");
+            Assert.Equal(1.1f, BattleManager.Instance.scoreManager.ScoreMasterBonusFactor);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     [Fact]
     public void ABossTrickFromTheLevelDataFreezesTheDobbleSkillWhileItRuns()
     {

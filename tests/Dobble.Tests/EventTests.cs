@@ -461,6 +461,18 @@ public class EventTests : GameTest
         Assert.True(Field<Image>(first, "_imgPlayerMark").gameObject.activeSelf);
     }
 
+    [Fact]
+    public void ADailySoloBattleThatScoresNothingIsToldItIsNotInTheRanking()
+    {
+        StartNewGuest();
+        DailySoloPlayerAt(Monday.AddHours(17));
+        UISceneEventDailySolo screen = OpenDailySolo();
+        Tap("UISceneEventDailySolo._btnPlay");
+        Assert.True(RunUntil(() => Find<UISceneEventDailySolo>() == null, 30f), "no battle; " + Taps.Where());
+        Assert.True(RunUntil(() => Find<UISceneEventDailySolo>() != null && !IsLoading(), 300f), "no result; " + Taps.Where());
+        Assert.Equal("You are not in the ranking yet. Try again!", Field<Text>(screen, "_txtResult").text);
+    }
+
     static void PlaceInDailySolo(JsonNode player, string slot, int score)
     {
         player["Game"]["DailySolo"] = new JsonObject { ["slot"] = slot, ["score"] = score };

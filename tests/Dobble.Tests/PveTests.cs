@@ -286,6 +286,17 @@ public class PveTests : GameTest
     }
 
     [Fact]
+    public void LosingALevelWithNoStoredProgressReturnsToTheLevelPage()
+    {
+        StartNewGuest();
+        Game.pveProgressInfos.Remove(1001);
+        OpenFirstChapter();
+        FightLevel(1);
+        PlayBattle(0);
+        Assert.IsType<UIDialogPVELoseNew>(LeaveResult());
+    }
+
+    [Fact]
     public void TheBattleAfterAWonStepLevelPlaysToItsResult()
     {
         StartNewGuest();
