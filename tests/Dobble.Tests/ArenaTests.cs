@@ -1,5 +1,5 @@
-// The arena (issue 8): a match against the AI opponent through the arena page with its keys and star box, a revenge
-// from the record page, the battle boxes (issue 17: the fourth win, a slot's unlock), and the rules the settlement rests
+// The arena: a match against the AI opponent through the arena page with its keys and star box, a revenge
+// from the record page, the battle boxes (the fourth win, a slot's unlock), and the rules the settlement rests
 // on (duel points, draws, rewards, the AI's speed, skips).
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// The battle (issue 5): battles started as the level page starts them (BattleManager.StartGame on a level's BattleData),
+// The battle: battles started as the level page starts them (BattleManager.StartGame on a level's BattleData),
 // played by tapping symbols through their handler, and the rules they rest on: the shared symbol, combo scores,
 // wrong taps, the end by time and by steps, the AI opponent and classic cards.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Dobbles, their skills and powers, and tricks in battle (issue 6): a dobble and a power taken into a level's battle,
+// Dobbles, their skills and powers, and tricks in battle: a dobble and a power taken into a level's battle,
 // an active skill cast on a tap, a power working by itself, a boss trick from the level's data, and the skill-state
 // rules (cooldown, energy charge, one-time use) and the equip they rest on.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Daily missions, events (gold rush), login rewards and the gift screen (issue 10), and the rules they rest on.
+// Daily missions, events (gold rush), login rewards and the gift screen, and the rules they rest on.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json.Nodes;

@@ -1,4 +1,4 @@
-// Friends, account linking and the player's name (issue 11): two players on two devices sharing the server stand-in
+// Friends, account linking and the player's name: two players on two devices sharing the server stand-in
 // become friends through the friend screen, send and receive an energy gift and part; a WelviNor or Facebook account
 // links and unlinks as the settings dialog asks LinkAccountManager; a player renames themself.
 using System.IO;

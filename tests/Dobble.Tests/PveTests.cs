@@ -1,4 +1,4 @@
-// PVE (issue 7): the first tutorial a new player starts in, a level won through the chapter and level pages, and the
+// PVE: the first tutorial a new player starts in, a level won through the chapter and level pages, and the
 // rules they rest on: the mode from the level data, stars and best records, first-time and repeat rewards, energy.
 using System.Collections.Generic;
 using System.IO;

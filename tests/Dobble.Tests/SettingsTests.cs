@@ -1,5 +1,5 @@
 // Settings, reset and logout, audio, the QA cheat menu, the debugger, the fake device id, the API test panels and
-// analytics (issue 12).
+// analytics.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

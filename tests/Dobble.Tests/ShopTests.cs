@@ -1,4 +1,4 @@
-// The shop (issue 9): buying boxes, gold and cards with the game's currencies, real-money purchases against the
+// The shop: buying boxes, gold and cards with the game's currencies, real-money purchases against the
 // unpaid billing stand-in, the free box without an ad, the collection's level-up, and the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;

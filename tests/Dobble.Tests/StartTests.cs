@@ -1,4 +1,4 @@
-// The start (issue 4): LoginScene to the main menu as a new guest, the guest warning's cancel, and the returning player.
+// The start: LoginScene to the main menu as a new guest, the guest warning's cancel, and the returning player.
 using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
