@@ -56,17 +56,17 @@ public class SymbolPosCalculator : MonoBehaviour
 	private static void GeneratePosByRadians(List<Vector2> posList, float r, int symbolNum, Vector2 center, int centerNum)
 	{
 		SymbolPosCalculator.smallCirclePosList.Clear();
-		int num = symbolNum - centerNum;
-		float num2 = 6.28318548f / (float)num;
-		for (int i = 0; i < num; i++)
+		int ringNum = symbolNum - centerNum;
+		float angleStep = 2f * Mathf.PI / ringNum;
+		for (int i = 0; i < ringNum; i++)
 		{
-			float x = center.x + r * Mathf.Cos(num2 * (float)i);
-			float y = center.y + r * Mathf.Sin(num2 * (float)i);
+			float x = center.x + r * Mathf.Cos(angleStep * i);
+			float y = center.y + r * Mathf.Sin(angleStep * i);
 			Vector2 item = new Vector2(x, y);
 			if (centerNum < 0)
 			{
-				float x2 = center.x + 1f * Mathf.Cos(num2 * (float)i);
-				float y2 = center.y + 1f * Mathf.Sin(num2 * (float)i);
+				float x2 = center.x + 1f * Mathf.Cos(angleStep * i);
+				float y2 = center.y + 1f * Mathf.Sin(angleStep * i);
 				Vector2 item2 = new Vector2(x2, y2);
 				SymbolPosCalculator.smallCirclePosList.Add(item2);
 			}
@@ -146,21 +146,21 @@ public class SymbolPosCalculator : MonoBehaviour
 	private static void GenerateSymbolPosByRadians(List<SymbolPos> posList, float r, int symbolNum, Vector2 center, int centerNum)
 	{
 		SymbolPosCalculator.smallCirclePosList.Clear();
-		int num = symbolNum - centerNum;
-		float num2 = 6.28318548f / (float)num;
-		for (int i = 0; i < num; i++)
+		int ringNum = symbolNum - centerNum;
+		float angleStep = 2f * Mathf.PI / ringNum;
+		for (int i = 0; i < ringNum; i++)
 		{
-			float num3 = num2 * (float)i;
-			float x = center.x + r * Mathf.Cos(num3);
-			float y = center.y + r * Mathf.Sin(num3);
+			float angle = angleStep * i;
+			float x = center.x + r * Mathf.Cos(angle);
+			float y = center.y + r * Mathf.Sin(angle);
 			SymbolPos symbolPos = new SymbolPos();
 			symbolPos.pos = new Vector2(x, y);
-			symbolPos.angle = num3 * 57.29578f;
+			symbolPos.angle = angle * Mathf.Rad2Deg;
 			posList.Add(symbolPos);
 			if (centerNum < 0)
 			{
-				float x2 = center.x + 1f * Mathf.Cos(num3);
-				float y2 = center.y + 1f * Mathf.Sin(num3);
+				float x2 = center.x + 1f * Mathf.Cos(angle);
+				float y2 = center.y + 1f * Mathf.Sin(angle);
 				Vector2 item = new Vector2(x2, y2);
 				SymbolPosCalculator.smallCirclePosList.Add(item);
 			}
@@ -197,11 +197,11 @@ public class SymbolPosCalculator : MonoBehaviour
 	{
 		List<Vector2> list = new List<Vector2>();
 		list.Add(center);
-		float num = 6.28318548f / (float)(symbolNum - 1);
+		float angleStep = 2f * Mathf.PI / (symbolNum - 1);
 		for (int i = 0; i < symbolNum - 1; i++)
 		{
-			float x = center.x + r * Mathf.Cos(num * (float)i);
-			float y = center.y + r * Mathf.Sin(num * (float)i);
+			float x = center.x + r * Mathf.Cos(angleStep * i);
+			float y = center.y + r * Mathf.Sin(angleStep * i);
 			Vector2 item = new Vector2(x, y);
 			list.Add(item);
 		}
