@@ -113,15 +113,15 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 			Debugger.Log("<color=green>[DailyMission]DailyMission Expire!! generate new missions!!!</color>");
 			GenerateMissions();
 		}
-		int num = 0;
+		int finishedCount = 0;
 		foreach (KeyValuePair<string, MissionStatus> mission in _DMStatusInfos.missions)
 		{
 			if (mission.Value.isFinished)
 			{
-				num++;
+				finishedCount++;
 			}
 		}
-		_DMStatusInfos.progress = num;
+		_DMStatusInfos.progress = finishedCount;
 		isInitialized = true;
 	}
 
@@ -149,13 +149,13 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 		UnityEngine.Debug.Log("[DailyMission###] end time:" + dateTime);
 		dayID = GetMissionStartDayDis(dateTime2) % DailyMissionConfig.allDailyMissionDic.Count + 1;
 		Dictionary<int, List<string>> missions = null;
-		List<string> missions2 = null;
+		List<string> arenaMissions = null;
 		if (DailyMissionConfig.GetArenaToDailyMissionsByDayID(dayID, out missions))
 		{
 			int arenaByDuelPoint = PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint);
-			if (missions.TryGetValue(arenaByDuelPoint, out missions2))
+			if (missions.TryGetValue(arenaByDuelPoint, out arenaMissions))
 			{
-				generateMissions = missions2;
+				generateMissions = arenaMissions;
 				isFinished = false;
 				_DMStatusInfos = new DailyMissionsStatus();
 				_DMStatusInfos.arenaID = PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint);
@@ -265,10 +265,10 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 		{
 			return;
 		}
-		int num = 0;
+		int missionNumber = 0;
 		foreach (KeyValuePair<string, MissionStatus> mission in DMStatusInfos.missions)
 		{
-			num++;
+			missionNumber++;
 			MissionTemplateInfo missionTemplate = DailyMissionConfig.GetMissionTemplate(mission.Key);
 			if (missionTemplate == null)
 			{
@@ -315,13 +315,13 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 			}
 			Debugger.Log(string.Format("[Mission######]{0}:{1}", mission.Key, mission.Value.progress));
 			string text = string.Empty;
-			string text2 = string.Format(LocalizationManager.Get(missionTemplate.descrition), missionTemplate.paraX, LocalizationManager.Get(value));
+			string description = string.Format(LocalizationManager.Get(missionTemplate.descrition), missionTemplate.paraX, LocalizationManager.Get(value));
 			if (mission.Value.isFinished)
 			{
 				_DMStatusInfos.progress++;
 				UIHintController.instance.SetHint(UIHintController.EDailyMissionHint.MissionReward, true);
-				text = string.Format(LocalizationManager.Get("LOC_DM_COMPLETE"), text2);
-				MonoSingleton<AnalyticsLogger>.instance.LogDailyQuestCompleted(num.ToString(), mission.Value.missionID, missionTemplate.missionType.ToString(), missionTemplate.paraX.ToString(), missionTemplate.paraY, GetRemainTime(), TotalDays.ToString(), DMStatusInfos.arenaID);
+				text = string.Format(LocalizationManager.Get("LOC_DM_COMPLETE"), description);
+				MonoSingleton<AnalyticsLogger>.instance.LogDailyQuestCompleted(missionNumber.ToString(), mission.Value.missionID, missionTemplate.missionType.ToString(), missionTemplate.paraX.ToString(), missionTemplate.paraY, GetRemainTime(), TotalDays.ToString(), DMStatusInfos.arenaID);
 				List<Tuple<int, ItemInfo>> missionRewardList = DailyMissionConfig.GetMissionRewardList(DMStatusInfos.arenaID);
 				int progress = DMStatusInfos.progress;
 				if (DMStatusInfos.rewardRecord < missionRewardList.Count)
@@ -338,7 +338,7 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 			}
 			else
 			{
-				text = text2 + string.Format(":{0}/{1}", mission.Value.isFinished ? missionTemplate.paraX : mission.Value.progress, missionTemplate.paraX);
+				text = description + string.Format(":{0}/{1}", mission.Value.isFinished ? missionTemplate.paraX : mission.Value.progress, missionTemplate.paraX);
 			}
 			if (messages != null)
 			{
@@ -385,12 +385,12 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 		case ItemType.Box:
 		{
 			RewardBoxTemplateInfo value = null;
-			Dictionary<int, ShopBoxDetail> value2 = null;
-			if (MonoSingleton<ShopDataManager>.instance.ShopBoxMatch.TryGetValue(info.id, out value2))
+			Dictionary<int, ShopBoxDetail> boxDetailsByArena = null;
+			if (MonoSingleton<ShopDataManager>.instance.ShopBoxMatch.TryGetValue(info.id, out boxDetailsByArena))
 			{
 				int arenaByDuelPoint = PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint);
-				ShopBoxDetail value3 = null;
-				if (value2.TryGetValue(arenaByDuelPoint, out value3) && GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(value3.boxId, out value))
+				ShopBoxDetail boxDetail = null;
+				if (boxDetailsByArena.TryGetValue(arenaByDuelPoint, out boxDetail) && GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(boxDetail.boxId, out value))
 				{
 					result = MonoSingleton<RewardItemUtil>.instance.CommonRewardIcon[value.icon];
 				}
@@ -574,15 +574,15 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 		notification = null;
 		if (isInitialized)
 		{
-			long num = _DMStatusInfos.endTimestamp - 14400000;
+			long notifyTimestamp = _DMStatusInfos.endTimestamp - 14400000;
 			bool hintState = UIHintController.instance.getHintState(UIHintController.EHint.DailyMission);
-			if (num > TimeManager.instance.serverStampMilliseconds && hintState)
+			if (notifyTimestamp > TimeManager.instance.serverStampMilliseconds && hintState)
 			{
-				float num2 = num - TimeManager.instance.serverStampMilliseconds;
+				float millisecondsToNotify = notifyTimestamp - TimeManager.instance.serverStampMilliseconds;
 				notification = new NotificationInfo();
 				notification.title = string.Empty;
 				notification.message = string.Format(LocalizationManager.Get("LOC_DM_NOTIFICATION"));
-				notification.date = DateTime.Now.AddSeconds((int)(num2 / 1000f));
+				notification.date = DateTime.Now.AddSeconds((int)(millisecondsToNotify / 1000f));
 				return true;
 			}
 		}
@@ -610,8 +610,8 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 	{
 		if (_DMStatusInfos.endTimestamp > TimeManager.instance.serverStampMilliseconds)
 		{
-			long num = _DMStatusInfos.endTimestamp - TimeManager.instance.serverStampMilliseconds;
-			int result = (int)(num / 1000);
+			long remainMilliseconds = _DMStatusInfos.endTimestamp - TimeManager.instance.serverStampMilliseconds;
+			int result = (int)(remainMilliseconds / 1000);
 			return result;
 		}
 		return 0;
@@ -624,15 +624,15 @@ public class DailyMissonController : MonoSingleton<DailyMissonController>
 		{
 			int progress = _DMStatusInfos.progress;
 			List<Tuple<int, ItemInfo>> missionRewardList = DailyMissionConfig.GetMissionRewardList(_DMStatusInfos.arenaID);
-			int num = 0;
+			int reachedRewardCount = 0;
 			for (int i = 0; i < missionRewardList.Count; i++)
 			{
 				if (progress >= missionRewardList[i].Item1)
 				{
-					num = i + 1;
+					reachedRewardCount = i + 1;
 				}
 			}
-			result = num - _DMStatusInfos.rewardRecord;
+			result = reachedRewardCount - _DMStatusInfos.rewardRecord;
 		}
 		return result;
 	}
