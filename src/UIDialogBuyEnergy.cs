@@ -169,18 +169,18 @@ public class UIDialogBuyEnergy : UIBase
 	private bool IsEnergyAdAvailable()
 	{
 		AdvertisementCheckStatus deniedReason;
-		bool flag = MonoSingleton<AdvertisementManager>.instance.IsAdReady("energyVideo", out deniedReason);
+		bool isAdReady = MonoSingleton<AdvertisementManager>.instance.IsAdReady("energyVideo", out deniedReason);
 		_nextAdLeftTime = deniedReason.nextAvailableLeftTime;
-		bool flag2 = TutorialProgressRecorder.IsTutorialCompleted(TutorialProgressRecorder.Step.energy_introduction);
+		bool isTutorialElevenFinished = TutorialProgressRecorder.IsTutorialCompleted(TutorialProgressRecorder.Step.energy_introduction);
 		bool isEnergyFull = MonoSingleton<EnergyManager>.instance.GetIsEnergyFull();
-		if (!flag)
+		if (!isAdReady)
 		{
 			MonoSingleton<AnalyticsLogger>.instance.LogAdsDenied(AnalyticsLogger.AddType.VIDEO, AnalyticsLogger.GetAdsContexId("energyVideo"), AnalyticsLogger.GetAdsDeniedReason(deniedReason.deniedReason), AnalyticsLogger.AdsDeniedLogicReason.NA);
 		}
 		else
 		{
 			AnalyticsLogger.AdsDeniedLogicReason adsDeniedLogicReason = AnalyticsLogger.AdsDeniedLogicReason.NA;
-			if (!flag2)
+			if (!isTutorialElevenFinished)
 			{
 				adsDeniedLogicReason = AnalyticsLogger.AdsDeniedLogicReason.TUTORIAL_ELEVEN_NOT_FINISHED;
 			}
@@ -193,8 +193,8 @@ public class UIDialogBuyEnergy : UIBase
 				MonoSingleton<AnalyticsLogger>.instance.LogAdsDenied(AnalyticsLogger.AddType.VIDEO, AnalyticsLogger.GetAdsContexId("energyVideo"), AnalyticsLogger.AdsDeniedReason.NA, adsDeniedLogicReason);
 			}
 		}
-		Debugger.Log(string.Format("<color=green>IsAdReady = {0}, DeniedReason = {1}, isTutorialElevenFinished = {2}, isEnergyFull = {3}</color>", flag, deniedReason.deniedReason.ToString(), flag2, isEnergyFull));
-		return flag && flag2 && !isEnergyFull;
+		Debugger.Log(string.Format("<color=green>IsAdReady = {0}, DeniedReason = {1}, isTutorialElevenFinished = {2}, isEnergyFull = {3}</color>", isAdReady, deniedReason.deniedReason.ToString(), isTutorialElevenFinished, isEnergyFull));
+		return isAdReady && isTutorialElevenFinished && !isEnergyFull;
 	}
 
 	private void Update()
@@ -423,9 +423,9 @@ public class UIDialogBuyEnergy : UIBase
 			render.sortingOrder = 1;
 		}
 		bool finished = false;
-		LTDescr ltdec = LeanTween.moveLocal(go, _rtfEnergyVFXEnd.anchoredPosition, 1f).setOnComplete(delegate(object obj)
+		LTDescr ltdec = LeanTween.moveLocal(go, _rtfEnergyVFXEnd.anchoredPosition, 1f).setOnComplete(delegate(object vfxObject)
 		{
-			UnityEngine.Object.Destroy((GameObject)obj, 0.2f);
+			UnityEngine.Object.Destroy((GameObject)vfxObject, 0.2f);
 			finished = true;
 		}, go);
 		while (!finished)
@@ -499,8 +499,8 @@ public class UIDialogBuyEnergy : UIBase
 		{
 			ShopItem shopItem = energyList[i];
 			GameObject gameObject = Resources.Load("UIControlEnergyItem") as GameObject;
-			GameObject obj = (GameObject)UnityEngine.Object.Instantiate(gameObject);
-			UIControlEnergyItem component = obj.GetComponent<UIControlEnergyItem>();
+			GameObject energyItemObject = (GameObject)UnityEngine.Object.Instantiate(gameObject);
+			UIControlEnergyItem component = energyItemObject.GetComponent<UIControlEnergyItem>();
 			component.Init(shopItem, true);
 			component.GetComponent<RectTransform>().SetParent(unlimitedEnergyContainer, false);
 			dicEnergyItems[shopItem.id] = component;
