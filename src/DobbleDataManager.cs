@@ -937,14 +937,14 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
     /// <returns></returns>
     public int GetLevelUpAvailableCount()
     {
-        int num = 0;
-        num = GetLevelUpAvailableDobbleCount() + GetLevelUpAvailablePowerCount();
-        return num;
+        int availableCount = 0;
+        availableCount = GetLevelUpAvailableDobbleCount() + GetLevelUpAvailablePowerCount();
+        return availableCount;
     }
 
     public int GetLevelUpAvailableDobbleCount()
     {
-        int num = 0;
+        int availableDobbleCount = 0;
         foreach (var item in dobbleCharacterDictionary)
         {
             DobbleCharacterProperty dcharacter = item.Value;
@@ -966,15 +966,15 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
             int count = dobbleCardInventory == null ? 0 : dobbleCardInventory.count;
             if (dcharacter.level < _maxLevel && count >= dskill.levelUpCard)
             {
-                num += 1;
+                availableDobbleCount += 1;
             }
         }
-        return num;
+        return availableDobbleCount;
     }
 
     public int GetLevelUpAvailablePowerCount()
     {
-        int num = 0;
+        int availablePowerCount = 0;
 
         foreach (var item in dobblePowerDictionaryForCollection)
         {
@@ -1000,10 +1000,10 @@ public class DobbleDataManager : MonoSingleton<DobbleDataManager>
             int count = powerCardInventory == null ? 0 : powerCardInventory.count;
             if (dskill.level < _maxLevel && count >= dskill.levelUpCard)
             {
-                num += 1;
+                availablePowerCount += 1;
             }
         }
-        return num;
+        return availablePowerCount;
     }
     #endregion
 
