@@ -82,9 +82,9 @@ public class NormalCardAiPVP_2 : NormalCardAiPVP_1
             symbol.transform.position = (Vector3)newCard.eliminatePosList[0];
             symbol.SymbolState = Symbol.ESymbolState.IDLE;
 
-            int num = symbol.cardIndex;
+            int newSymbolCardIndex = symbol.cardIndex;
             symbol.cardIndex = candidateMovingSymbols[0].cardIndex;
-            candidateMovingSymbols[0].cardIndex = num;
+            candidateMovingSymbols[0].cardIndex = newSymbolCardIndex;
 
             newCard.symbolList.Remove(candidateMovingSymbols[0].gameObject);
             newCard.symbolList.Add(symbol.gameObject);
@@ -120,9 +120,9 @@ public class NormalCardAiPVP_2 : NormalCardAiPVP_1
             symbol.transform.position = (Vector3)newCard.eliminatePosList[0];
             symbol.SymbolState = Symbol.ESymbolState.IDLE;
 
-            int num = symbol.cardIndex;
+            int newSymbolCardIndex = symbol.cardIndex;
             symbol.cardIndex = aiCandidateMovingSymbols[0].cardIndex;
-            aiCandidateMovingSymbols[0].cardIndex = num;
+            aiCandidateMovingSymbols[0].cardIndex = newSymbolCardIndex;
 
             newCard.symbolList.Remove(aiCandidateMovingSymbols[0].gameObject);
             newCard.symbolList.Add(symbol.gameObject);
