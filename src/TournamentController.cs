@@ -589,7 +589,7 @@ public class TournamentController : MonoSingleton<TournamentController> {
             if (skillSO.skillType == DobbleSkill.ESkillType.ACTIVE) {
                 continue;
             }
-            string equipedPowerName = powerList.First(obj => obj.Value == sid.id).Key;
+            string equipedPowerName = powerList.First(powerEntry => powerEntry.Value == sid.id).Key;
             powerEquiped.Add(equipedPowerName);
         }
 
@@ -892,15 +892,15 @@ public class TournamentController : MonoSingleton<TournamentController> {
     }
 
     public int GetEarnBoxNum(Dictionary<int, ArenaBoxEarnBoxStatusInfo> statusInfo) {
-        int num = 0;
+        int earnedBoxCount = 0;
         if (statusInfo != null) {
             foreach (KeyValuePair<int, ArenaBoxEarnBoxStatusInfo> pair in statusInfo) {
                 if (pair.Value != null && pair.Value.boxIndex != -1) {
-                    num++;
+                    earnedBoxCount++;
                 }
             }
         }
-        return num;
+        return earnedBoxCount;
     }
 
     public static AnalyticsLogger.EContext GetContextID(string boxID) {
