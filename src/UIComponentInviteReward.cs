@@ -63,14 +63,14 @@ public class UIComponentInviteReward : MonoBehaviour
 		_btnFacebook.onClick.AddListener(OnClickFacebook);
 		List<Tuple<int, ItemInfo>> facebookInviteRewardInfos = GamePlayDataManager.instance.facebookInviteRewardInfos;
 		Vector2 sizeDelta = new Vector2(200f, 200f);
-		Vector2 vector = new Vector2(145f, 145f);
+		Vector2 resourceIconSize = new Vector2(145f, 145f);
 		for (int i = 0; i < facebookInviteRewardInfos.Count && i < _uiItems.Count; i++)
 		{
 			Tuple<int, ItemInfo> tuple = facebookInviteRewardInfos[i];
 			UIItem uIItem = _uiItems[i];
-			bool flag = tuple.Item2.type == ItemType.Gold || tuple.Item2.type == ItemType.Gem || tuple.Item2.type == ItemType.Energy || tuple.Item2.type == ItemType.OnlineEnergy || tuple.Item2.type == ItemType.Experience;
+			bool isResourceItem = tuple.Item2.type == ItemType.Gold || tuple.Item2.type == ItemType.Gem || tuple.Item2.type == ItemType.Energy || tuple.Item2.type == ItemType.OnlineEnergy || tuple.Item2.type == ItemType.Experience;
 			uIItem.imgIcon.sprite = GetIcon(tuple.Item2);
-			uIItem.rftIcon.sizeDelta = ((!flag) ? sizeDelta : vector);
+			uIItem.rftIcon.sizeDelta = ((!isResourceItem) ? sizeDelta : resourceIconSize);
 			uIItem.txtAmount.text = tuple.Item2.count.ToString();
 			uIItem.txtAmount.gameObject.SetActive(tuple.Item2.count > 1);
 			uIItem.imgCheckMark.gameObject.SetActive(false);
@@ -93,9 +93,9 @@ public class UIComponentInviteReward : MonoBehaviour
 		{
 			Tuple<int, ItemInfo> tuple = facebookInviteRewardInfos[i];
 			UIItem uIItem = _uiItems[i];
-			bool flag = tuple.Item1 <= progress;
-			uIItem.imgCheckMark.gameObject.SetActive(flag);
-			uIItem.txtLevel.color = ((!flag) ? Color.white : Color.green);
+			bool isReached = tuple.Item1 <= progress;
+			uIItem.imgCheckMark.gameObject.SetActive(isReached);
+			uIItem.txtLevel.color = ((!isReached) ? Color.white : Color.green);
 		}
 		_txtProgress.text = progress.ToString();
 		_rtfProgress.sizeDelta = _rtfProgressSizes[progress].sizeDelta;
@@ -108,18 +108,18 @@ public class UIComponentInviteReward : MonoBehaviour
 		{
 		case ItemType.Box:
 		{
-			RewardBoxTemplateInfo value = null;
-			if (MonoSingleton<ShopDataManager>.instance.ShopBoxMatch.TryGetValue(info.id, out var value2))
+			RewardBoxTemplateInfo boxInfo = null;
+			if (MonoSingleton<ShopDataManager>.instance.ShopBoxMatch.TryGetValue(info.id, out var boxDetails))
 			{
 				int arenaByDuelPoint = PVPDataManager.instance.GetArenaByDuelPoint(UserProfile.current.gameInfo.duelpoint);
-				if (value2.TryGetValue(arenaByDuelPoint, out var value3) && GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(value3.boxId, out value))
+				if (boxDetails.TryGetValue(arenaByDuelPoint, out var boxDetail) && GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(boxDetail.boxId, out boxInfo))
 				{
-					result = _uiIcons[value.icon];
+					result = _uiIcons[boxInfo.icon];
 				}
 			}
-			else if (GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(info.id, out value))
+			else if (GamePlayDataManager.instance.rewardBoxInfos.TryGetValue(info.id, out boxInfo))
 			{
-				result = _uiIcons[value.icon];
+				result = _uiIcons[boxInfo.icon];
 			}
 			break;
 		}
@@ -162,23 +162,23 @@ public class UIComponentInviteReward : MonoBehaviour
 			_goReward.gameObject.SetActive(LinkedSocialRewardInfo.facebook);
 			if (!LinkedSocialRewardInfo.facebook)
 			{
-				_goReward.gameObject.SetActive(value: true);
+				_goReward.gameObject.SetActive(true);
 				_txtReward.text = $"+{GameConfig.GetValue<int>("connect_facebook_reward_gem")}";
 			}
 			else
 			{
-				_goReward.gameObject.SetActive(value: false);
+				_goReward.gameObject.SetActive(false);
 			}
 		}
 		else if (!FB.IsLoggedIn)
 		{
 			_txtFacebook.text = string.Format(LocalizationManager.Get("LOC_LOGIN_RECONNECT_FACEBOOK"), string.IsNullOrEmpty(LinkedAccountInfo.facebookName) ? LinkedAccountInfo.facebookId : LinkedAccountInfo.facebookName);
-			_goReward.gameObject.SetActive(value: false);
+			_goReward.gameObject.SetActive(false);
 		}
 		else
 		{
 			_txtFacebook.text = string.Format(LocalizationManager.Get("LOC_INVITE_FRIENDS_BUTTON"), string.IsNullOrEmpty(LinkedAccountInfo.facebookName) ? LinkedAccountInfo.facebookId : LinkedAccountInfo.facebookName);
-			_goReward.gameObject.SetActive(value: true);
+			_goReward.gameObject.SetActive(true);
 			_txtReward.text = $"+{GameConfig.GetValue<int>("gem_reward_for_one_invited_friend_reaching_level3")}";
 		}
 	}
@@ -349,15 +349,15 @@ public class UIComponentInviteReward : MonoBehaviour
 		{
 			yield return null;
 		}
-		int num = 0;
+		int invitedCount = 0;
 		if (r != null && r.To != null)
 		{
 			foreach (string item in r.To)
 			{
-				num++;
+				invitedCount++;
 			}
 		}
-		if (num > 0)
+		if (invitedCount > 0)
 		{
 			MonoSingleton<GlobalUIHint>.instance.ShowTextHint(LocalizationManager.Get("LOC_FRIENDS_NOTIFICATION2"), 1f, 1, GlobalUIHint.EHintTextPos.CENTER, 0.3f, 0.5f);
 		}
