@@ -335,7 +335,7 @@ public class UISceneShop : UIBase
 				ShopPackData pack = MonoSingleton<ShopDataManager>.instance.PackDisplayList[count - 1 - i];
 				MonoSingleton<ShopDataManager>.instance.ShopActivityDic.TryGetValue(pack.id, out var activity);
 				panel.InitSpecialPanel(pack, activity);
-				panel.GetComponent<RectTransform>().SetParent(_specialContainer.transform, worldPositionStays: false);
+				panel.GetComponent<RectTransform>().SetParent(_specialContainer.transform, false);
 				panelGO.transform.localPosition = new Vector3(0f, -_specialDeltaHeight * (count - 1) + i * _specialDeltaHeight, 0f);
 			}
 		}
@@ -356,7 +356,7 @@ public class UISceneShop : UIBase
 				GameObject boxPrefab = Resources.Load<GameObject>(_boxItemPrefab);
 				UIControlBoxItem boxItem = Object.Instantiate(boxPrefab).GetComponent<UIControlBoxItem>();
 				boxItem.Init(box, this);
-				boxItem.GetComponent<RectTransform>().SetParent(_boxContainer, worldPositionStays: false);
+				boxItem.GetComponent<RectTransform>().SetParent(_boxContainer, false);
 				_dicBoxItems[boxItem._itemData.order] = boxItem;
 			}
 			double boxRemaining = TimeManager.instance.RemainingSeconds(MonoSingleton<ShopDataManager>.instance.BoxDisplayList[0].dtEnd);
@@ -375,7 +375,7 @@ public class UISceneShop : UIBase
 				GameObject goldPrefab = Resources.Load<GameObject>(_goldItemPrefab);
 				UIControlGoldItem goldItem = Object.Instantiate(goldPrefab).GetComponent<UIControlGoldItem>();
 				goldItem.Init(gold, this);
-				goldItem.GetComponent<RectTransform>().SetParent(_goldContainer, worldPositionStays: false);
+				goldItem.GetComponent<RectTransform>().SetParent(_goldContainer, false);
 				_dicGoldItems[goldItem._itemData.order] = goldItem;
 			}
 			double goldRemaining = TimeManager.instance.RemainingSeconds(MonoSingleton<ShopDataManager>.instance.GoldDisplayList[0].dtEnd);
@@ -399,7 +399,7 @@ public class UISceneShop : UIBase
 				GameObject prefab = Resources.Load<GameObject>(_gemItemPrefab);
 				UIControlGemItem gemItem = Object.Instantiate(prefab).GetComponent<UIControlGemItem>();
 				gemItem.Init(gem, this);
-				gemItem.GetComponent<RectTransform>().SetParent(_gemContainer, worldPositionStays: false);
+				gemItem.GetComponent<RectTransform>().SetParent(_gemContainer, false);
 				_dicGemItems[gem.id] = gemItem;
 			}
 			double remaining = TimeManager.instance.RemainingSeconds(MonoSingleton<ShopDataManager>.instance.GemDisplayList[0].dtEnd);
@@ -443,7 +443,7 @@ public class UISceneShop : UIBase
 				UIControlCardSale cardSale = Object.Instantiate(prefab).GetComponent<UIControlCardSale>();
 				string cardIndex = "card" + (i + 1);
 				cardSale.Init(itemData, this, cardIndex, CheckCardIsNew(cardIndex));
-				cardSale.GetComponent<RectTransform>().SetParent(_cardContainer, worldPositionStays: false);
+				cardSale.GetComponent<RectTransform>().SetParent(_cardContainer, false);
 			}
 			double remaining = TimeManager.instance.RemainingSeconds(MonoSingleton<ShopDataManager>.instance.shopCardBoxData.dtEnd);
 			if (remaining > 0.0)
@@ -470,7 +470,7 @@ public class UISceneShop : UIBase
 				GameObject prefab = Resources.Load("UIControlEnergyItem") as GameObject;
 				UIControlEnergyItem energyItem = Object.Instantiate(prefab).GetComponent<UIControlEnergyItem>();
 				energyItem.Init(itemData, false);
-				energyItem.GetComponent<RectTransform>().SetParent(energyContainer.transform, worldPositionStays: false);
+				energyItem.GetComponent<RectTransform>().SetParent(energyContainer.transform, false);
 				_dicEnergyItems[itemData.id] = energyItem;
 			}
 		}
@@ -553,26 +553,26 @@ public class UISceneShop : UIBase
 			switch (shopCardBoxData.freeBoxAvailableNum)
 			{
 			case 2:
-				_btnFreeBoxDisable.gameObject.SetActive(value: false);
-				_btnFreeBoxEnable.gameObject.SetActive(value: true);
-				_goBox1.SetActive(value: true);
-				_goBox2.SetActive(value: true);
+				_btnFreeBoxDisable.gameObject.SetActive(false);
+				_btnFreeBoxEnable.gameObject.SetActive(true);
+				_goBox1.SetActive(true);
+				_goBox2.SetActive(true);
 				_boxNotificateNum.text = shopCardBoxData.freeBoxAvailableNum.ToString();
 				break;
 			case 1:
-				_btnFreeBoxDisable.gameObject.SetActive(value: false);
-				_btnFreeBoxEnable.gameObject.SetActive(value: true);
-				_goBox1.SetActive(value: false);
-				_goBox2.SetActive(value: true);
+				_btnFreeBoxDisable.gameObject.SetActive(false);
+				_btnFreeBoxEnable.gameObject.SetActive(true);
+				_goBox1.SetActive(false);
+				_goBox2.SetActive(true);
 				_boxNotificateNum.text = shopCardBoxData.freeBoxAvailableNum.ToString();
 				break;
 			case 0:
-				_btnFreeBoxDisable.gameObject.SetActive(value: true);
-				_btnFreeBoxEnable.gameObject.SetActive(value: false);
+				_btnFreeBoxDisable.gameObject.SetActive(true);
+				_btnFreeBoxEnable.gameObject.SetActive(false);
 				RemoveNoUseComponent();
-				_txtFreeBoxDesc.gameObject.SetActive(value: true);
-				_txtFreeBoxCD.gameObject.SetActive(value: true);
-				_txtADNotAvailable.gameObject.SetActive(value: false);
+				_txtFreeBoxDesc.gameObject.SetActive(true);
+				_txtFreeBoxCD.gameObject.SetActive(true);
+				_txtADNotAvailable.gameObject.SetActive(false);
 				if (MonoSingleton<ShopDataManager>.instance.shopCardBoxData.freeBoxRemainingSeconds > 0.0)
 				{
 					_freeBoxRemainingSeconds = MonoSingleton<ShopDataManager>.instance.shopCardBoxData.freeBoxRemainingSeconds;
@@ -586,22 +586,22 @@ public class UISceneShop : UIBase
 			return;
 		}
 		Debugger.Log("AD Not available");
-		_btnFreeBoxDisable.gameObject.SetActive(value: true);
-		_btnFreeBoxEnable.gameObject.SetActive(value: false);
+		_btnFreeBoxDisable.gameObject.SetActive(true);
+		_btnFreeBoxEnable.gameObject.SetActive(false);
 		RemoveNoUseComponent();
 		if (MonoSingleton<ShopDataManager>.instance.nextFreeBoxAdLeftTime > 0)
 		{
 			_freeBoxRemainingSeconds = MonoSingleton<ShopDataManager>.instance.nextFreeBoxAdLeftTime;
 			_isFreeBoxCooldown = true;
-			_txtFreeBoxDesc.gameObject.SetActive(value: true);
-			_txtFreeBoxCD.gameObject.SetActive(value: true);
-			_txtADNotAvailable.gameObject.SetActive(value: false);
+			_txtFreeBoxDesc.gameObject.SetActive(true);
+			_txtFreeBoxCD.gameObject.SetActive(true);
+			_txtADNotAvailable.gameObject.SetActive(false);
 		}
 		else
 		{
-			_txtFreeBoxDesc.gameObject.SetActive(value: false);
-			_txtFreeBoxCD.gameObject.SetActive(value: false);
-			_txtADNotAvailable.gameObject.SetActive(value: true);
+			_txtFreeBoxDesc.gameObject.SetActive(false);
+			_txtFreeBoxCD.gameObject.SetActive(false);
+			_txtADNotAvailable.gameObject.SetActive(true);
 		}
 	}
 
@@ -781,7 +781,7 @@ public class UISceneShop : UIBase
 
 	private void OnCloseUnlockDialog()
 	{
-		_dialogBuyCard.SetActive(value: true);
+		_dialogBuyCard.SetActive(true);
 	}
 
 	private void OnCardCooldownComplete()
