@@ -157,25 +157,25 @@ public class UIFuryBar : MonoBehaviour
 
     public void TurnOnFire(bool isAi)
     {
-        int num = 0;
+        int cardIndex = 0;
         if (isAi)
         {
-            num = 1;
+            cardIndex = 1;
         }
 
-        BattleManager.Instance.cardContainer.transform.GetChild(num).GetComponent<NormalCard>()
+        BattleManager.Instance.cardContainer.transform.GetChild(cardIndex).GetComponent<NormalCard>()
             .SwitchFire(true);
     }
 
     public void TurnOffFire(bool isAi)
     {
-        int num = 0;
+        int cardIndex = 0;
         if (isAi)
         {
-            num = 1;
+            cardIndex = 1;
         }
 
-        BattleManager.Instance.cardContainer.transform.GetChild(num).GetComponent<NormalCard>()
+        BattleManager.Instance.cardContainer.transform.GetChild(cardIndex).GetComponent<NormalCard>()
             .SwitchFire(false);
     }
 
