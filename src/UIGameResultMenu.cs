@@ -430,8 +430,8 @@ public class UIGameResultMenu : UIBase
 			Debug.Log(String.Format("<color=green>get reward success!</color>", new object[]{}));
 
 			List<ItemInfo> rewardList = gemResult.result.mail.attachements;
-			int index = 0, num = rewardList.Count;
-			while (index < num) {
+			int index = 0, rewardCount = rewardList.Count;
+			while (index < rewardCount) {
 				ItemInfo item = rewardList[index];
 				if (rewards.ContainsKey(item.id)) {
 					rewards[item.id] += item.count;
