@@ -1008,7 +1008,7 @@ public class UIDialogDobbleCardInfo : UIBase
         }
 
         string[] prefixes = _currentDobbleProperty.id.Split('_');
-        string num = prefixes[1];
+        string dobbleNumber = prefixes[1];
 
         UIDialogPreview dialogPreview = ((UIDialogPreview)MonoSingleton<UIManager>.instance.Open("UIDialogPreview"));
         dialogPreview.PlayPreviewAnimation(_currentDobbleProperty, this, UIDialogPreview.PreviewOpenBy.ProfilePreviewBtn);
