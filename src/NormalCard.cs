@@ -18,9 +18,9 @@ public class NormalCard : Card {
 	/// </summary>
 	private void InspireSymbol()
 	{
-		int num = symbolLocalPositions.Count;
+		int positionCount = symbolLocalPositions.Count;
 		int randomIdxPISP;
-		for( int i = 0; i < num; ++i)
+		for( int i = 0; i < positionCount; ++i)
 		{
 			
 			if(InspireGenProbability > UnityEngine.Random.Range(0f, 1f))
@@ -249,16 +249,16 @@ public class NormalCard : Card {
 			}
 			
 			if( isPunch && IsAdjacent(tempSymbol ,symbol) ) {
-				UnityEngine.GameObject obj = UnityEngine.Resources.Load("Prefabs/RiftLine") as UnityEngine.GameObject;
-				obj = UnityEngine.Object.Instantiate(obj);
-				obj.transform.position = UnityEngine.Vector3.Lerp( tempSymbol.transform.position , symbol.transform.position, 0.5f);
+				UnityEngine.GameObject riftLine = UnityEngine.Resources.Load("Prefabs/RiftLine") as UnityEngine.GameObject;
+				riftLine = UnityEngine.Object.Instantiate(riftLine);
+				riftLine.transform.position = UnityEngine.Vector3.Lerp( tempSymbol.transform.position , symbol.transform.position, 0.5f);
 				float d = UnityEngine.Vector3.Distance(tempSymbol.transform.position, symbol.transform.position);
-				obj.transform.SetParent(symbol.transform);
-				obj.transform.localScale = UnityEngine.Vector3.one * d * 1.1f;
-				obj.transform.FindChild("Image").GetComponent<UnityEngine.SpriteRenderer>().sortingLayerName = symbol.SymbolSortingLayer;
-				obj.transform.FindChild("Image").GetComponent<UnityEngine.SpriteRenderer>().sortingLayerID = UnityEngine.SortingLayer.NameToID(symbol.SymbolSortingLayer);
-				obj.transform.right = symbol.transform.position - tempSymbol.transform.position;
-				obj.SetActive(false);
+				riftLine.transform.SetParent(symbol.transform);
+				riftLine.transform.localScale = UnityEngine.Vector3.one * d * 1.1f;
+				riftLine.transform.FindChild("Image").GetComponent<UnityEngine.SpriteRenderer>().sortingLayerName = symbol.SymbolSortingLayer;
+				riftLine.transform.FindChild("Image").GetComponent<UnityEngine.SpriteRenderer>().sortingLayerID = UnityEngine.SortingLayer.NameToID(symbol.SymbolSortingLayer);
+				riftLine.transform.right = symbol.transform.position - tempSymbol.transform.position;
+				riftLine.SetActive(false);
 			}
 		}
 		
