@@ -89,26 +89,26 @@ public class UIControlCardSale : MonoBehaviour
             int count = priceList.Count;
             if (isNew)
             {
-                _goCardNotificate.SetActive(value: true);
+                _goCardNotificate.SetActive(true);
                 _txtCardNotificateNum.text = "1";
             }
             else
             {
-                _goCardNotificate.SetActive(value: false);
+                _goCardNotificate.SetActive(false);
             }
             if (_itemData.leftPurchaseCount > 0)
             {
                 currentPriceIndex = count - _itemData.leftPurchaseCount;
                 costNum = priceList[currentPriceIndex];
                 _buyBtn.enabled = true;
-                _goLayoutSoldOut.SetActive(value: false);
-                _goLayoutPrice.SetActive(value: true);
+                _goLayoutSoldOut.SetActive(false);
+                _goLayoutPrice.SetActive(true);
             }
             else
             {
                 _buyBtn.enabled = false;
-                _goLayoutSoldOut.SetActive(value: true);
-                _goLayoutPrice.SetActive(value: false);
+                _goLayoutSoldOut.SetActive(true);
+                _goLayoutPrice.SetActive(false);
             }
         }
         else
@@ -118,57 +118,57 @@ public class UIControlCardSale : MonoBehaviour
         }
         if (_itemData.cardType == ShopItem.EItemType.DOBBLECARD)
         {
-            GamePlayDataManager.instance.dobbleCardInfos.TryGetValue(_itemData.cardID, out var value);
-            MonoSingleton<DobbleDataManager>.instance.dobbleCharacterDictionary.TryGetValue(value.dobbleId, out dobbleProperty);
-            _goDobbleCard.SetActive(value: true);
-            _imgPowerCardIcon.gameObject.SetActive(value: false);
+            GamePlayDataManager.instance.dobbleCardInfos.TryGetValue(_itemData.cardID, out var dobbleCardInfo);
+            MonoSingleton<DobbleDataManager>.instance.dobbleCharacterDictionary.TryGetValue(dobbleCardInfo.dobbleId, out dobbleProperty);
+            _goDobbleCard.SetActive(true);
+            _imgPowerCardIcon.gameObject.SetActive(false);
             _imgDobbleCardIcon.sprite = MonoSingleton<RewardItemUtil>.instance.CardIcon[dobbleProperty.icon];
             _txtTitle.text = dobbleProperty.name;
-            _goDobbleCards.SetActive(value: true);
-            _goPowerCards.SetActive(value: false);
+            _goDobbleCards.SetActive(true);
+            _goPowerCards.SetActive(false);
             InventoryItem dobbleCardInventory = MonoSingleton<DobbleDataManager>.instance.GetDobbleCardInventory(dobbleProperty.id);
             DobbleSkillProperty skillProperty = MonoSingleton<DobbleDataManager>.instance.GetSkillProperty(dobbleProperty.powerUpID, dobbleProperty.level);
-            int num = ((dobbleCardInventory != null) ? dobbleCardInventory.count : 0);
-            _levelBar.InitBar(num, skillProperty.levelUpCard);
+            int dobbleCardCount = ((dobbleCardInventory != null) ? dobbleCardInventory.count : 0);
+            _levelBar.InitBar(dobbleCardCount, skillProperty.levelUpCard);
             if (dobbleProperty.level < 10)
             {
-                _goDobbleLevel.SetActive(value: true);
-                _LevelUpPrompt.gameObject.SetActive(num >= skillProperty.levelUpCard);
+                _goDobbleLevel.SetActive(true);
+                _LevelUpPrompt.gameObject.SetActive(dobbleCardCount >= skillProperty.levelUpCard);
             }
             else
             {
-                _goDobbleLevel.SetActive(value: false);
-                _LevelUpPrompt.gameObject.SetActive(value: false);
+                _goDobbleLevel.SetActive(false);
+                _LevelUpPrompt.gameObject.SetActive(false);
             }
             _txtLevel.text = dobbleProperty.level.ToString();
         }
         else
         {
             List<DobbleSkillSet> activatedSkillProperty = MonoSingleton<DobbleDataManager>.instance.GetActivatedSkillProperty();
-            GamePlayDataManager.instance.powerCardInfos.TryGetValue(_itemData.cardID, out var value2);
-            MonoSingleton<DobbleDataManager>.instance.dobblePowerDictionaryForCollection.TryGetValue(value2.powerId, out powerProperty);
+            GamePlayDataManager.instance.powerCardInfos.TryGetValue(_itemData.cardID, out var powerCardInfo);
+            MonoSingleton<DobbleDataManager>.instance.dobblePowerDictionaryForCollection.TryGetValue(powerCardInfo.powerId, out powerProperty);
             Skill_ID_Level key = new Skill_ID_Level(powerProperty.powerUpID, powerProperty.level);
-            MonoSingleton<DobbleDataManager>.instance.dobblePowerUpDictionary.TryGetValue(key, out var value3);
-            _goDobbleCard.SetActive(value: false);
-            _imgPowerCardIcon.gameObject.SetActive(value: true);
-            _imgPowerCardIcon.sprite = MonoSingleton<RewardItemUtil>.instance.PowerIcon[value3.icon];
-            _txtTitle.text = value3.name;
-            _goDobbleCards.SetActive(value: false);
-            _goPowerCards.SetActive(value: true);
-            InventoryItem powerCardInventory = MonoSingleton<DobbleDataManager>.instance.GetPowerCardInventory(value3.characterID);
-            int num2 = ((powerCardInventory != null) ? powerCardInventory.count : 0);
-            _levelBar.InitBar(num2, value3.levelUpCard);
-            if (value3.level < 10)
+            MonoSingleton<DobbleDataManager>.instance.dobblePowerUpDictionary.TryGetValue(key, out var powerSkillProperty);
+            _goDobbleCard.SetActive(false);
+            _imgPowerCardIcon.gameObject.SetActive(true);
+            _imgPowerCardIcon.sprite = MonoSingleton<RewardItemUtil>.instance.PowerIcon[powerSkillProperty.icon];
+            _txtTitle.text = powerSkillProperty.name;
+            _goDobbleCards.SetActive(false);
+            _goPowerCards.SetActive(true);
+            InventoryItem powerCardInventory = MonoSingleton<DobbleDataManager>.instance.GetPowerCardInventory(powerSkillProperty.characterID);
+            int powerCardCount = ((powerCardInventory != null) ? powerCardInventory.count : 0);
+            _levelBar.InitBar(powerCardCount, powerSkillProperty.levelUpCard);
+            if (powerSkillProperty.level < 10)
             {
-                _goDobbleLevel.SetActive(value: true);
-                _LevelUpPrompt.gameObject.SetActive(num2 >= value3.levelUpCard);
+                _goDobbleLevel.SetActive(true);
+                _LevelUpPrompt.gameObject.SetActive(powerCardCount >= powerSkillProperty.levelUpCard);
             }
             else
             {
-                _goDobbleLevel.SetActive(value: false);
-                _LevelUpPrompt.gameObject.SetActive(value: false);
+                _goDobbleLevel.SetActive(false);
+                _LevelUpPrompt.gameObject.SetActive(false);
             }
-            _txtLevel.text = value3.level.ToString();
+            _txtLevel.text = powerSkillProperty.level.ToString();
         }
         _txtCost.text = $"{costNum:n0}";
     }
@@ -180,7 +180,7 @@ public class UIControlCardSale : MonoBehaviour
         {
             MonoSingleton<ShopDataManager>.instance.shopNotificationNum--;
             PlayerPrefs.SetInt(_cardIndex, 0);
-            _goCardNotificate.SetActive(value: false);
+            _goCardNotificate.SetActive(false);
         }
         DialogBuyCard dialogBuyCard = (DialogBuyCard)MonoSingleton<UIManager>.instance.Open(_dialogBuyCardPath);
         dialogBuyCard.Init(_itemData, costNum, currentPriceIndex, priceList, dobbleProperty, powerProperty);
