@@ -47,25 +47,25 @@ public class UIDialogLoginReward : UIBase
             MonoSingleton<UIManager>.instance.Close(this);
             yield break;
         }
-        rootObj.SetActive(value: false);
+        rootObj.SetActive(false);
         yield return null;
-        int value = GameConfig.GetValue<int>("daily_reward_active_after_tutorial_id");
-        if (!TutorialProgressRecorder.IsTutorialCompleted(value))
+        int activeAfterTutorialId = GameConfig.GetValue<int>("daily_reward_active_after_tutorial_id");
+        if (!TutorialProgressRecorder.IsTutorialCompleted(activeAfterTutorialId))
         {
             MonoSingleton<UIManager>.instance.Close(this);
-            rootObj.SetActive(value: true);
+            rootObj.SetActive(true);
             yield break;
         }
-        rootObj.SetActive(value: true);
+        rootObj.SetActive(true);
         MonoSingleton<UIManager>.instance.TopScreenType = AnalyticsLogger.EScreenType.DAILY_REWARD_PAGE;
         MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.EScreenType.MAIN_MENU, AnalyticsLogger.EScreenType.DAILY_REWARD_PAGE, AnalyticsLogger.ENavActionType.BOOT_GAME, AnalyticsLogger.EScreenContextType.NA, AnalyticsLogger.EScreenSubScreen.NA);
-        int num = (dayIndex - 1) / 7 * 7;
+        int daysBeforeWeek = (dayIndex - 1) / 7 * 7;
         for (int i = 1; i <= 7; i++)
         {
             rewardLists[i - 1].transform.parent.FindChild("Day").GetComponent<Text>().text = string.Format(LocalizationManager.Get("LOC_DAY"), i);
-            rewardLists[i - 1].transform.parent.FindChild("ImgTitle").GetComponent<Image>().sprite = ((num + i == dayIndex && !hasGotReward) ? sprHighlightTitle : sprTitle);
-            rewardLists[i - 1].transform.parent.FindChild("SunShineMask").gameObject.SetActive(num + i == dayIndex && !hasGotReward);
-            List<LoginRewardDataManager.LoginReward> loginReward = LoginRewardDataManager.GetLoginReward(num + i);
+            rewardLists[i - 1].transform.parent.FindChild("ImgTitle").GetComponent<Image>().sprite = ((daysBeforeWeek + i == dayIndex && !hasGotReward) ? sprHighlightTitle : sprTitle);
+            rewardLists[i - 1].transform.parent.FindChild("SunShineMask").gameObject.SetActive(daysBeforeWeek + i == dayIndex && !hasGotReward);
+            List<LoginRewardDataManager.LoginReward> loginReward = LoginRewardDataManager.GetLoginReward(daysBeforeWeek + i);
             foreach (LoginRewardDataManager.LoginReward item in loginReward)
             {
                 GameObject gameObject = UnityEngine.Object.Instantiate(uiLoginRewardItemPrefab);
@@ -74,8 +74,8 @@ public class UIDialogLoginReward : UIBase
                 gameObject.transform.localPosition = Vector3.zero;
                 UILoginRewardItem component = gameObject.GetComponent<UILoginRewardItem>();
                 component.LoginReward = item;
-                component.SetCheckState(num + i < dayIndex || (num + i == dayIndex && hasGotReward), instantly: true);
-                component.SetGlowState(value: false);
+                component.SetCheckState(daysBeforeWeek + i < dayIndex || (daysBeforeWeek + i == dayIndex && hasGotReward), instantly: true);
+                component.SetGlowState(false);
             }
         }
         btnGetReward.gameObject.SetActive(!hasGotReward);
@@ -166,18 +166,18 @@ public class UIDialogLoginReward : UIBase
         EventDispatcher.Instance.RemoveEventListener("DobbleUnlocked", OnDobbleUnlocked);
         EventDispatcher.Instance.RemoveEventListener("PowerUnlocked", OnPowerUnlocked);
         MonoSingleton<LoadingManager>.instance.HideLoading();
-        btnGetReward.gameObject.SetActive(value: false);
-        btnOk.gameObject.SetActive(value: true);
-        int num = (dayIndex - 1) % 7 + 1;
-        rewardLists[num - 1].transform.parent.FindChild("ImgTitle").GetComponent<Image>().sprite = sprTitle;
-        rewardLists[num - 1].transform.parent.FindChild("SunShineMask").gameObject.SetActive(value: false);
-        for (int i = 0; i < rewardLists[num - 1].childCount; i++)
+        btnGetReward.gameObject.SetActive(false);
+        btnOk.gameObject.SetActive(true);
+        int dayInWeek = (dayIndex - 1) % 7 + 1;
+        rewardLists[dayInWeek - 1].transform.parent.FindChild("ImgTitle").GetComponent<Image>().sprite = sprTitle;
+        rewardLists[dayInWeek - 1].transform.parent.FindChild("SunShineMask").gameObject.SetActive(false);
+        for (int i = 0; i < rewardLists[dayInWeek - 1].childCount; i++)
         {
-            Transform child = rewardLists[num - 1].GetChild(i);
-            child.GetComponent<UILoginRewardItem>().SetCheckState(value: true, instantly: false);
-            child.GetComponent<UILoginRewardItem>().SetGlowState(value: false);
+            Transform child = rewardLists[dayInWeek - 1].GetChild(i);
+            child.GetComponent<UILoginRewardItem>().SetCheckState(true, instantly: false);
+            child.GetComponent<UILoginRewardItem>().SetGlowState(false);
         }
-        if (num == 7)
+        if (dayInWeek == 7)
         {
             LoginRewardDataManager.LoginReward loginReward = LoginRewardDataManager.GetLoginReward(dayIndex).Find((LoginRewardDataManager.LoginReward r) => r.ItemId.StartsWith("Bx"));
             string boxID = loginReward.ItemId;
