@@ -153,7 +153,7 @@ public class PVPDataManager
     [Obsolete("Use GetBattleDataByID")]
     public BattleData GetInfoByGameId(int id)
     {
-        BattleData data = _gameInfos.Find(obj => obj.gameId == id);
+        BattleData data = _gameInfos.Find(battle => battle.gameId == id);
         if (data == null)
         {
             data = _gameInfos[0];
@@ -1453,15 +1453,15 @@ public class PVPDataManager
 
     private Vector3 ConvertToVector3(string value)
     {
-        float[] array = ToSingleArray(value);
-        Vector3 vec3 = new Vector3(array[0], array[1], array[2]);
+        float[] components = ToSingleArray(value);
+        Vector3 vec3 = new Vector3(components[0], components[1], components[2]);
 
         return vec3;
     }
     private Vector2 ConvertToVector2(string value)
     {
-        float[] array = ToSingleArray(value);
-        Vector2 vec2 = new Vector2(array[0], array[1]);
+        float[] components = ToSingleArray(value);
+        Vector2 vec2 = new Vector2(components[0], components[1]);
 
         return vec2;
     }
@@ -1505,9 +1505,9 @@ public class PVPDataManager
         int[] outValue = new int[arr.Length];
         for (int i = 0; i < arr.Length; ++i)
         {
-            int num = -1;
-            if (!int.TryParse(arr[i], out num)) num = -1;
-            outValue[i] = num;
+            int parsed = -1;
+            if (!int.TryParse(arr[i], out parsed)) parsed = -1;
+            outValue[i] = parsed;
         }
         return outValue;
     }
@@ -1522,9 +1522,9 @@ public class PVPDataManager
         float[] outValue = new float[arr.Length];
         for (int i = 0; i < arr.Length; ++i)
         {
-            float num = -1;
-            if (!float.TryParse(arr[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num)) num = -1;
-            outValue[i] = num;
+            float parsed = -1;
+            if (!float.TryParse(arr[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsed)) parsed = -1;
+            outValue[i] = parsed;
         }
         return outValue;
     }
