@@ -396,8 +396,8 @@ public class UIDialogEditPlayerInfo : UIBase
 
     public static string GenerateRandSevenNum(){
         var suiffix = string.Empty;
-        int num = UnityEngine.Random.Range(0, 999999);
-        suiffix = string.Format("{0:D6}", num);
+        int randomNumber = UnityEngine.Random.Range(0, 999999);
+        suiffix = string.Format("{0:D6}", randomNumber);
         return suiffix;
     }
 }
