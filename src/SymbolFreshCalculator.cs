@@ -85,11 +85,11 @@ public class SymbolFreshCalculator : MonoSingleton<SymbolFreshCalculator>
             {
                 continue;
             }
-            int num = CountOf(ownSymbols, id);
+            int ownNum = CountOf(ownSymbols, id);
             int otherNum = CountOf(otherCardSymbols, id);
             if (otherNum > 0)
             {
-                matchedSymbolList.Add(new SymbolMatchedAvator { matchedSymbolID = id, matchedNum = num + otherNum });
+                matchedSymbolList.Add(new SymbolMatchedAvator { matchedSymbolID = id, matchedNum = ownNum + otherNum });
             }
         }
         return isMatch;
