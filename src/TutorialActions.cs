@@ -1484,22 +1484,6 @@ public class TutorialActions
 
         yield return MonoSingleton<TutorialManager>.instance.StartCoroutine(GetSkipReward());
 
-        if (skipTutorialResult.hasError)
-        {
-            isRewardBack = true;
-            if (TournamentController.isFinishGetPVPBattleResult && TournamentController.isFinishGetAIInfo)
-            {
-                MonoSingleton<LoadingManager>.instance.HideBlock();
-                MonoSingleton<LoadingManager>.instance.HideLoading();
-            }
-            yield break;
-        }
-
-        MonoSingleton<TournamentController>.instance.uiSceneTournament.uiLayoutPVPMainPage.RefreshBoxProcess(skipTutorialResult.result.nowCurrentPlayerStar);
-
-        UserProfile.current.gameInfo.pvpStar = skipTutorialResult.result.nowCurrentPlayerStar;
-        UserProfileManager.instance.UpdateExperience(skipTutorialResult.result.nowCurrentPlayerExp);
-
         isRewardBack = true;
 
         if (TournamentController.isFinishGetPVPBattleResult && TournamentController.isFinishGetAIInfo)
@@ -1507,6 +1491,16 @@ public class TutorialActions
             MonoSingleton<LoadingManager>.instance.HideBlock();
             MonoSingleton<LoadingManager>.instance.HideLoading();
         }
+
+        if (skipTutorialResult.hasError)
+        {
+            yield break;
+        }
+
+        MonoSingleton<TournamentController>.instance.uiSceneTournament.uiLayoutPVPMainPage.RefreshBoxProcess(skipTutorialResult.result.nowCurrentPlayerStar);
+
+        UserProfile.current.gameInfo.pvpStar = skipTutorialResult.result.nowCurrentPlayerStar;
+        UserProfileManager.instance.UpdateExperience(skipTutorialResult.result.nowCurrentPlayerExp);
 
         string[] parameters = { "true" };
         ShowPopUpWindow(parameters);
