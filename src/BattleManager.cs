@@ -557,10 +557,10 @@ public class BattleManager : MonoBehaviour
         yield return null;
 
         float lastHurrahSpeedRate = 0f;
+        BattleConfigs.TryGetValue<float>("LastHurrahSpeedRate", ref lastHurrahSpeedRate);
 
         if (isFinishByTimeOut)
         {
-            BattleConfigs.TryGetValue<float>("LastHurrahSpeedRate", ref lastHurrahSpeedRate);
 
             if (!MonoSingleton<TutorialManager>.instance.IsInTutorial)
             {

@@ -97,10 +97,10 @@ public class PveTests : GameTest
         }
     }
 
-    // Leaves the result dialog for the level page (an outro plays after a win).
+    // Leaves the result dialog for the level page (an outro plays after a win; a last push, at half speed, comes before it).
     UIBase LeaveResult()
     {
-        Assert.True(RunUntil(() => Find<UIDialogPVEWinNew>() != null || Find<UIDialogPVELoseNew>() != null, 10f), "no result dialog; " + Taps.Where());
+        Assert.True(RunUntil(() => Find<UIDialogPVEWinNew>() != null || Find<UIDialogPVELoseNew>() != null, 20f), "no result dialog; " + Taps.Where());
         UIBase dialog = (UIBase)Find<UIDialogPVEWinNew>() ?? Find<UIDialogPVELoseNew>();
         bool outro = dialog is UIDialogPVEWinNew && BattleManager.Instance.battleData.outro != null;
         Tap(dialog is UIDialogPVEWinNew ? "UIDialogPVEWinNew.btnContinue" : "UIDialogPVELoseNew.btnNext");
@@ -276,6 +276,7 @@ public class PveTests : GameTest
         Assert.IsType<UIDialogPVELoseNew>(LeaveResult());
         Assert.Equal(0, Progress(1001).starRecord);
 
+        PVEDataManager.instance.chapterList[0][1].hasLastHurrah = true; // a last push once the steps run out
         FightLevel(2);
         Assert.Equal(EGameMode.STEP_BY_STEP, BattleManager.Instance.currentGameModeEntity.currentGameMode);
         PlayBattle();
