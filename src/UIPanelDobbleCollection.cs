@@ -87,6 +87,7 @@ public class UIPanelDobbleCollection : MonoBehaviour
             {
                 tempCard = Instantiate(_cardPrefab).GetComponent<UIControlCardForCollection>();
                 tempCard.OnCardClick += OnCardClick;
+                _listUIControlCardForCollection.Add(tempCard);
             }
             else
             {
@@ -98,8 +99,6 @@ public class UIPanelDobbleCollection : MonoBehaviour
             tempCard.dobbleSettingType = settingType;
 
             tempCard.GetComponent<RectTransform>().SetParent(_transformScrollContainer, false);
-
-            _listUIControlCardForCollection.Add(tempCard);
         }
 
         if (!isUpdateByLevelUp)

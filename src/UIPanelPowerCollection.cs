@@ -74,6 +74,7 @@ public class UIPanelPowerCollection : MonoBehaviour
             {
                 tempCard = GameObject.Instantiate(_cardPrefab).GetComponent<UIControlCardForCollection>();
                 tempCard.OnPowerCardClick += OnPowerCardClick;
+                _listUIControlCardForCollection.Add(tempCard);
             }
             else
             {
@@ -85,8 +86,6 @@ public class UIPanelPowerCollection : MonoBehaviour
             tempCard.dobbleSettingType = settingType;
 
             tempCard.GetComponent<RectTransform>().SetParent(_transformScrollContainer, false);
-
-            _listUIControlCardForCollection.Add(tempCard);
         }
 
         if (!isUpdateByLevelUp)
