@@ -40,7 +40,7 @@ public class MessageBox : UIBase
     // type: the MBButton values of the buttons shown, summed; options: the labels of Option1..3.
     public static MessageBox Show(string title, string message, int type, params string[] options)
     {
-        MessageBox mb = new GameObject("MessageBox").AddComponent<MessageBox>();
+        MessageBox mb = Instantiate(Resources.Load<GameObject>("MessageBox")).GetComponent<MessageBox>();
         mb._txtTitle.text = title;
         mb._txtMessage.text = message;
         mb.SetButton(mb._btnClose, null, null, type, MBButton.Close);

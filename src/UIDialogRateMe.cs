@@ -17,7 +17,7 @@ public class UIDialogRateMe : MonoBehaviour
 
     public static UIDialogRateMe Show(string title, string message, string noThanks, string rate, string later)
     {
-        UIDialogRateMe dialog = new GameObject("UIDialogRateMe").AddComponent<UIDialogRateMe>();
+        UIDialogRateMe dialog = Instantiate(Resources.Load<GameObject>("UIDialogRateMe")).GetComponent<UIDialogRateMe>();
         dialog._txtTitle.text = title;
         dialog._txtMessage.text = message;
         dialog._txtNoThanks.text = noThanks;
