@@ -561,7 +561,6 @@ public class BattleManager : MonoBehaviour
 
         if (isFinishByTimeOut)
         {
-
             if (!MonoSingleton<TutorialManager>.instance.IsInTutorial)
             {
                 Time.timeScale = lastHurrahSpeedRate;
